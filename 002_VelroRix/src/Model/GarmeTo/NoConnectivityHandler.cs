@@ -1,0 +1,23 @@
+namespace VelroRix.Model.GarmeTo {
+    using global::GarmeTo.Models;
+
+    /// <summary>
+    /// Runs when connectivity is lost and refreshes the online status.
+    /// </summary>
+    public class NoConnectivityHandler : GarmeToEventHandler {
+
+        public NoConnectivityHandler() { }
+
+        public override void Prepare() { }
+
+        public override bool Validate() { return true; }
+
+        public override void ExecuteInternal() {
+            // Only refreshes when the manager already reports offline, so an online state is left
+            // unchanged.
+            if (!App.DataHubManager.IsOnline) {
+                App.DataHubManager.UpdateOnlineStatus();
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace AdjustmentsManager.Model.Enum
+{
+    /// <summary>
+    /// The kind of change requested for an entry: change, delete or add.
+    /// </summary>
+    public enum EntryActionSelection
+    {
+        Change, Delete, Add
+    };
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Backup.Api
+{
+    public class BackupBrokenAndIndexNotFoundException : Exception
+    {
+        public BackupBrokenAndIndexNotFoundException(string filename) : base(filename)
+        {
+        }
+    }
+}

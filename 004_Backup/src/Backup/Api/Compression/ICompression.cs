@@ -1,0 +1,8 @@
+namespace Backup.Api.Compression
+{
+	public interface ICompression
+	{
+		byte[] Compress(byte[] source);
+		byte[] Decompress(byte[] source);
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+using System.IO;
+
+namespace Backup.Api
+{
+	public class Packet
+	{
+		public Int32 Id { get; set; }
+		public Stream BaseStream { get; set; }
+
+		public virtual void Close()
+		{
+			BaseStream.Close();
+		}
+
+		public static Packet CreateFilePacket(int id, string filename)
+		{
+			return new Packet() { Id = id, BaseStream = File.Create(filename) };
+		}
+	}
+}

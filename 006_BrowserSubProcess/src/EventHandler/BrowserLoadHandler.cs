@@ -1,0 +1,111 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+
+using CefSharp;
+
+using PWResources;
+
+namespace BrowserSubProcess.EventHandler
+{
+    internal class BrowserLoadHandler : ILoadHandler
+    {
+
+        private bool IsBusy;
+        private Stopwatch _exitStopWatch;
+
+        public BrowserLoadHandler()
+        {
+        }
+
+        public void OnFrameLoadEnd(IWebBrowser browserControl, FrameLoadEndEventArgs frameLoadEndArgs)
+        {
+        }
+
+        public void OnFrameLoadStart(IWebBrowser browserControl, FrameLoadStartEventArgs frameLoadStartArgs)
+        {
+        }
+
+        public void OnLoadError(IWebBrowser browserControl, LoadErrorEventArgs e)
+        {
+            if (e.ErrorCode == CefErrorCode.Aborted || e.ErrorCode == CefErrorCode.NetworkChanged)
+            {
+                InterCommunication.getInstance().sendLoadingState(false, BrowserWrapperHandling.getId(browserControl));
+            }
+            else
+            {
+                Global.createErrorPage(browserControl.GetBrowser(),
+                    BrowserWrapperHandling.getLastUrl(browserControl), LanguageHelper.g("noconnectionTitle"),
+                    LanguageHelper.g("noconnectionDescription"));
+            }
+        }
+        public void OnLoadingStateChange(IWebBrowser browserControl, LoadingStateChangedEventArgs loadingStateChangedArgs)
+        {
+
+            InterCommunication.getInstance().sendLoadingState(browserControl.IsLoading, BrowserWrapperHandling.getId(browserControl));
+
+            if (Global.useConnectionTimeout)
+            {
+                var thread = new Thread(() =>
+                {
+                    if (browserControl.IsLoading)
+                    {
+                        if (IsBusy)
+                        {
+                            return;
+                        }
+                        IsBusy = true;
+
+                        if (_exitStopWatch == null)
+                        {
+                            _exitStopWatch = new Stopwatch();
+                        }
+                        if (!_exitStopWatch.IsRunning)
+                        {
+                            _exitStopWatch.Start();
+                        }
+
+                        while (_exitStopWatch.IsRunning && _exitStopWatch.Elapsed < TimeSpan.FromSeconds(Global.connectionTimeoutInSeconds))
+                        {
+                            Thread.Sleep(1);
+                        }
+
+                        if (_exitStopWatch.IsRunning)
+                        {
+                            try
+                            {
+                                if (browserControl != null && browserControl.IsBrowserInitialized)
+                                {
+                                    LoadErrorEventArgs e = new LoadErrorEventArgs(browserControl.GetBrowser(), browserControl.GetFocusedFrame(), CefErrorCode.ConnectionFailed, "No connection could be established", browserControl.Address);
+                                    OnLoadError(browserControl, e);
+                                }
+                            }
+                            catch (Exception)
+                            {
+                                //never die
+                            }
+                            finally
+                            {
+                                _exitStopWatch.Reset();
+                                _exitStopWatch = null;
+                            }
+                        }
+                        IsBusy = false;
+                    }
+                    else
+                    {
+                        if (_exitStopWatch != null)
+                        {
+                            if (_exitStopWatch.IsRunning)
+                            {
+                                _exitStopWatch.Reset();
+                            }
+                            IsBusy = false;
+                        }
+                    }
+                });
+                thread.Start();
+            }
+        }
+    }
+}

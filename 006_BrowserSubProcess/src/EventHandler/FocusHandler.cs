@@ -1,0 +1,26 @@
+using System;
+
+using CefSharp;
+using CefSharp.WinForms;
+using PWResources;
+
+namespace BrowserSubProcess.EventHandler
+{
+	internal class FocusHandler : IFocusHandler
+	{
+		public void OnGotFocus()
+		{
+		}
+
+		public bool OnSetFocus(CefFocusSource source)
+		{
+			
+			return false;
+		}
+
+		public void OnTakeFocus(bool next)
+		{
+			
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using CefSharp;
+
+namespace BrowserSubProcess.EventHandler
+{
+	internal class JsDialogHandler : IJsDialogHandler
+	{
+		public void OnDialogClosed(IWebBrowser browserControl, IBrowser browser)
+		{
+		}
+
+		public bool OnJSBeforeUnload(IWebBrowser browserControl , IBrowser browser, string message, bool isReload, IJsDialogCallback callback )
+		{
+			return true;
+		}
+
+		public bool OnJSDialog(IWebBrowser browserControl, IBrowser browser, string originUrl, CefJsDialogType dialogType, string messageText, string defaultPromptText,
+			IJsDialogCallback callback, ref bool suppressMessage)
+		{
+			return true;
+		}
+
+		public void OnResetDialogState(IWebBrowser browserControl, IBrowser browser)
+		{
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using ExplorerNavigationEditor.Model.Enums;
+using ExplorerNavigationEditor.Model.Interface;
+
+namespace ExplorerNavigationEditor.Model.Candidates
+{
+    /// <summary>
+    /// Libraries group that can be pinned; CreateEntry matches the exact type to pick the HKCU
+    /// library path.
+    /// </summary>
+    public class GroupFolderCandidate : IExplorerCandidate
+    {
+        public ExplorerCategory Category { get; set; }
+
+        public ExplorerItemType EntryType { get; set; }
+
+        public string Name { get; set; }
+
+        public string RegistryID { get; set; }
+    }
+}

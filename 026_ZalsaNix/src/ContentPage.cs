@@ -1,0 +1,109 @@
+using PdfSharp.Drawing;
+using System.Collections.Generic;
+using System.Windows;
+
+namespace ZalsaNix
+{
+    /// <summary>
+    /// Lines are laid out in two passes: AddLine reserves vertical space as each line is added, and
+    /// OnDraw later walks the same list from the same starting height.
+    /// </summary>
+    public class ContentPage : LogoPage
+    {
+        public double YOffset { get; set; }
+
+        public double LineSpace { get; set; }
+
+        List<Line> m_lines = new List<Line>();
+
+        public ContentPage(File file) : base(file)
+        {
+            // LogoHeight is only set once the logo has been drawn, so at construction time this is
+            // always just the top margin.
+            this.YOffset = Margin.Top + LogoHeight;
+            this.LineSpace = 5;
+        }
+
+        public bool AddLine(string text, float fontSize, XFontStyle style)
+        {
+            return AddLine(new Line { Text = text, Color = FontColor, Style = style, FontSize = fontSize, FontName = FontName });
+        }
+
+        public bool AddLine(string text, XFontStyle style)
+        {
+            return AddLine(new Line { Text = text, Color = FontColor, Style = style, FontSize = FontSize, FontName = FontName });
+        }
+
+        public bool AddLine(string text, float fontSize)
+        {
+            return AddLine(new Line { Text = text, Color = FontColor, Style = FontStyle, FontSize = fontSize, FontName = this.FontName });
+        }
+
+        public bool AddLine(string text)
+        {
+            return AddLine(new Line { Text = text, Color = FontColor, Style = this.FontStyle, FontSize = this.FontSize, FontName = this.FontName });
+        }
+
+        public bool AddLine(Line line)
+        {
+            bool added = false;
+            XSize size = line.GetTextSize(this.Graphics);
+            // A line is accepted only if it ends above the bottom margin. On refusal nothing
+            // changes, so the caller can retry it on a new page.
+            if (YOffset + size.Height < Height - Margin.Bottom)
+            {
+                // The space reserved here is a single unwrapped row, but OnDraw wraps the text and
+                // advances once per wrapped row. Long text can therefore take up more height than
+                // was reserved.
+                YOffset += size.Height;
+                YOffset += this.LineSpace;
+                m_lines.Add(line);
+                added = true;
+            }
+            return added;
+        }
+
+        protected override void OnDraw(XGraphics handle)
+        {
+            base.OnDraw(handle);
+
+            // This restarts from the top instead of using YOffset. It reads LogoHeight after
+            // base.OnDraw has set it, so when there is a logo the drawn rows sit lower than they
+            // were measured.
+            double yOffset = Margin.Top + this.LogoHeight;
+            foreach (Line line in m_lines)
+            {
+                double xOffset = this.Margin.Left;
+
+                XFont xFont = new XFont(line.FontName, line.FontSize, line.Style);
+                XSize xSize = line.GetTextSize(handle);
+                if (line.Icon != null)
+                {
+                    // This centres the icon on the text row. The extra 2.5 nudges it down, and the
+                    // 3 points after it separate the icon from the text.
+                    handle.DrawImage(line.Icon, xOffset, yOffset + 2.5 + (xSize.Height / 2 - line.Icon.PointHeight / 2));
+                    xOffset += line.Icon.PointWidth + 3;
+                }
+                if (line.RightAdditions.Count > 0)
+                {
+                    // Right additions are placed from the right margin leftwards in list order,
+                    // each followed by a 15 point gap, so the first item ends up rightmost.
+                    double rightOffset = this.Width - Margin.Right;
+                    foreach (LineBase ra in line.RightAdditions)
+                    {
+                        XFont font = new XFont(ra.FontName, ra.FontSize, ra.Style);
+                        XSize size = ra.GetTextSize(handle);
+                        rightOffset -= size.Width;
+                        handle.DrawString(ra.Text, font, ra.Color, rightOffset, yOffset + xSize.Height);
+                        rightOffset -= 15;
+                    }
+                }
+                foreach (string s in Helper.GetMeasureString(line.Text, this.Width - xOffset - Margin.Right, xFont, handle))
+                {
+                    handle.DrawString(s, xFont, line.Color, xOffset, yOffset + xSize.Height);
+                    yOffset += xSize.Height + this.LineSpace;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZalsaNix
+{
+    /// <summary>
+    /// Should return a new ContentPage that is already registered with the target File.
+    /// </summary>
+    public delegate ContentPage CreateNewPageEvent();
+}

@@ -1,0 +1,36 @@
+using PdfSharp.Drawing;
+using System;
+using System.IO;
+using System.Windows.Media.Imaging;
+
+namespace ZalsaNix
+{
+    public class LogoPage : Page
+    {
+        public Uri Logo { get; set; }
+
+        public double LogoWidth { get; private set; }
+        public double LogoHeight { get; private set; }
+
+        public LogoPage(File file) : base(file)
+        {
+        }
+
+        /// <summary>
+        /// The logo is right-aligned inside the top and right margins. Its size is saved so that
+        /// content drawn afterwards can start below it.
+        /// </summary>
+        protected override void OnDraw(XGraphics handle)
+        {
+            base.OnDraw(handle);
+
+            if (this.Logo != null)
+            {
+                BitmapImage img = new BitmapImage(this.Logo);
+                handle.DrawImage(XImage.FromBitmapSource(img), this.Width - this.Margin.Right - img.Width, this.Margin.Top, img.Width, img.Height);
+                this.LogoHeight = img.Height;
+                this.LogoWidth = img.Width;
+            }
+        }
+    }
+}

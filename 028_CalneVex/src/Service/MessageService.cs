@@ -1,0 +1,18 @@
+  using System;
+
+  namespace CalneVex.Service
+  {
+    public class MessageService : MarshalByRefObject, IService
+    {
+      public delegate void MessageReceivedDelegate(string message);
+      public static event MessageReceivedDelegate MessageReceived;
+
+      public void Operation(string message)
+      {
+        if (MessageReceived != null)
+        {
+          MessageReceived.Invoke(message);
+        }
+      }
+    }
+  }

@@ -1,0 +1,12 @@
+namespace PerformanceManager.Enums
+{
+    /// <summary>
+    /// Member names are parsed by name, so renaming one changes the lookup.
+    /// </summary>
+    public enum MemoryPerformanceEnum
+    {
+        Prefetching,
+        UnloadDlls,
+        DisablePagingExecutive,
+    }
+}

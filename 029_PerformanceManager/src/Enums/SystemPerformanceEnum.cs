@@ -1,0 +1,9 @@
+namespace PerformanceManager.Enums
+{
+    public enum SystemPerformanceEnum
+    {
+        MenuDelay,
+        WindowsEventLog,
+        WindowsEventLogFilter,
+    }
+}

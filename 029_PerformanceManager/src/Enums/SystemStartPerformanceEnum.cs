@@ -1,0 +1,9 @@
+namespace PerformanceManager.Enums
+{
+    public enum SystemStartPerformanceEnum
+    {
+        BootFileDefragmentation,
+        CloseCrashedTask,
+        ForceClosingService,
+    }
+}

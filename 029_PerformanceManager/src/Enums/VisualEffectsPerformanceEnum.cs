@@ -1,0 +1,13 @@
+namespace PerformanceManager.Enums
+{
+    public enum VisualEffectsPerformanceEnum
+    {
+        SmoothTaskbar,
+        MinMaximizingAnimation,
+        MouseCursorShadow,
+        MovingContent,
+        Aero,
+        WindowsDesign,
+        DesignProfile,
+    }
+}

@@ -1,0 +1,116 @@
+using AlbeLix.ViewModels;
+using CytaLin.Interfaces;
+using DorraVik;
+using DorraVik.Model;
+using DorraVik.Model.Enums;
+using PerformanceManager.Enums;
+using PerformanceManager.Interfaces;
+using System;
+
+namespace PerformanceManager.Models
+{
+    /// <summary>
+    /// A tweak backed by a Windows service; enabled means running, not the start mode.
+    /// </summary>
+    public class WindowsServiceEntry : BaseViewModel, IPerformanceEntry
+    {
+        CytaLin.Interfaces.ICytaLin log;
+        PerformanceCategory _category;
+        string _description;
+        string _name;
+        WindowsService _windowsService;
+        PerformanceIdenticator _identicator;
+        bool _isEnabled;
+
+        public WindowsServiceEntry(ICytaLin log,PerformanceCategory category,string name,string description= "default")
+        {
+            this.log = log;
+            _category = category;
+            CalviTo controller = new CalviTo(log);
+            _windowsService = controller.getService(name);
+            // Unknown service leaves Name and Description null and WindowsService null;
+            // Enable/Disable would then throw.
+            if (_windowsService != null)
+            {
+                _name = name;
+                // The literal "default" is a sentinel meaning take the service's own description.
+                if (description.Equals("default"))
+                    _description = _windowsService.Description;
+                else
+                    _description = description;
+
+            }
+        }
+
+
+
+        public PerformanceCategory Category
+        {
+            get { return _category; }
+            set { _category = value; }
+        }
+
+        public string Description
+        {
+            get { return _description; }
+            set { _description = value; }
+        }
+
+        public string Name
+        {
+            get { return _name; }
+            set { _name = value; }
+        }
+
+        public WindowsService WindowsService
+        {
+            get { return _windowsService; }
+        }
+
+        public PerformanceIdenticator Identicator
+        {
+            get { return _identicator; }
+            set { _identicator = value; }
+        }
+
+        public bool IsEnabled
+        {
+            get
+            {
+                return _windowsService != null && WindowsService.IsRunning;
+            }
+            // Setter only raises change notification; the getter ignores the stored value.
+            set { SetProperty(ref _isEnabled, value, "IsEnabled"); }
+        }
+
+        public void Change(object value)
+        {
+            // Only a bool is accepted; anything else throws, and a null value throws
+            // NullReferenceException from GetType.
+            if (typeof(bool) == value.GetType())
+            {
+                if ((bool)value)
+                    this.EnableService();
+                else
+                    this.DisableService();
+                return;
+            }
+            throw new NotImplementedException("Use a bool value True = enable, False = disable or use the methods enable or disable Service instead!");
+
+        }
+        public void EnableService()
+        {
+            // Starts before setting Auto; disabling stops first then sets Disabled, so the service
+            // will not restart at boot.
+            _windowsService.Start();
+            _windowsService.StartMode = ServiceStartType.Auto;
+        }
+        public void DisableService()
+        {
+            _windowsService.Stop();
+            _windowsService.StartMode = ServiceStartType.Disabled;
+        }
+
+
+    }
+}

@@ -1,0 +1,17 @@
+using System.Collections.Specialized;
+using AbApi.Models;
+using AbApi.Model.DataTransferObjects;
+
+namespace MyKeyFinder2.Api
+{
+    internal class MyKeyFinder2RequestSettings : AbApiRequestSettings
+    {
+        /// <summary>
+        /// user must be non-null; its id and email are passed to the base settings.
+        /// </summary>
+        public MyKeyFinder2RequestSettings(NameValueCollection callParameters, User user) : base(callParameters, user.AbUserId, user.Email)
+        {
+            AddCustomRequestSetting("test", true);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Mykeyfinder2.Resources.Controls
+{
+    /// <summary>
+    /// Interaction logic for Icon_Festplatte.xaml
+    /// </summary>
+    public partial class Icon_Festplatte : UserControl
+    {
+        /// <summary>
+        /// Code-behind only loads the XAML layout; the control has no logic.
+        /// </summary>
+        public Icon_Festplatte()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace PCFresh.Model.Enums
+{
+    public enum CategoryType
+    {
+
+        Service,
+        Autorun,
+        PowerNow,
+        Performance,
+        Adjustment,
+
+        Minitools,
+
+        SystemInformation
+
+    }
+}

@@ -1,0 +1,4 @@
+namespace PCFresh.ViewModel.ViewModels
+{
+    public delegate void ViewChanged(View view, bool fullscreen, object parameter);
+}

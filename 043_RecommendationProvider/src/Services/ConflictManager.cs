@@ -1,0 +1,12 @@
+namespace RecommendationProvider.Services
+{
+    /// <summary>
+    /// Holds no state and does nothing when constructed.
+    /// </summary>
+    class ConflictManager
+    {
+        public ConflictManager()
+        {
+        }
+    }
+}

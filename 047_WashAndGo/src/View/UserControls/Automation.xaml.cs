@@ -1,0 +1,83 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using WashAndGo.Model.Settings;
+using WashAndGo.Model.ValueObject.Settings;
+
+using System.Diagnostics;
+
+using Microsoft.Win32.TaskScheduler;
+
+namespace WashAndGo.View.UserControls
+{
+    public partial class Automation
+    {
+        /// <summary>
+        /// The default is one shared schedule object used by every instance that has not set its
+        /// own value.
+        /// </summary>
+        public static readonly DependencyProperty SelectedAutomatisationProperty =
+           DependencyProperty.Register("SelectedAutomatisation", typeof(AutomatisationValueObject), typeof(Automation),
+               new FrameworkPropertyMetadata((new AutomatisationScheduleValueObject() { ShortDescription = "sgfn" })));
+
+        public AutomatisationValueObject SelectedAutomatisation
+        {
+            get { return (AutomatisationValueObject)GetValue(SelectedAutomatisationProperty); }
+            set
+            {
+                SetValue(SelectedAutomatisationProperty, value);
+            }
+        }
+
+        private void AutomatisationChangedEventHandler(object sender, RoutedEventArgs e)
+        {
+        }
+
+        private void VisibilityChangedEventHandler(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            // Settings are only written when the control becomes hidden, so changes made in the
+            // list are stored when leaving the page.
+            if ((bool)e.NewValue == false)
+            {
+                // The cast assumes the item with the DailySchedule id is an
+                // AutomatisationDailyValueObject; a missing item clears the daily schedule to
+                // null.
+                AutomatisationDailyValueObject daily = (AutomatisationDailyValueObject)
+                    automatisationListbox.Items.Cast<AutomatisationValueObject>().
+                    FirstOrDefault(p => p.AutoCleanId == AutoClean.DailySchedule);
+                App.SettingsVM.DailyAutomatisation = daily == null ? null : daily.Schedule;
+                AutomatisationWeeklyValueObject weekly = (AutomatisationWeeklyValueObject)
+                    automatisationListbox.Items.Cast<AutomatisationValueObject>().
+                    FirstOrDefault(p => p.AutoCleanId == AutoClean.WeeklySchedule);
+                App.SettingsVM.WeeklyAutomatisation = weekly == null ? null : weekly.Schedule;
+               // Throws if nothing is selected in the list, since SelectedItem is then null.
+               App.SettingsVM.AutoCleaning =  ((AutomatisationValueObject)automatisationListbox.SelectedItem).AutoCleanId;
+               
+           
+                     App.SettingsVM.Save();
+            }
+        }
+
+        public Automation()
+        {
+            InitializeComponent();
+        }
+
+        private void buy_Click(object sender, RoutedEventArgs e)
+        {
+            
+            try
+            {
+                var buyLink = App.Settings.GetTranslatedString("dlg.buy.link");
+                // The coupon parameter is appended with an ampersand, so the translated link must
+                // already contain a query string.
+                Process.Start(string.Format("{0}&coupon=upgradeoffer",  buyLink));
+            }
+            catch (Exception f)
+            {
+                MessageBox.Show(f.Message);
+            }
+        }
+    }
+}
