@@ -1,0 +1,122 @@
+// Stand-in for System.Data.SQLite (the members that 004_Backup and 031_ChuckCore call), handing on to Microsoft.Data.Sqlite.
+using System.Data.Common;
+using Microsoft.Data.Sqlite;
+
+namespace System.Data.SQLite
+{
+    /// <summary>Takes a System.Data.SQLite connection string; "page size" and "synchronous" become pragmas run on Open.</summary>
+    public class SQLiteConnection : SqliteConnection
+    {
+        private readonly string pragmas = "";
+
+        public SQLiteConnection(string connectionString)
+        {
+            var given = new DbConnectionStringBuilder { ConnectionString = connectionString };
+            var builder = new SqliteConnectionStringBuilder { Pooling = false };
+            foreach (string key in given.Keys)
+            {
+                string value = Convert.ToString(given[key]);
+                switch (key.ToLowerInvariant())
+                {
+                    case "read only": if (bool.Parse(value)) builder.Mode = SqliteOpenMode.ReadOnly; break;
+                    case "page size": pragmas += $"PRAGMA page_size={int.Parse(value)};"; break;
+                    case "synchronous": pragmas += $"PRAGMA synchronous={value};"; break;
+                    default: builder[key] = value; break;
+                }
+            }
+            ConnectionString = builder.ToString();
+        }
+
+        public override void Open()
+        {
+            base.Open();
+            if (pragmas.Length > 0)
+                using (var cmd = CreateCommand()) { cmd.CommandText = pragmas; cmd.ExecuteNonQuery(); }
+        }
+    }
+
+    /// <summary>Errors of ExecuteNonQuery and ExecuteReader come out as SQLiteException.</summary>
+    public class SQLiteCommand : SqliteCommand
+    {
+        public SQLiteCommand(string commandText) : base(commandText) { }
+
+        public override int ExecuteNonQuery()
+        {
+            try { return base.ExecuteNonQuery(); }
+            catch (SqliteException e) { throw new SQLiteException(e); }
+        }
+
+        public new SQLiteDataReader ExecuteReader()
+        {
+            try { return new SQLiteDataReader(base.ExecuteReader()); }
+            catch (SqliteException e) { throw new SQLiteException(e); }
+        }
+    }
+
+    public static class SQLiteParameterExtensions
+    {
+        /// <summary>Parameters.Add(name, DbType) as System.Data.SQLite has it; the name may leave out its '@'.</summary>
+        public static SqliteParameter Add(this SqliteParameterCollection parameters, string name, DbType type)
+        {
+            var parameter = new SqliteParameter { ParameterName = name, DbType = type };
+            parameters.Add(parameter);
+            return parameter;
+        }
+    }
+
+    public enum SQLiteErrorCode
+    {
+        Ok = 0, Error = 1, Busy = 5, Locked = 6
+    }
+
+    public class SQLiteException : DbException
+    {
+        public SQLiteException(SqliteException inner) : base(inner.Message, inner)
+        {
+            ErrorCode = (SQLiteErrorCode)inner.SqliteErrorCode;
+        }
+
+        public new SQLiteErrorCode ErrorCode { get; }
+    }
+
+    public sealed class SQLiteDataReader : DbDataReader
+    {
+        private readonly SqliteDataReader reader;
+
+        internal SQLiteDataReader(SqliteDataReader reader) { this.reader = reader; }
+
+        public override object this[int ordinal] => reader[ordinal];
+        public override object this[string name] => reader[name];
+        public override int Depth => reader.Depth;
+        public override int FieldCount => reader.FieldCount;
+        public override bool HasRows => reader.HasRows;
+        public override bool IsClosed => reader.IsClosed;
+        public override int RecordsAffected => reader.RecordsAffected;
+        public override bool GetBoolean(int ordinal) => reader.GetBoolean(ordinal);
+        public override byte GetByte(int ordinal) => reader.GetByte(ordinal);
+        public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) => reader.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length);
+        public override char GetChar(int ordinal) => reader.GetChar(ordinal);
+        public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) => reader.GetChars(ordinal, dataOffset, buffer, bufferOffset, length);
+        public override string GetDataTypeName(int ordinal) => reader.GetDataTypeName(ordinal);
+        public override DateTime GetDateTime(int ordinal) => reader.GetDateTime(ordinal);
+        public override decimal GetDecimal(int ordinal) => reader.GetDecimal(ordinal);
+        public override double GetDouble(int ordinal) => reader.GetDouble(ordinal);
+        public override Collections.IEnumerator GetEnumerator() => reader.GetEnumerator();
+        public override Type GetFieldType(int ordinal) => reader.GetFieldType(ordinal);
+        public override float GetFloat(int ordinal) => reader.GetFloat(ordinal);
+        public override Guid GetGuid(int ordinal) => reader.GetGuid(ordinal);
+        public override short GetInt16(int ordinal) => reader.GetInt16(ordinal);
+        public override int GetInt32(int ordinal) => reader.GetInt32(ordinal);
+        public override long GetInt64(int ordinal) => reader.GetInt64(ordinal);
+        public override string GetName(int ordinal) => reader.GetName(ordinal);
+        public override int GetOrdinal(string name) => reader.GetOrdinal(name);
+        public override string GetString(int ordinal) => reader.GetString(ordinal);
+        public override object GetValue(int ordinal) => reader.GetValue(ordinal);
+        public override int GetValues(object[] values) => reader.GetValues(values);
+        public override bool IsDBNull(int ordinal) => reader.IsDBNull(ordinal);
+        public override bool NextResult() => reader.NextResult();
+        public override bool Read() => reader.Read();
+        public override void Close() => reader.Close();
+        protected override void Dispose(bool disposing) { if (disposing) reader.Dispose(); base.Dispose(disposing); }
+    }
+}
