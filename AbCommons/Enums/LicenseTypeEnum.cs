@@ -1,0 +1,10 @@
+namespace AbCommons.Enums
+{
+    public enum LicenseTypeEnum
+    {
+        Freeware,
+        BASIC,
+        SPECIAL,
+        FULL
+    }
+}
