@@ -1,13 +1,16 @@
-// Stand-in for System.Data.SQLite (the members that 004_Backup and 031_ChuckCore call), handing on to Microsoft.Data.Sqlite.
+// Stand-in for System.Data.SQLite (the members that 004_Backup and 031_ChuckCore call), handing on to Microsoft.Data.Sqlite over SQLite3 Multiple Ciphers (SQLite3MC.PCLRaw.bundle).
 using System.Data.Common;
 using Microsoft.Data.Sqlite;
 
 namespace System.Data.SQLite
 {
-    /// <summary>Takes a System.Data.SQLite connection string; "page size" and "synchronous" become pragmas run on Open.</summary>
+    /// <summary>
+    /// Takes a System.Data.SQLite connection string. "password" keys the database (SQLite3 Multiple Ciphers),
+    /// "page size" and "synchronous" become pragmas, all run first on Open; a wrong password fails there.
+    /// </summary>
     public class SQLiteConnection : SqliteConnection
     {
-        private readonly string pragmas = "";
+        private readonly Collections.Generic.List<string> pragmas = new Collections.Generic.List<string>();
 
         public SQLiteConnection(string connectionString)
         {
@@ -19,8 +22,9 @@ namespace System.Data.SQLite
                 switch (key.ToLowerInvariant())
                 {
                     case "read only": if (bool.Parse(value)) builder.Mode = SqliteOpenMode.ReadOnly; break;
-                    case "page size": pragmas += $"PRAGMA page_size={int.Parse(value)};"; break;
-                    case "synchronous": pragmas += $"PRAGMA synchronous={value};"; break;
+                    case "page size": pragmas.Add($"PRAGMA page_size={int.Parse(value)}"); break;
+                    case "synchronous": pragmas.Add($"PRAGMA synchronous={value}"); break;
+                    case "password": if (value.Length > 0) pragmas.Insert(0, $"PRAGMA key='{value.Replace("'", "''")}'"); break;
                     default: builder[key] = value; break;
                 }
             }
@@ -30,8 +34,12 @@ namespace System.Data.SQLite
         public override void Open()
         {
             base.Open();
-            if (pragmas.Length > 0)
-                using (var cmd = CreateCommand()) { cmd.CommandText = pragmas; cmd.ExecuteNonQuery(); }
+            try
+            {
+                foreach (string pragma in pragmas)
+                    using (var cmd = CreateCommand()) { cmd.CommandText = pragma; cmd.ExecuteNonQuery(); }
+            }
+            catch { Close(); throw; }
         }
     }
 
