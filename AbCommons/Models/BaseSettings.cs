@@ -7,6 +7,10 @@ namespace AbCommons.Models
     /// </summary>
     public class BaseSettings : ISettings
     {
+        public string Language { get; set; }
+
+        public bool IsAutomaticUpdateEnabled { get; set; } = true;
+
         public static T Load<T>(string filePath) where T : BaseSettings
         {
             return SerializationHelper.JsonDeserializeFromFile<T>(filePath);
