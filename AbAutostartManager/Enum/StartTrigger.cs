@@ -1,0 +1,11 @@
+namespace AbAutostartManager.Enum
+{
+    /// <summary>
+    /// When a program's scheduled task starts it.
+    /// </summary>
+    public enum StartTrigger
+    {
+        OnLogin,
+        Daily
+    }
+}
