@@ -1,5 +1,5 @@
 using System.Windows;
-using AlbeLix.Helper;
+using AbCommons.Helper;
 using RenvaZa.Utils.Exceptions;
 
 namespace RenvaZa.SocialNetworks

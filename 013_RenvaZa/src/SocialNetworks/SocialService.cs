@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using AlbeLix.Helper;
+using AbCommons.Helper;
 
 namespace RenvaZa.SocialNetworks
 {

@@ -1,4 +1,4 @@
-using AlbeLix.Helper;
+using AbCommons.Helper;
 using RenvaZa.Utils.Exceptions;
 
 namespace RenvaZa.SocialNetworks

@@ -60,7 +60,7 @@ namespace RenvaZa.Utils
             };
 
             //posts the file 
-            client.UploadFile(new Uri(targetUrl), fileName);
+            client.UploadFileAsync(new Uri(targetUrl), fileName);
         }
     }
 }
