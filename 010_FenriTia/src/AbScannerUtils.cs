@@ -8,13 +8,13 @@ namespace FenriTia {
   /// <summary>
   /// Some utility helpers for the scanners
   /// </summary>
-  public class AbScannerUtils {
+  public static class AbScannerUtils {
     /// <summary>
     /// Replaces quotation marks with nothing
     /// </summary>
     /// <param name="path">Path to replace quotation marks</param>
     /// <returns>Path without quotation marks</returns>
-    public static string ReplaceQutationMarks(string path)
+    public static string ReplaceQutationMarks(this string path)
     {
       if (!string.IsNullOrWhiteSpace(path))
       {

@@ -2,7 +2,6 @@
 
 using System;
 using System.IO;
-using FenriTia.Code;
 using FenriTia.Events;
 using FenriTia.Interfaces;
 using Microsoft.Win32;

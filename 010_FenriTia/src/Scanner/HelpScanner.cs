@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using FenriTia.Code;
 using FenriTia.Events;
 using FenriTia.Interfaces;
 using Microsoft.Win32;

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using FenriTia.Code;
 using FenriTia.Events;
 using FenriTia.Interfaces;
 using Microsoft.Win32;

@@ -14,7 +14,7 @@ namespace FenriTia.View.Control
     {
         #region Private Fields
 
-        private readonly RegistryScanner _registryScanner;
+        private readonly AbScanner _registryScanner;
         private readonly List<CheckBox> _shouldExecuteCheckBoxes;
 
         #endregion Private Fields
@@ -25,7 +25,8 @@ namespace FenriTia.View.Control
         {
             InitializeComponent();
 
-            _registryScanner = new RegistryScanner();
+            _registryScanner = new AbScanner();
+            _registryScanner.OnScannerProgress += ScanProgress;
 
             // Groups the scanner option check boxes so they can be handled together rather than
             // one by one.
