@@ -45,6 +45,20 @@ namespace ScheduleTasks
         }
 
         // ----------------------------------------------------------------------------
+        public static bool StaticJobIsScheduled(String taskName)
+        {
+            try
+            {
+                return new ScheduleTask(null, taskName, null).JobIsScheduled;
+            }
+            catch (Exception)
+            {
+                // No reachable scheduler counts as no job with this name.
+                return false;
+            }
+        }
+
+        // ----------------------------------------------------------------------------
         public ScheduleTask(String applicationPath, String taskName, String comment)
         {
             this.applicationPath = applicationPath;

@@ -1,4 +1,4 @@
-using AbScheduler;
+using ScheduleTasks;
 
 namespace cleanup
 {
