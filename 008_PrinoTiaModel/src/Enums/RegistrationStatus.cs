@@ -1,0 +1,9 @@
+namespace PrinoTia.Model.Enums
+{
+    public enum RegistrationStatus
+    {
+        Registered,
+        Unregistered,
+        WaitingForActivation
+    }
+}

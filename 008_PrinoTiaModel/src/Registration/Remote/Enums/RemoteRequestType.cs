@@ -1,0 +1,8 @@
+namespace PrinoTia.Model.Registration.Remote.Enums
+{
+    public enum RemoteRequestType
+    {
+        Post,
+        Get
+    }
+}

@@ -1,0 +1,9 @@
+namespace PrinoTia.Model.Registration
+{
+    public enum VersionDifferenceEnums
+    {
+        None,
+        DifferentMinorVersion,
+        DifferentMajorVersion
+    }
+}

@@ -1,0 +1,7 @@
+namespace AbApi.Helper
+{
+    public enum NewMajorVersionDefinedBy
+    {
+        Latestversion
+    }
+}

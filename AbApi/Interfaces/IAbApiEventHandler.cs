@@ -1,0 +1,12 @@
+using AbApi.Models;
+using AbLog.Interfaces;
+
+namespace AbApi.Interfaces
+{
+    public interface IAbApiEventHandler
+    {
+        IAbLog Logger { get; set; }
+
+        void Execute(AbApiEventData eventData);
+    }
+}
