@@ -193,7 +193,7 @@ namespace VelneRa.Models
             if (IsSpecial())
                 EnableDisableSpecial(this.AutorunType, this.Name, newStatus == Status.Activated);
             else
-                EnableDisableNormal(this.AutorunType, this.Name, this.Path, newStatus == Status.Activated);
+                EnableDisableNormal(this.AutorunType, this.Name, this.PathWithParameter, newStatus == Status.Activated);
 
             this.Status = newStatus;
         }
@@ -225,7 +225,7 @@ namespace VelneRa.Models
             if (IsSpecial())
                 ChangeUserSpecial(this.AutorunType, tmpType, this.Path, this.Status == Status.Activated);
             else
-                ChangeUserNormal(this.AutorunType, tmpType, this.Name, this.Path, this.Status == Status.Activated);
+                ChangeUserNormal(this.AutorunType, tmpType, this.Name, this.PathWithParameter, this.Status == Status.Activated);
 
             //change user
             this.StartUser = newStartUser;

@@ -1,3 +1,4 @@
+using AbCommons.Helper;
 using VelneRa.Helpers;
 using VelneRa.Interfaces;
 using System;
@@ -55,13 +56,13 @@ namespace VelneRa.Rating
                 {
                     String ratingUrl = RatingHelper.GetUrlForAutostartRate(langString, entry.Name);
 
-                    InternetTools.OpenUrl(ratingUrl);
+                    InternetHelper.OpenUrl(ratingUrl);
                 }
                 else
                 {
                     String ratingUrl = RatingHelper.GetUrlForAutostartShowUserComments(langString, entry.Name);
 
-                    InternetTools.OpenUrl(ratingUrl);
+                    InternetHelper.OpenUrl(ratingUrl);
                 }
             }
         }
