@@ -16,6 +16,8 @@ namespace FusionLogic.File_Comparison
         ByteRanges,
         First_Eight_Bytes,
         Last_Eight_Bytes,
-        RandomBytes
+        RandomBytes,
+        // The program's name for the hash comparison; SHA1 is the scan's default hash
+        CryptographicHash = SHA1
     }
 }

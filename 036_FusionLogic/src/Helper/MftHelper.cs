@@ -1,4 +1,5 @@
 using AbMft;
+using FileSystemScanner = AbMft.FileSystemScanner;
 using System;
 using System.Collections.Generic;
 using System.IO;

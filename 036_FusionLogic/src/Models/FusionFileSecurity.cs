@@ -1,4 +1,4 @@
-using AbMft;
+using FileSystemScanner = AbMft.FileSystemScanner;
 using System.IO;
 using System.Security.AccessControl;
 using System.Security.Principal;

@@ -7,6 +7,11 @@ namespace FusionLogic.Models
     {
         Computer,
         Drive,
-        Folder
+        Folder,
+        // The names the program uses: the folders it was given, and all folders of the computer
+        SelectedFolders = Folder,
+        AllFolders = Computer,
+        // The source name for a scan of all sources at once
+        ALL
     }
 }

@@ -1,11 +1,12 @@
 namespace FusionLogic.Hardlink_Reversion.Models
 {
     /// <summary>
-    /// Two ways to turn merged links back into separate copies: Fast or External.
+    /// Ways to turn merged links back into separate copies: Fast, External or Hardlink.
     /// </summary>
     public enum ReversionType
     {
         Fast,
-        External
+        External,
+        Hardlink
     }
 }

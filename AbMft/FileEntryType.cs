@@ -1,0 +1,8 @@
+namespace AbMft
+{
+    public enum FileEntryType
+    {
+        File,
+        Directory
+    }
+}
