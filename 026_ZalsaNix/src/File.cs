@@ -18,7 +18,7 @@ namespace ZalsaNix
 
         public string FontName { get; set; }
         public float FontSize { get; set; }
-        public XFontStyle FontStyle { get; set; }
+        public XFontStyleEx FontStyle { get; set; }
         public XBrush FontColor { get; set; }
 
         public File()
@@ -29,7 +29,7 @@ namespace ZalsaNix
             this.Margin = new Thickness(40, 40, 40, 80);
             this.FontName = "Arial";
             this.FontSize = 12;
-            this.FontStyle = XFontStyle.Regular;
+            this.FontStyle = XFontStyleEx.Regular;
             this.FontColor = XBrushes.Black;
         }
 

@@ -23,7 +23,7 @@ namespace ZalsaNix
         public string Text { get; set; }
         public string FontName { get; set; }
         public float FontSize { get; set; }
-        public XFontStyle Style { get; set; }
+        public XFontStyleEx Style { get; set; }
         public XBrush Color { get; set; }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace ZalsaNix
         {
             this.FontName = "Arial";
             this.FontSize = 12;
-            this.Style = XFontStyle.Regular;
+            this.Style = XFontStyleEx.Regular;
             this.Color = XBrushes.Black;
         }
 

@@ -27,7 +27,7 @@ namespace ZalsaNix
             if (this.Logo != null)
             {
                 BitmapImage img = new BitmapImage(this.Logo);
-                handle.DrawImage(XImage.FromBitmapSource(img), this.Width - this.Margin.Right - img.Width, this.Margin.Top, img.Width, img.Height);
+                handle.DrawImage(XImage.FromFile(this.Logo.LocalPath), this.Width - this.Margin.Right - img.Width, this.Margin.Top, img.Width, img.Height);
                 this.LogoHeight = img.Height;
                 this.LogoWidth = img.Width;
             }

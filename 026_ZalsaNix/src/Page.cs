@@ -12,7 +12,7 @@ namespace ZalsaNix
     {
         public string FontName { get; set; }
         public float FontSize { get; set; }
-        public XFontStyle FontStyle { get; set; }
+        public XFontStyleEx FontStyle { get; set; }
         public XBrush FontColor { get; set; }
         public Thickness Margin
         {
@@ -66,7 +66,7 @@ namespace ZalsaNix
         {
             // This fills the whole page with the background colour. Subclasses call it first so
             // that their content is painted on top.
-            this.Graphics.Clear(this.Color);
+            this.Graphics.DrawRectangle(new XSolidBrush(this.Color), 0, 0, this.Width, this.Height);
         }
 
     }

@@ -13,7 +13,7 @@ namespace ZalsaNix
         {
             this.Text = string.Empty;
             this.FontSize = 20;
-            this.FontStyle = XFontStyle.Bold;
+            this.FontStyle = XFontStyleEx.Bold;
         }
 
         protected override void OnDraw(XGraphics handle)
@@ -36,7 +36,7 @@ namespace ZalsaNix
 
             if (img != null)
             {
-                handle.DrawImage(XImage.FromBitmapSource(img), this.Width / 2 - img.Width / 2, this.Height / 2 - height / 2);
+                handle.DrawImage(XImage.FromFile(this.Image.LocalPath), this.Width / 2 - img.Width / 2, this.Height / 2 - height / 2);
             }
 
             handle.DrawString(this.Text, font, this.FontColor, this.Width / 2 - size.Width / 2, this.Height / 2 + height / 2 - size.Height);
