@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using CytaLin.Interfaces;
+using AbLog.Interfaces;
 
 using PerformanceManager.Enums;
 using PerformanceManager.Interfaces;
@@ -17,13 +17,13 @@ namespace PerformanceManager
     {
         #region Private Fields
 
-        private ICytaLin log;
+        private IAbLog log;
 
         #endregion Private Fields
 
         #region Public Constructors
 
-        public PerformanceController(ICytaLin log)
+        public PerformanceController(IAbLog log)
         {
             this.log = log;
         }

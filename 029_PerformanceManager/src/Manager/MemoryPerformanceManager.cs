@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 
-using CytaLin.Interfaces;
+using AbLog.Interfaces;
 
 using Microsoft.Win32;
 
 using PerformanceManager.Interfaces;
 using PerformanceManager.Models;
-using AlbeLix.Helper;
+using AbCommons.Helper;
 using PerformanceManager.Enums;
 using System.Windows;
 using System;
@@ -20,13 +20,13 @@ namespace PerformanceManager.Manager
     {
         #region Private Fields
 
-        private ICytaLin log;
+        private IAbLog log;
 
         #endregion Private Fields
 
         #region Public Constructors
 
-        public MemoryPerformanceManager(ICytaLin log)
+        public MemoryPerformanceManager(IAbLog log)
         {
             this.log = log;
         }
@@ -84,6 +84,10 @@ namespace PerformanceManager.Manager
             }
 
             return result;
+        }
+
+        public void setRecommendedSettings()
+        {
         }
 
         #endregion Public Methods

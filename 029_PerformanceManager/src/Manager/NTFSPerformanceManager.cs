@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
-using AlbeLix.Helper;
+using AbCommons.Helper;
 
-using CytaLin.Interfaces;
+using AbLog.Interfaces;
 
 using Microsoft.Win32;
 
@@ -22,13 +22,13 @@ namespace PerformanceManager.Manager
     {
         #region Private Fields
 
-        private ICytaLin log;
+        private IAbLog log;
 
         #endregion Private Fields
 
         #region Public Constructors
 
-        public NTFSPerformanceManager(ICytaLin log)
+        public NTFSPerformanceManager(IAbLog log)
         {
             this.log = log;
         }
@@ -89,6 +89,10 @@ namespace PerformanceManager.Manager
                     result.Add(entry);
             }
             return result;
+        }
+
+        public void setRecommendedSettings()
+        {
         }
 
         #endregion Public Methods

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using AlbeLix.Helper;
-using CytaLin.Interfaces;
+using AbCommons.Helper;
+using AbLog.Interfaces;
 using Microsoft.Win32;
 using PerformanceManager.Enums;
 using PerformanceManager.Interfaces;
@@ -16,9 +16,9 @@ namespace PerformanceManager.Manager
     /// </summary>
     internal class SystemStartPerformanceManager : IPerformanceManager
     {
-        private ICytaLin log;
+        private IAbLog log;
 
-        public SystemStartPerformanceManager(ICytaLin log)
+        public SystemStartPerformanceManager(IAbLog log)
         {
             this.log = log;
         }

@@ -1,5 +1,5 @@
-using AlbeLix.ViewModels;
-using CytaLin.Interfaces;
+using AbCommons.ViewModels;
+using AbLog.Interfaces;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -78,9 +78,9 @@ namespace PerformanceManager.Models
             }
         }
 
-        ICytaLin log;
+        IAbLog log;
 
-        public RegKeyItem(RegistryHive hive, RegistryView view, RegistryValueKind valueKind, String path, string key, List<object> values, ICytaLin log)
+        public RegKeyItem(RegistryHive hive, RegistryView view, RegistryValueKind valueKind, String path, string key, List<object> values, IAbLog log)
         {
             this.log = log;
             this.regHive = hive;

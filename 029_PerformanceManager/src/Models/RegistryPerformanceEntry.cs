@@ -1,6 +1,6 @@
-using AlbeLix.Helper;
-using AlbeLix.ViewModels;
-using CytaLin.Interfaces;
+using AbCommons.Helper;
+using AbCommons.ViewModels;
+using AbLog.Interfaces;
 using Microsoft.Win32;
 using PerformanceManager.Enums;
 using PerformanceManager.Interfaces;
@@ -96,10 +96,10 @@ namespace PerformanceManager.Models
             }
         }
 
-        ICytaLin log;
+        IAbLog log;
 
 
-        public RegistryPerformanceEntry(PerformanceCategory category, RegistryHive hive, RegistryView view, RegistryValueKind valueKind, String path, string keyName, List<object> values, ICytaLin log)
+        public RegistryPerformanceEntry(PerformanceCategory category, RegistryHive hive, RegistryView view, RegistryValueKind valueKind, String path, string keyName, List<object> values, IAbLog log)
         {
             this.log = log;
             this._regKeyItems = new List<RegKeyItem>();

@@ -1,8 +1,8 @@
-using AlbeLix.ViewModels;
-using CytaLin.Interfaces;
-using DorraVik;
-using DorraVik.Model;
-using DorraVik.Model.Enums;
+using AbCommons.ViewModels;
+using AbLog.Interfaces;
+using AbServiceManager;
+using AbServiceManager.Model;
+using AbServiceManager.Model.Enums;
 using PerformanceManager.Enums;
 using PerformanceManager.Interfaces;
 using System;
@@ -14,7 +14,7 @@ namespace PerformanceManager.Models
     /// </summary>
     public class WindowsServiceEntry : BaseViewModel, IPerformanceEntry
     {
-        CytaLin.Interfaces.ICytaLin log;
+        IAbLog log;
         PerformanceCategory _category;
         string _description;
         string _name;
@@ -22,11 +22,11 @@ namespace PerformanceManager.Models
         PerformanceIdenticator _identicator;
         bool _isEnabled;
 
-        public WindowsServiceEntry(ICytaLin log,PerformanceCategory category,string name,string description= "default")
+        public WindowsServiceEntry(IAbLog log,PerformanceCategory category,string name,string description= "default")
         {
             this.log = log;
             _category = category;
-            CalviTo controller = new CalviTo(log);
+            AbServiceController controller = new AbServiceController(log);
             _windowsService = controller.getService(name);
             // Unknown service leaves Name and Description null and WindowsService null;
             // Enable/Disable would then throw.
@@ -103,12 +103,12 @@ namespace PerformanceManager.Models
             // Starts before setting Auto; disabling stops first then sets Disabled, so the service
             // will not restart at boot.
             _windowsService.Start();
-            _windowsService.StartMode = ServiceStartType.Auto;
+            _windowsService.changeStartMode(ServiceStartType.Auto);
         }
         public void DisableService()
         {
             _windowsService.Stop();
-            _windowsService.StartMode = ServiceStartType.Disabled;
+            _windowsService.changeStartMode(ServiceStartType.Disabled);
         }
 
 
