@@ -1,4 +1,4 @@
-using CytaLin.Interfaces;
+using AbLog.Interfaces;
 using System;
 using System.Management;
 using System.Windows;
@@ -134,7 +134,7 @@ namespace TelriTec.Helper
         /// logged and default(T) is returned. Other exceptions, such as a failed cast to T, reach
         /// the caller.
         /// </summary>
-        public static T getWMIObject<T>(ManagementObject obj, string wmi_string, ICytaLin log)
+        public static T getWMIObject<T>(ManagementObject obj, string wmi_string, IAbLog log)
         {
             T result;
 

@@ -1,6 +1,6 @@
 using TelriTec.Models.Hardware;
 using TelriTec.Models.Hardware.SMART;
-using CytaLin.Interfaces;
+using AbLog.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Management;
@@ -17,7 +17,7 @@ namespace TelriTec.Helper
         /// Returns null for a null drive or when WMI reports a ManagementException. Only a drive
         /// whose PNP id matches an instance name gets its SmartAttributes set.
         /// </summary>
-        public static List<SmartAttribute> getSmartData(DiskDrive drive, ICytaLin log)
+        public static List<SmartAttribute> getSmartData(DiskDrive drive, IAbLog log)
         {
             if (drive != null)
             {
