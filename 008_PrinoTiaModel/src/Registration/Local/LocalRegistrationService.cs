@@ -51,15 +51,13 @@ namespace PrinoTia.Model.Registration.Local
         }
 
         /// <summary>
-        /// The program's record of the same major version, the nearest version first; else its nearest record
-        /// of another major version; null when the program has none.
+        /// The program's record of the same major version, the nearest version first; null when there is none.
         /// </summary>
         public ProgramRegistration GetProgramRegistration(int appId, double version)
         {
             return Load().ProgramRegistrations
-                .Where(r => r.ProgramInformation.AppId == appId)
-                .OrderBy(r => Math.Floor(r.ProgramInformation.Version) != Math.Floor(version))
-                .ThenBy(r => Math.Abs(r.ProgramInformation.Version - version))
+                .Where(r => r.ProgramInformation.AppId == appId && Math.Floor(r.ProgramInformation.Version) == Math.Floor(version))
+                .OrderBy(r => Math.Abs(r.ProgramInformation.Version - version))
                 .FirstOrDefault();
         }
 
