@@ -1,4 +1,4 @@
-using CytaLin.Interfaces;
+using AbLog.Interfaces;
 using AdjustmentsManager.Model.Entries;
 using AdjustmentsManager.Model.Enum;
 using System.Collections.Generic;
@@ -12,7 +12,7 @@ namespace AdjustmentsManager.logic
     /// </summary>
     internal class CategoryDeliveryAgent
     {
-        private ICytaLin log;
+        private IAbLog log;
         private SublistAllocationService sublistService;
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace AdjustmentsManager.logic
         private string CATEGORY_FILESFOLDERS = (string)System.Windows.Application.Current.FindResource("AdjustmentsManager.Category.FilesFolders");
         private string CATEGORY_STARTMENU = (string)System.Windows.Application.Current.FindResource("AdjustmentsManager.Category.Startmenu");
 
-        internal CategoryDeliveryAgent(ICytaLin log)
+        internal CategoryDeliveryAgent(IAbLog log)
         {
             this.log = log;
             // One allocation service per agent, sharing the same log.

@@ -1,6 +1,5 @@
 using AbCommons.Helper;
 using AbLog.Interfaces;
-using AdjustmentsManager.Model.ActionItems;
 using AdjustmentsManager.Model.Entries;
 using AdjustmentsManager.Model.Enum;
 using AdjustmentsManager.Models.ActionItems;
