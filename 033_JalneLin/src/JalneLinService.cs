@@ -16,7 +16,7 @@ using JalneLin.Model;
 using JalneLin.SerializationModel;
 using Newtonsoft.Json.Linq;
 using RestSharp;
-using Country = JalneLin.Model.Country;
+using Country = JalneLin.SerializationModel.Country;
 using FingerprintResult = JalneLin.SerializationModel.FingerprintResult;
 using Release = JalneLin.Model.Release;
 
@@ -73,6 +73,11 @@ namespace JalneLin
         public string LastLength { get; private set; }
 
         public string TempFolder { get; set; }
+
+        /// <summary>
+        /// Address of the music service the requests go to; BaseUrl unless set otherwise.
+        /// </summary>
+        public Uri ServiceUrl { get { return _client.BaseUrl; } set { _client.BaseUrl = value; } }
 
         /// <summary>
         /// A null or missing custom temp folder falls back to the system temp path when converting.
