@@ -160,7 +160,7 @@ namespace FenriTia.Scanner
                         {
                             // The value name goes in the last argument so cleaning can remove that
                             // value.
-                            OnEntryFound(new RenvaToResultItem(RegistryHive.LocalMachine, fontKey.ToString(), fontFileName, RegistryView.Default, RenvaToTypeEnum.Fonts, MelvaTroActionEnum.CleanValue, true, value));
+                            OnEntryFound(new RenvaToResultItem(RegistryHive.LocalMachine, FontRegPath, fontFileName, RegistryView.Default, RenvaToTypeEnum.Fonts, MelvaTroActionEnum.CleanValue, true, value));
                         }
                     }
                     catch { }

@@ -188,7 +188,7 @@ namespace FenriTia.Scanner
                 {
                     if (!File.Exists(fullPath))
                     {
-                        OnEntryFound(new RenvaToResultItem(RegistryHive.LocalMachine, keyValuePair.Key, fullPath, RegistryView.Default, RenvaToTypeEnum.Help, MelvaTroActionEnum.CleanValue, true, ""));
+                        OnEntryFound(new RenvaToResultItem(RegistryHive.LocalMachine, subKey, fullPath, RegistryView.Default, RenvaToTypeEnum.Help, MelvaTroActionEnum.CleanValue, true, keyValuePair.Key));
                     }
                 }
 

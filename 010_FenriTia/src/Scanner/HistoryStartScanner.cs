@@ -147,7 +147,7 @@ namespace FenriTia.Scanner
                                 // The encoded name is reported, because that is the actual value
                                 // name under the key.
                                 if (!File.Exists(cValue))
-                                    OnEntryFound(new RenvaToResultItem(RegistryHive.CurrentUser, "Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\UserAssist\\" + key + "\\" + subKey, value, RegistryView.Default, RenvaToTypeEnum.HistoryStart, MelvaTroActionEnum.CleanValue, true, ""));
+                                    OnEntryFound(new RenvaToResultItem(RegistryHive.CurrentUser, "Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\UserAssist\\" + key + "\\" + subKey, value, RegistryView.Default, RenvaToTypeEnum.HistoryStart, MelvaTroActionEnum.CleanValue, true, value));
                             }
                         }
                     }

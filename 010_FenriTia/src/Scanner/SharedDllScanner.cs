@@ -133,12 +133,12 @@ namespace FenriTia.Scanner
         {
             // The names listed under the key are treated as file paths and passed to File.Exists
             // as they stand.
-            var values = _registry.GetAllSubKeys(RegistryHive.LocalMachine, subKey);
+            var values = _registry.GetAllValues(RegistryHive.LocalMachine, subKey);
             foreach (var val in values)
             {
                 if (!AbScannerUtils.IsValidFullPath(val)) continue;
                 if (!File.Exists(val))
-                    OnEntryFoundEvent(new RenvaToResultItem(RegistryHive.LocalMachine, subKey, val, RegistryView.Default, RenvaToTypeEnum.SharedDll, MelvaTroActionEnum.CleanValue, true, ""));
+                    OnEntryFoundEvent(new RenvaToResultItem(RegistryHive.LocalMachine, subKey, val, RegistryView.Default, RenvaToTypeEnum.SharedDll, MelvaTroActionEnum.CleanValue, true, val));
             }
         }
 

@@ -164,11 +164,9 @@ namespace FenriTia.Scanner
 
                 // Only the first element returned by CheckPath is tested for existence. Valid
                 // entries are skipped, and the rest are reported.
-                if (File.Exists(AbScannerUtils.CheckPath(uninstString)[0])) continue;
+                if (File.Exists(AbScannerUtils.CheckPath(uninstString)?[0])) continue;
 
-                // regPath.ToString() gives the full key name including the hive prefix, even
-                // though the hive is also passed separately.
-                OnEntryFoundEvent(new RenvaToResultItem(RegistryHive.LocalMachine, regPath.ToString(), uninstString, _registryView, RenvaToTypeEnum.Software, MelvaTroActionEnum.CleanValue, true, "UninstallString"));
+                OnEntryFoundEvent(new RenvaToResultItem(RegistryHive.LocalMachine, _uninstallRegPath + @"\" + subKey, uninstString, _registryView, RenvaToTypeEnum.Software, MelvaTroActionEnum.CleanValue, true, "UninstallString"));
             }
 
         }
