@@ -92,8 +92,8 @@ namespace PrinoTia.Tests
             Assert.Equal(20, _manager.GetDaysUntilProgramExpires(App(2.1)));
             Assert.Equal(-5, _manager.GetDaysUntilProgramExpires(App(2.1), 5));
 
-            _manager.RegisterProgramOffline(App(2.1));
-            Assert.Equal(20, _manager.GetDaysUntilProgramExpires(App(2.1)));
+            _manager.RegisterProgramOffline(App(2.7));
+            Assert.Equal(20, _manager.GetDaysUntilProgramExpires(App(2.7)));
         }
 
         [Fact]

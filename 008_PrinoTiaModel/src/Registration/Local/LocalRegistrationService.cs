@@ -72,20 +72,21 @@ namespace PrinoTia.Model.Registration.Local
         }
 
         /// <summary>
-        /// Stores the record in place of those for the same program information. The first launch time of the
-        /// earliest of them is kept, so a new record never restarts the trial.
+        /// Stores the record in place of those for the same program information. It takes the earliest first
+        /// launch time of the program's records of its major version, so a new record never restarts the trial.
         /// </summary>
         private void Put(ProgramRegistration programRegistration)
         {
             Guard.ThrowIfNull(programRegistration, nameof(programRegistration));
+            var information = programRegistration.ProgramInformation;
             Change(store =>
             {
                 var launches = store.ProgramRegistrations
-                    .Where(r => Equals(r.ProgramInformation, programRegistration.ProgramInformation))
+                    .Where(r => r.ProgramInformation.AppId == information.AppId && Math.Floor(r.ProgramInformation.Version) == Math.Floor(information.Version))
                     .Select(r => r.FirstLaunchDateTime)
                     .Concat(new[] { programRegistration.FirstLaunchDateTime == default(DateTime) ? DateTime.Now : programRegistration.FirstLaunchDateTime });
                 programRegistration.FirstLaunchDateTime = launches.Min();
-                store.ProgramRegistrations.RemoveAll(r => Equals(r.ProgramInformation, programRegistration.ProgramInformation));
+                store.ProgramRegistrations.RemoveAll(r => Equals(r.ProgramInformation, information));
                 store.ProgramRegistrations.Add(programRegistration);
             });
         }
