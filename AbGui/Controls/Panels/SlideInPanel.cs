@@ -4,14 +4,14 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Artefact.Animation;
 
-namespace Backup.View.Controls
+namespace AbGui.Controls.Panels
 {
 	/// <summary>
 	/// Canvas that stacks every child over its whole area and shows one at a time. Switching slides
 	/// the current child out and the new one in, along the axis where their PositionX/PositionY
 	/// attached values differ.
 	/// </summary>
-	class SlideInPanel : Canvas
+	public class SlideInPanel : Canvas
 	{
 		public enum Direction
 		{
