@@ -1,4 +1,4 @@
-internal sealed class ByteShiftCipher : Encryption
+internal sealed class ByteShiftCipher : Backup.Api.ICrypt
 {
     private byte MASK;
 

@@ -7,6 +7,7 @@ namespace System.Data.SQLite
     /// <summary>
     /// Takes a System.Data.SQLite connection string. "password" keys the database (SQLite3 Multiple Ciphers),
     /// "page size" and "synchronous" become pragmas, all run first on Open; a wrong password fails there.
+    /// As in System.Data.SQLite, "double-quoted" strings are taken as string literals where no column has that name.
     /// </summary>
     public class SQLiteConnection : SqliteConnection
     {
@@ -31,11 +32,17 @@ namespace System.Data.SQLite
             ConnectionString = builder.ToString();
         }
 
+        private const int SQLITE_DBCONFIG_DQS_DML = 1013;
+
+        [Runtime.InteropServices.DllImport("sqlite3mc")]
+        private static extern int sqlite3_db_config(IntPtr db, int op, int value, IntPtr result);
+
         public override void Open()
         {
             base.Open();
             try
             {
+                sqlite3_db_config(Handle.DangerousGetHandle(), SQLITE_DBCONFIG_DQS_DML, 1, IntPtr.Zero);
                 foreach (string pragma in pragmas)
                     using (var cmd = CreateCommand()) { cmd.CommandText = pragma; cmd.ExecuteNonQuery(); }
             }

@@ -18,7 +18,7 @@ namespace Backup.Api
 			Filename = filename;
 			if (createNew)
 			{
-				Index = Indexer.Create(filename, password);
+				Index = Indexer.CreateNewIndex(filename, password);
 				BackupStream = File.Create(Filename);
 				BackupStream.WriteByte(0);
 				// A zero offset marks the archive as open; Dispose overwrites it with the index
@@ -27,7 +27,7 @@ namespace Backup.Api
 			}
 			else
 			{
-				Index = Indexer.Open(filename, false, null);
+				Index = Indexer.OpenIndex(filename, false, null);
 
 				try
 				{

@@ -1,5 +1,5 @@
 using System;
-using SQLWrapper;
+using System.Data;
 
 namespace Backup.Api
 {

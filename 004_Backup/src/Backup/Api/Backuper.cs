@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.IO;
 using Backup.Api.Compression;
-using SQLWrapper;
+using System.Data;
 using System.Threading.Tasks;
 using ZetaLongPaths;
 using System.Timers;
@@ -44,13 +44,13 @@ namespace Backup.Api
 		private bool m_stopped = false;
 		private bool m_isWriting;
 
-		private Aes m_aesCompression;
+		private ByteShiftCipher m_aesCompression;
 
 		private Exception m_writeException;
 		private bool m_writeExceptionBreak;
 		public bool m_isDispose = false;
 
-		private SnappyAlgo m_snappyCompression = new SnappyAlgo();
+		private SnappyCompression m_snappyCompression = new SnappyCompression();
 		private System.Timers.Timer m_timer = new System.Timers.Timer(1000*30);
 
 		AutoResetEvent m_waitingResetEvent = new AutoResetEvent(true);
@@ -100,7 +100,7 @@ namespace Backup.Api
 
 		public void AddFiles(BackupFile[] files, int threadCount = 3)
 		{
-			StatusHandler status = new StatusHandler(TimeSpan.Zero);
+			StatusHandler status = new StatusHandler(TimeSpan.FromSeconds(1));
 			AddFiles(files, status, threadCount);
 		}
 
@@ -114,7 +114,7 @@ namespace Backup.Api
 				}
 				catch (Exception)
 				{
-					status.End();
+					status.OnFinnish();
 				}
 			}));
 		}
@@ -135,9 +135,9 @@ namespace Backup.Api
 
 			lock (m_lock)
 			{
-				status.SetMaximum(files.Length);
+				status.Count = files.Length;
 				status.Value = 0;
-				status.Start();
+				status.OnBegin();
 
 				ParallelOptions options = new ParallelOptions();
 				options.MaxDegreeOfParallelism = threadCount;
@@ -162,7 +162,7 @@ namespace Backup.Api
 					checkThrows();
 				}
 
-				status.End();
+				status.OnFinnish();
 			}
 		}
 
@@ -299,15 +299,15 @@ namespace Backup.Api
 							{
 								if (hasCompressed)
 								{
-									if (compresssion is GZip)
+									if (compresssion is GzipCompression)
 									{
 										compressionMode = CompressionMode.GZip;
 									}
-									else if (compresssion is QuickLZ)
+									else if (compresssion is QuickLzCompression)
 									{
 										compressionMode = CompressionMode.QuickLZ;
 									}
-									else if (compresssion is SnappyAlgo)
+									else if (compresssion is SnappyCompression)
 									{
 										compressionMode = CompressionMode.Snappy;
 									}
@@ -444,12 +444,12 @@ namespace Backup.Api
 						{
 							if (m_aesCompression == null)
 							{
-								m_aesCompression = new Aes((byte)Index.Password.Length);
+								m_aesCompression = new ByteShiftCipher((byte)Index.Password.Length);
 							}
 						}
 					}
 					if (outputData.Length != 0)
-						outputData = m_aesCompression.EncryptBytes(outputData);
+						outputData = m_aesCompression.Encrypt(outputData);
 				}
 
 				if (changed)

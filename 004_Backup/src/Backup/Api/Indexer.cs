@@ -239,11 +239,9 @@ namespace Backup.Api
                 {
                     try
                     {
-                        // The connection string asks for read only, yet the repair below deletes
-                        // rows through this same connection.
                         wrapper = string.IsNullOrEmpty(password) ?
-                            new SqlWrapper(new SQLiteConnection($"data source={tempFile};page size=4096;read only=true")) :
-                            new SqlWrapper(new SQLiteConnection($"data source={tempFile};page size=4096;password={password};read only=true"));
+                            new SqlWrapper(new SQLiteConnection($"data source={tempFile};page size=4096")) :
+                            new SqlWrapper(new SQLiteConnection($"data source={tempFile};page size=4096;password={password}"));
                         wrapper.Open();
                     }
                     catch (System.BadImageFormatException)
@@ -561,7 +559,7 @@ namespace Backup.Api
             string fPath = string.Format(@"{0}\{1}", o.GetString(o.GetOrdinal("path")), o.GetString(o.GetOrdinal("name")));
 
             ApiFile file = new ApiFile();
-            file.FileSystem = this;
+            file.setIndexer(this);
             file.Id = o.GetInt64(o.GetOrdinal("id"));
             file.Path = fPath;
             file.Name = fPath;
@@ -629,7 +627,7 @@ namespace Backup.Api
                 FROM `fileinfo` WHERE `fileinfo`.`id` IN (
 	                SELECT `fileinfo`.`id` 
 	                FROM `fileinfo` LEFT JOIN `filedelete` ON `filedelete`.`idfile` = `fileinfo`.`id` AND `filedelete`.`backuppartid` < @part
-	                WHERE `backuppartid` <= @part AND `filedelete`.`id` IS NULL
+	                WHERE `fileinfo`.`backuppartid` <= @part AND `filedelete`.`id` IS NULL
 	                GROUP BY `fileinfo`.`path`,`fileinfo`.`name`) ORDER BY `pathLength` desc");
             cmd.Parameters.Add("part", DbType.Int32).Value = backupPart.Id;
 
@@ -699,7 +697,7 @@ namespace Backup.Api
             string prefix = $@"{path}\";
             // The prefix ends in a backslash, so "C:\a" does not match "C:\ab". The first segment
             // after the prefix is taken as the subfolder name.
-            SQLiteCommand cmd = new SQLiteCommand(@"SELECT DISTINCT `path` FROM `fileinfo` WHERE `path` LIKE (@path||'%') SUBSTR(`path`,(@pathLen+1)) AND SUBSTR(`path`,@pathLen) = '\'");
+            SQLiteCommand cmd = new SQLiteCommand(@"SELECT DISTINCT SUBSTR(`path`,(@pathLen+1)) FROM `fileinfo` WHERE `path` LIKE (@path||'%') AND SUBSTR(`path`,@pathLen,1) = '\'");
             cmd.Parameters.Add("path", DbType.String).Value = prefix;
             cmd.Parameters.Add("pathLen", DbType.Int32).Value = prefix.Length;
             List<String> dirs = new List<string>();
@@ -747,7 +745,7 @@ namespace Backup.Api
                 FROM `fileinfo` WHERE `fileinfo`.`id` IN (
 	                SELECT `fileinfo`.`id` 
 	                FROM `fileinfo` LEFT JOIN `filedelete` ON `filedelete`.`idfile` = `fileinfo`.`id` AND `filedelete`.`backuppartid` <= @part
-	                WHERE `backuppartid` <= @part AND `filedelete`.`id` IS NULL
+	                WHERE `fileinfo`.`backuppartid` <= @part AND `filedelete`.`id` IS NULL
 	                GROUP BY `fileinfo`.`path`,`fileinfo`.`name`) ORDER BY `pathLength` desc");
             if (endPart != null)
                 allFilesCommand.Parameters.Add("part", DbType.Int64).Value = endPart.Id;
@@ -807,7 +805,7 @@ namespace Backup.Api
             {
                 BackupPart part = new BackupPart();
                 part.Id = o.GetInt32(o.GetOrdinal("id"));
-                part.Date = o.GetDateTime(o.GetOrdinal("date"));
+                part.Created = o.GetDateTime(o.GetOrdinal("date"));
                 return part;
             }).ToList();
         }

@@ -5,6 +5,9 @@ namespace Backup.Api
 {
 	public class Packet
 	{
+		/// <summary>Raw bytes read per part of a file (1 MiB).</summary>
+		public const int PacketSize = 1024 * 1024;
+
 		public Int32 Id { get; set; }
 		public Stream BaseStream { get; set; }
 

@@ -44,9 +44,9 @@ namespace Backup.Api
 
 		#region Decompress
 
-		private CompressionClass.Snappy _snappy = new CompressionClass.Snappy();
-		private CompressionClass.GZip _gzip = new CompressionClass.GZip();
-		private CompressionClass.QuickLZ _quicklz = new CompressionClass.QuickLZ();
+		private SnappyCompression _snappy = new SnappyCompression();
+		private GzipCompression _gzip = new GzipCompression();
+		private QuickLzCompression _quicklz = new QuickLzCompression();
 
 		#endregion Decompress
 
@@ -62,7 +62,7 @@ namespace Backup.Api
 		public Restorer(string filename)
 		{
 			NotRestored = new List<KeyValuePair<string, Exception>>();
-			Index = Indexer.Load(filename, true, null);
+			Index = Indexer.OpenIndex(filename, true, null);
 			stream = File.OpenRead(filename);
 		}
 
@@ -129,7 +129,7 @@ namespace Backup.Api
 								lock (cryptLock)
 								{
 									if (_aes == null)
-										_aes = new AesCrypt((byte)Index.Password.Length);
+										_aes = new ByteShiftCipher((byte)Index.Password.Length);
 								}
 							}
 							bytes = _aes.Decrypt(bytes);
