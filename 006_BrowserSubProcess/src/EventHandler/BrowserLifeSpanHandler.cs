@@ -3,8 +3,6 @@ using System.Windows;
 using CefSharp;
 using CefSharp.WinForms;
 
-using PWResources;
-
 namespace BrowserSubProcess.EventHandler
 {
     internal class BrowserLifeSpanHandler : ILifeSpanHandler

@@ -4,8 +4,6 @@ using System.Threading;
 
 using CefSharp;
 
-using PWResources;
-
 namespace BrowserSubProcess.EventHandler
 {
     internal class BrowserLoadHandler : ILoadHandler

@@ -2,7 +2,6 @@ using System;
 
 using CefSharp;
 using CefSharp.WinForms;
-using PWResources;
 
 namespace BrowserSubProcess.EventHandler
 {

@@ -7,8 +7,6 @@ using System.Windows.Forms;
 
 using CefSharp;
 
-using PWResources;
-
 namespace BrowserSubProcess.EventHandler
 {
 	public class RequestHandler : IRequestHandler
@@ -113,7 +111,7 @@ namespace BrowserSubProcess.EventHandler
 	        }
 	        catch (Exception e)
 	        {
-		        CytaLin.Log.Error("error on requesthandler:",e);
+		        AbLog.Log.Error("error on requesthandler:",e);
 	        }
 	       
 
