@@ -13,3 +13,13 @@ namespace IndexDatFileDeleter.ViewModel
         TModel Model { get; set; }
     }
 }
+
+namespace IndexDatFileDeleter.ViewModel
+{
+    /// <summary>
+    /// What every view model of the program is.
+    /// </summary>
+    public interface IViewModel
+    {
+    }
+}
