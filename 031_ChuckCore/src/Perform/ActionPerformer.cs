@@ -5,20 +5,15 @@ using System.Threading;
 using System.Threading.Tasks;
 using AbDriveScan;
 using AbDriveScan.EventArgs;
-using AbDriveScan.Helpers;
-using AbDriveScan.Helpers.Helpers;
 using NorneZa;
-using ChuckCore.Database.Connection;
 using ChuckCore.Helpers;
 using ChuckCore.LoadSave;
 using ChuckCore.Model;
 using ChuckCore.Model.Datatypes;
 using ChuckCore.Model.Enums;
-using ChuckCore.Model.ModelExceptions;
 using ChuckCore.Model.Patterns;
 using ChuckCore.Model.Results;
 using ChuckCore.Patterns;
-using ChuckCore.Patterns.ComplexPatterns;
 
 namespace ChuckCore.Perform
 {
@@ -171,7 +166,7 @@ namespace ChuckCore.Perform
                 if (_automaticallyExecuteGroups)
                 {
                     foreach (CGroup cGroup in cGroups)
-                        ExecuteGroup(new object(), cGroup, Shredder.Shredder.DeleteMethods.DELETEMETHOD_EMPTYFILES, null, true);
+                        ExecuteGroup(new object(), cGroup, global::Shredder.Shredder.DeleteMethods.FAST, null, true);
                 }
             }
             catch (Exception ex)
@@ -221,8 +216,8 @@ namespace ChuckCore.Perform
         }
 
         public void ExecuteGroup(object synclock, CGroup cGroup,
-            Shredder.Shredder.DeleteMethods deleteMethod =
-                Shredder.Shredder.DeleteMethods.DELETEMETHOD_EMPTYFILES, IDictionary<long, bool> ignoredPatternIds = null, bool dobackup = true)
+            global::Shredder.Shredder.DeleteMethods deleteMethod =
+                global::Shredder.Shredder.DeleteMethods.FAST, IDictionary<long, bool> ignoredPatternIds = null, bool dobackup = true)
         {
             if (cGroup == null)
                 return;
@@ -318,14 +313,14 @@ namespace ChuckCore.Perform
         }
 
         public void ExecuteGroup(object synclock, CGroup cGroup,
-            Shredder.Shredder.DeleteMethods deleteMethod, bool dobackup = true)
+            global::Shredder.Shredder.DeleteMethods deleteMethod, bool dobackup = true)
         {
             ExecuteGroup(synclock, cGroup, deleteMethod, null, dobackup);
         }
 
         public void ExecuteGroupWithName(object synclock, String cGroupName,
-            Shredder.Shredder.DeleteMethods deleteMethod =
-                Shredder.Shredder.DeleteMethods.DELETEMETHOD_EMPTYFILES, IDictionary<long, bool> ignoredPatterns = null, bool dobackup = true)
+            global::Shredder.Shredder.DeleteMethods deleteMethod =
+                global::Shredder.Shredder.DeleteMethods.FAST, IDictionary<long, bool> ignoredPatterns = null, bool dobackup = true)
         {
             const int defaultConnectionTryCount = 3;
             CGroup[] copyOfPatterns = null;
@@ -366,12 +361,12 @@ namespace ChuckCore.Perform
 
         public void ExecuteGroupWithName(object synclock, String cGroupName, IDictionary<long, bool> ignoredPatterns, bool dobackup = true)
         {
-            ExecuteGroupWithName(synclock, cGroupName, Shredder.Shredder.DeleteMethods.DELETEMETHOD_EMPTYFILES, ignoredPatterns, dobackup);
+            ExecuteGroupWithName(synclock, cGroupName, global::Shredder.Shredder.DeleteMethods.FAST, ignoredPatterns, dobackup);
         }
 
         public void ExecuteGroupAsync(object synclock, CGroup cGroup,
-            Shredder.Shredder.DeleteMethods deleteMethod =
-                Shredder.Shredder.DeleteMethods.DELETEMETHOD_EMPTYFILES)
+            global::Shredder.Shredder.DeleteMethods deleteMethod =
+                global::Shredder.Shredder.DeleteMethods.FAST)
         {
             ThreadPool.QueueUserWorkItem(
                 obj => ExecuteGroup(synclock, cGroup, deleteMethod, null, true));
@@ -1111,12 +1106,12 @@ namespace ChuckCore.Perform
                     {
                         if (successfulBackups.Contains(filePath))
                         {
-                            CGroup.MoveStateToNewGroup(fileState, backup.BackupGroup, successfulGroup);
+                            CGroup.MoveStateToNewGroup((AbstractState)fileState, backup.BackupGroup, successfulGroup);
                             found = true;
                         }
                         else if (failedBackups.Contains(filePath))
                         {
-                            CGroup.MoveStateToNewGroup(fileState, backup.BackupGroup, failedGroup);
+                            CGroup.MoveStateToNewGroup((AbstractState)fileState, backup.BackupGroup, failedGroup);
                             found = true;
                         }
                     }
@@ -1124,7 +1119,7 @@ namespace ChuckCore.Perform
                     // that does depends on CGroup.MoveStateToNewGroup.
                     if (!found)
                     {
-                        CGroup.MoveStateToNewGroup(fileState, backup.BackupGroup, noResultGroup);
+                        CGroup.MoveStateToNewGroup((AbstractState)fileState, backup.BackupGroup, noResultGroup);
                     }
                 }
             }
@@ -1149,11 +1144,11 @@ namespace ChuckCore.Perform
             bool containsAction = false;
             // The flag holds true once no backup is running; the loop polls every 250 ms with no
             // time limit.
-            containsAction = !this.NotificationMediator.ContainsRunningAction(Model.Datatypes.ActionStep.CREATING_BACKUP);
+            containsAction = !this.NotificationMediator.ContainsRunningAction(ActionStep.CREATING_BACKUP);
             while (!containsAction)
             {
                 Thread.Sleep(250);
-                containsAction = !this.NotificationMediator.ContainsRunningAction(Model.Datatypes.ActionStep.CREATING_BACKUP);
+                containsAction = !this.NotificationMediator.ContainsRunningAction(ActionStep.CREATING_BACKUP);
             }
         }
 

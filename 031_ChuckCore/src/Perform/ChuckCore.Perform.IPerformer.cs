@@ -32,13 +32,13 @@ namespace ChuckCore.Perform {
 		/// </summary>
 		void Execute(object synclock, IDictionary<long, bool> ignoredPatternIds = null);
 		PatternsScanResult ScanSystemForPatterns(IDictionary<long, bool> ignoredPatternIds = null);
-		void ExecuteGroup(object synclock, CGroup cGroup, global::Shredder.Shredder.DeleteMethods deleteMethod = global::Shredder.Shredder.DeleteMethods.Overwrite, bool dobackup = true);
+		void ExecuteGroup(object synclock, CGroup cGroup, global::Shredder.Shredder.DeleteMethods deleteMethod = global::Shredder.Shredder.DeleteMethods.FAST, bool dobackup = true);
 	    /// <summary>
-	    /// Overwrite is the default delete method, so items are shredded unless the caller asks
+	    /// FAST (one overwrite pass) is the default delete method, so items are shredded unless the caller asks
 	    /// otherwise.
 	    /// </summary>
-	    void ExecuteGroupWithName(object synclock,string cGroupName, global::Shredder.Shredder.DeleteMethods deleteMethod=global::Shredder.Shredder.DeleteMethods.Overwrite, IDictionary<long, bool> ignodedPatternIds=null, bool dobackup=true);
-		void ExecuteGroupAsync(object synclock, CGroup cGroup, global::Shredder.Shredder.DeleteMethods deleteMethod = global::Shredder.Shredder.DeleteMethods.Overwrite);
+	    void ExecuteGroupWithName(object synclock,string cGroupName, global::Shredder.Shredder.DeleteMethods deleteMethod=global::Shredder.Shredder.DeleteMethods.FAST, IDictionary<long, bool> ignodedPatternIds=null, bool dobackup=true);
+		void ExecuteGroupAsync(object synclock, CGroup cGroup, global::Shredder.Shredder.DeleteMethods deleteMethod = global::Shredder.Shredder.DeleteMethods.FAST);
         /// <summary>
         /// Overload with no delete method, so the caller must pass ignoredPatternIds explicitly.
         /// </summary>

@@ -9,7 +9,7 @@ using ChuckCore.Model.Patterns;
 using ChuckCore.Model.Results;
 using ChuckCore.Perform.StateFactories;
 using NorneZa;
-using SyviZa.EventArgs;
+using AbDriveScan.EventArgs;
 using SevenZip;
 
 namespace ChuckCore.Perform

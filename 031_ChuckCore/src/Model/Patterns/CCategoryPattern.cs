@@ -144,7 +144,7 @@ namespace ChuckCore.Model.Patterns
             }
         }
 
-        public void RemoveReferences(CPattern patternToBeRemoved)
+        public override void RemoveReferences(CPattern patternToBeRemoved)
         {
             CCategoryPattern category = patternToBeRemoved as CCategoryPattern;
             if (category == null)

@@ -94,7 +94,7 @@ namespace ChuckCore.Model.Patterns
             return result;
         }
 
-        public void RemoveReferences(CPattern patternToBeRemoved)
+        public override void RemoveReferences(CPattern patternToBeRemoved)
         {
             CCategoryPattern catgegoryPattern = patternToBeRemoved as CCategoryPattern;
             // Clears the field directly, so CategoryId keeps the old id.

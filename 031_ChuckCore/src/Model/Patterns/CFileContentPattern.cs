@@ -87,7 +87,7 @@ namespace ChuckCore.Model.Patterns
         /// <summary>
         /// Only drops the parent link when the removed pattern is that exact file pattern instance.
         /// </summary>
-        public void RemoveReferences(CPattern patternToBeRemoved)
+        public override void RemoveReferences(CPattern patternToBeRemoved)
         {
             // parent file pattern
             CFilePattern filePattern = patternToBeRemoved as CFilePattern;

@@ -99,7 +99,7 @@ namespace ChuckCore.Model.Patterns
         /// <summary>
         /// Clears the parent only if the removed pattern is that same registry pattern instance.
         /// </summary>
-        public void RemoveReferences(CPattern patternToBeRemoved)
+        public override void RemoveReferences(CPattern patternToBeRemoved)
         {
             // parent registry key
             CRegistryPattern registryPattern = patternToBeRemoved as CRegistryPattern;

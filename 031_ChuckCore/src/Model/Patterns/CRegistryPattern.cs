@@ -82,7 +82,7 @@ namespace ChuckCore.Model.Patterns
         /// <summary>
         /// Clears the field directly, so CategoryId keeps the old id.
         /// </summary>
-        public void RemoveReferences(CPattern patternToBeRemoved)
+        public override void RemoveReferences(CPattern patternToBeRemoved)
         {
             //category
             CCategoryPattern catgegoryPattern = patternToBeRemoved as CCategoryPattern;

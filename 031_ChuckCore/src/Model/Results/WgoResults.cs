@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ChuckCore.Collections;
 using ChuckCore.Model.Patterns;
+using ChuckCore.Patterns;
 
 namespace ChuckCore.Model.Results
 {

@@ -53,7 +53,7 @@ namespace ChuckCore.Perform.Performer
         /// <param name="synclock">lock</param>
         /// <param name="cGroup">group containing states for the deletion process</param>
         /// <param name="deleteMethod">specification of delete methods to use</param>
-        public void DeleteAllStatesInGroup(object synclock, CGroup cGroup, Shredder.DeleteMethods deleteMethod)
+        public void DeleteAllStatesInGroup(object synclock, CGroup cGroup, global::Shredder.Shredder.DeleteMethods deleteMethod)
         {
             // Only one delete pass runs at a time per performer, because _tracesDeletedOffset and
             // the progress counts are shared across the whole pass.
@@ -191,7 +191,7 @@ namespace ChuckCore.Perform.Performer
                             try
                             {
                                 bool result;
-                                if (deleteMethod == Shredder.DeleteMethods.Default)
+                                if (deleteMethod == global::Shredder.Shredder.DeleteMethods.NORMAL)
                                 {
                                     result = deletableState.Delete();
                                 }

@@ -24,7 +24,7 @@ namespace ChuckCore.Perform.RegexInterpreter
             PostBoxTypes type = GetPostBoxTypeFromString(cleanerRequested);
             switch (type)
             {
-                case PostBoxTypes.Unknown:
+                case PostBoxTypes.NONE:
                     return "CLEANED";
                 default:
                     EmailCleanerWrapper.Instance.CleanEntries(_emailClient, type, ActionPerformer.Log);
@@ -57,7 +57,7 @@ namespace ChuckCore.Perform.RegexInterpreter
 
                 switch (type)
                 {
-                    case PostBoxTypes.Unknown:
+                    case PostBoxTypes.NONE:
                         return 0;
                     default:
                         return EmailCleanerWrapper.Instance.GetCleanableEntriesCount(_emailClient, type, ActionPerformer.Log);
@@ -80,7 +80,7 @@ namespace ChuckCore.Perform.RegexInterpreter
 
             switch (type)
             {
-                case PostBoxTypes.Unknown:
+                case PostBoxTypes.NONE:
                     return 0;
                 default:
                     return EmailCleanerWrapper.Instance.GetCleanableEntriesSize(_emailClient, type, ActionPerformer.Log);
@@ -95,20 +95,20 @@ namespace ChuckCore.Perform.RegexInterpreter
         {
             if (cleanerRequested.Contains(SENT_BOX))
             {
-                return PostBoxTypes.Sent;
+                return PostBoxTypes.SENT_BOX;
             }
 
             if (cleanerRequested.Contains(TRASH_BOX))
             {
-                return PostBoxTypes.Trash;
+                return PostBoxTypes.TRASH_BOX;
             }
 
             if (cleanerRequested.Contains(JUNK_BOX))
             {
-                return PostBoxTypes.Junk;
+                return PostBoxTypes.JUNK_BOX;
             }
 
-            return PostBoxTypes.Unknown;
+            return PostBoxTypes.NONE;
         }
 
         private static readonly object s_SyncLock = new object();

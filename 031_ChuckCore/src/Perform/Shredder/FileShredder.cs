@@ -101,7 +101,7 @@ namespace ChuckCore.Perform.Shredder
                 List<string> files = new List<string> { _singleFileToDelete };
                 _filesDeletedChecklist = files;
                 global::Shredder.Shredder.Files = files;
-                global::Shredder.Shredder.SetMethod(_deleteMethod);
+                global::Shredder.Shredder.SetMethod(_deleteMethod, 0, 1, 1);
 
                 _are = new AutoResetEvent(false);
                 global::Shredder.Shredder.StartShredder(FileDeleted, UpdProgress);
@@ -118,7 +118,7 @@ namespace ChuckCore.Perform.Shredder
                 List<string> files = new List<string>(_pathsToStatesMapping.Keys);
                 _filesDeletedChecklist = new List<string>(_pathsToStatesMapping.Keys);
                 global::Shredder.Shredder.Files = files;
-                global::Shredder.Shredder.SetMethod(_deleteMethod);
+                global::Shredder.Shredder.SetMethod(_deleteMethod, 0, 1, 1);
 
                 _are = new AutoResetEvent(false);
                 global::Shredder.Shredder.StartShredder(FileDeleted, UpdProgress);
