@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using FileFusion.Model.Service;
 using FileFusion.ViewModel.ViewModels;
 
 namespace FileFusion.View.Views {

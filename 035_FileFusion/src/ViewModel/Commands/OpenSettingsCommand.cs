@@ -4,6 +4,8 @@ using System;
 using System.Windows.Input;
 
 namespace FileFusion.ViewModel.Commands {
+    using View = FileFusion.Model.Enum.View;
+
     public class OpenSettingsCommand : ICommand {
         /// <summary>
         /// Mediator calls run synchronously, so navigation is hidden and deselected before the view

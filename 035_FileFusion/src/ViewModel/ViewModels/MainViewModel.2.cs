@@ -2,6 +2,8 @@ using FileFusion.Model.Enum;
 
 namespace FileFusion.ViewModel.ViewModels
 {
+    using View = FileFusion.Model.Enum.View;
+
     /// <summary>
     /// Carries the target view and an optional parameter for it.
     /// </summary>

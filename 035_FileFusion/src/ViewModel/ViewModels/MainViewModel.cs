@@ -13,6 +13,8 @@ using FusionLogic;
 
 namespace FileFusion.ViewModel.ViewModels
 {
+    using View = FileFusion.Model.Enum.View;
+
     /// <summary>
     /// Shell view model: turns mediator tokens into ViewChanged events and remembers the previous
     /// view for back navigation.

@@ -12,6 +12,8 @@ using FileFusion.Model.Mediator;
 
 namespace FileFusion.ViewModel.ViewModels
 {
+    using View = FileFusion.Model.Enum.View;
+
     /// <summary>
     /// Navigation panel view model: keeps the localized breadcrumb text for the current view and
     /// sends view-change requests to the mediator.

@@ -6,7 +6,6 @@ namespace FileFusion.ViewModel.ViewModels
   using System.Windows.Input;
 
   using AbCommons.Commands;
-  using AbCommons.Enum;
   using AbCommons.Helper;
   using AbCommons.ViewModels;
 

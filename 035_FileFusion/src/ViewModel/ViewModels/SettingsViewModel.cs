@@ -1,17 +1,13 @@
 namespace FileFusion.ViewModel.ViewModels
 {
-  using AbCommons.Enum;
   using AbCommons.Helper;
   using AbCommons.ViewModels;
 
   using AbDefault.ViewModel.ViewModels.Settings;
 
-  using AbMft.Helper;
-
   using PrinoTia;
 
   using FileFusion.Model.Enum;
-  using FileFusion.Model.Helper;
 
   /// <summary>
   /// All settings behaviour comes from the base. This only supplies the app's shared services and

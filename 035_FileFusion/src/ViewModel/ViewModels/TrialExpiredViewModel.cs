@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows;
 using AbCommons.ViewModels;
 using FusionLogic.Models;
-using FileFusion.Controller;
 using FileFusion.Helper;
 using FileFusion.ViewModel.Converter;
 
