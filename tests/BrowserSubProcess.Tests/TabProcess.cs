@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
@@ -31,16 +32,16 @@ public sealed class TabProcess : IDisposable
         }
     }
 
+    private readonly string _channel = "BrowserSubProcessTest" + Guid.NewGuid().ToString("N");
     private readonly AppDomain _domain;
     public readonly MainWindow Window;
 
     public TabProcess()
     {
-        string channel = "BrowserSubProcessTest" + Guid.NewGuid().ToString("N");
-        _domain = AppDomain.CreateDomain(channel, null, AppDomain.CurrentDomain.SetupInformation);
+        _domain = AppDomain.CreateDomain(_channel, null, AppDomain.CurrentDomain.SetupInformation);
         Window = (MainWindow)_domain.CreateInstanceAndUnwrap(typeof(MainWindow).Assembly.FullName, typeof(MainWindow).FullName);
-        Window.Listen(channel);
-        var ui = new Thread(() => Program.Main(new[] { "about:blank", channel })) { IsBackground = true };
+        Window.Listen(_channel);
+        var ui = new Thread(() => Program.Main(new[] { "about:blank", _channel })) { IsBackground = true };
         ui.SetApartmentState(ApartmentState.STA);
         ui.Start();
         Until(() => Program.mainForm != null && Program.mainForm.IsHandleCreated);
@@ -59,5 +60,6 @@ public sealed class TabProcess : IDisposable
     {
         Program.mainForm.Invoke((MethodInvoker)Program.mainForm.Close);
         AppDomain.Unload(_domain);
+        File.Delete(Path.Combine(Path.GetTempPath(), _channel)); // Mono's IPC channel is a socket file
     }
 }
