@@ -4,17 +4,17 @@ using System.Collections.Specialized;
 using System.Configuration;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using AbApi.Helper;
 using AbApi.Interfaces;
 using AbApi.Models;
-using AbCommons.Helper;
+using AbCommons.Factories;
 using AbCommons.Models;
 using AbDefault;
 using AbDefault.Model.AbApi;
 using AbLanguage;
 using AbLog;
-using AbLog.Enumerations;
 using PrinoTia.Model.Api;
 using PrinoTia.ViewModel;
 using MyKeyFinder2.Api;
@@ -37,6 +37,10 @@ namespace MyKeyFinder2
         {
             AppInformation appInformation = GetAppInformation();
             Log.Instance.Startup(appInformation);
+            var exceptionHandler = new MyKeyFinderExceptionHandler(appInformation, Log.Instance);
+            DispatcherUnhandledException += exceptionHandler.Dispatcher_UnhandledException;
+            AppDomain.CurrentDomain.UnhandledException += exceptionHandler.CurrentDomain_UnhandledException;
+            TaskScheduler.UnobservedTaskException += exceptionHandler.TaskScheduler_UnobservedTaskException;
 
             await LanguageHelper.Instance.Init(appInformation, Settings.Instance.Language);
             // Set before registration so closing a registration window cannot end the app. It
@@ -108,7 +112,7 @@ namespace MyKeyFinder2
         public static AppInformation GetAppInformation()
         {
             SettingsPropertyCollection propertyCollection = MyKeyFinder2.Properties.Settings.Default.Properties;
-            AppInformation appInformation = ApplicationHelper.CreateAppInformation(propertyCollection, null);
+            AppInformation appInformation = AppInformationFactory.Create(propertyCollection, null);
             // Features must exist before EvaluateCompilerFeatureFlags writes into it.
             appInformation.Features = new MyKeyFinderFeatures();
             return EvaluateCompilerFeatureFlags(appInformation);

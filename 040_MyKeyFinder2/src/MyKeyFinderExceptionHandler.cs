@@ -10,7 +10,6 @@ using AbBugReporter.Interfaces;
 using AbBugReporter.Model.BugReports;
 using AbLanguage;
 using AbLog;
-using AbLog.Enumerations;
 using AbLog.Interfaces;
 using PrinoTia.Model.Api;
 using MyKeyFinder2.Features;

@@ -7,9 +7,9 @@ namespace MyKeyFinder2.Api
     internal class MyKeyFinder2RequestSettings : AbApiRequestSettings
     {
         /// <summary>
-        /// user must be non-null; its id and email are passed to the base settings.
+        /// The user's id and email are passed to the base settings; both stay null while no user is registered.
         /// </summary>
-        public MyKeyFinder2RequestSettings(NameValueCollection callParameters, User user) : base(callParameters, user.AbUserId, user.Email)
+        public MyKeyFinder2RequestSettings(NameValueCollection callParameters, User user) : base(callParameters, user?.AbUserId, user?.Email)
         {
             AddCustomRequestSetting("test", true);
         }
