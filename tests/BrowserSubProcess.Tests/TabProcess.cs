@@ -12,7 +12,6 @@ using Xunit;
 
 // The tab process as Program starts it, its window on a thread of its own (the engine calls the handlers off that
 // thread), and the main window's message receiver in another AppDomain, as in another process.
-// WinForms needs an X display: run the tests under xvfb-run.
 public sealed class TabProcess : IDisposable
 {
     public class MainWindow : MarshalByRefObject
@@ -32,6 +31,7 @@ public sealed class TabProcess : IDisposable
         }
     }
 
+    private readonly XDisplay _display = new XDisplay();
     private readonly string _channel = "BrowserSubProcessTest" + Guid.NewGuid().ToString("N");
     private readonly AppDomain _domain;
     public readonly MainWindow Window;
@@ -61,5 +61,6 @@ public sealed class TabProcess : IDisposable
         Program.mainForm.Invoke((MethodInvoker)Program.mainForm.Close);
         AppDomain.Unload(_domain);
         File.Delete(Path.Combine(Path.GetTempPath(), _channel)); // Mono's IPC channel is a socket file
+        _display.Dispose();
     }
 }
