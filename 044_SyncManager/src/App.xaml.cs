@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using AbApi.Interfaces;
 using AbApi.Models;
-using AbCommons.Helper;
+using AbCommons.Factories;
 using AbCommons.Models;
 using AbDefault.Model.AbApi;
 using AbLanguage;
@@ -15,6 +15,7 @@ using AbApi.Helper;
 using PrinoTia.Model.Api;
 using KKCore;
 using KKCore.Model;
+using SyncManager.Api;
 using SyncManager.Model;
 using SyncManager.View.Windows;
 using SyncManager.ViewModel;
@@ -51,7 +52,7 @@ namespace SyncManager
         {
             // Feature flags are applied after the settings are read, so these fixed values
             // override whatever the settings carry.
-            return EvaluateCompilerFeatureFlags(ApplicationHelper.CreateAppInformation(Properties.Settings.Default.Properties));
+            return EvaluateCompilerFeatureFlags(AppInformationFactory.Create(SyncManager.Properties.Settings.Default.Properties));
         }
 
         protected override Window CreateMainWindow()
@@ -72,7 +73,7 @@ namespace SyncManager
                     LanguageHelper.Instance.Languages.ToDictionary(
                         languageMeta => languageMeta.LanguageName,
                         languageMeta => languageMeta.Version), null),
-                    RegistrationApi.GetUser().AbUserId, RegistrationApi.GetUser().Email)
+                    RegistrationApi.GetUser()?.AbUserId, RegistrationApi.GetUser()?.Email)
                 {
                     IsDebugCall = Information.DebugMode,
                 },

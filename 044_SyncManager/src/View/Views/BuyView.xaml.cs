@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Artefact.Animation;
-using Artefact.Layout;
 using AbCommons.Helper;
 using SyncManager.ViewModel;
 
