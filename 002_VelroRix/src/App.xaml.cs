@@ -10,7 +10,6 @@ using AbAutostartManager.Enum;
 using AbAutostartManager.Model;
 using AbCommons.Factories;
 using AbCommons.Helper;
-using AbCommons.Interfaces;
 using AbCommons.Models;
 using AbDefault;
 using AbLanguage.Model;
@@ -152,6 +151,21 @@ namespace VelroRix
 			window.ContentRendered += MainWindow_Rendered;
 			// Closing the main window ends the application.
 			System.Windows.Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
+		}
+
+		private void MainWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		{
+			Log.Info("MainWindow closing" + (e.Cancel ? " cancelled" : ""));
+		}
+
+		private void MainWindow_Loaded(object sender, RoutedEventArgs e)
+		{
+			Log.Info("MainWindow loaded");
+		}
+
+		private void MainWindow_Rendered(object sender, EventArgs e)
+		{
+			Log.Info("MainWindow rendered");
 		}
 
 		private static AppInformation EvaluateCompilerFeatureFlags(AppInformation appInformation)

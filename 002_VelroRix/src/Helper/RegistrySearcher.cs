@@ -8,7 +8,6 @@ using AbCommons.Models;
 using AbDefault;
 using VelroRix.Model;
 using VelroRix.Model.Items;
-using VelroRix.Model.Registration;
 using VelroRix.Properties;
 using Microsoft.Win32;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.Win32;
+using RegistryUtils;
 
 namespace VelroRix.Helper
 {
@@ -21,18 +22,6 @@ namespace VelroRix.Helper
 
     // Void delegate for the NewRegistryItem event
     public delegate void RegistryItem(RegistrySystemWatcher registrySystemWatcher, String keyName, RegistryKey key);
-
-    /// <summary>
-    /// Bit flags; combine with |, e.g. Key | Value is 0x0005.
-    /// </summary>
-    [Flags]
-    public enum RegChangeNotifyFilter
-    {
-        Key = 0x0001,
-        Attribute = 0x0002,
-        Value = 0x0004,
-        Security = 0x0008,
-    }
 
     /// <summary>
     /// Reports subkeys added or removed under one key by comparing subkey names before and after

@@ -9,6 +9,7 @@ using VelroRix.Model.DataHub;
 using AbCommons.Helper;
 using AbLog.Interfaces;
 using AbZip.Serialization;
+using License = VelroRix.Model.DataHub.License;
 
 namespace VelroRix.Model
 {

@@ -15,6 +15,7 @@ using VelroRix.Helper;
 using VelroRix.Model.DataHub;
 using Newtonsoft.Json;
 using RestSharp;
+using License = VelroRix.Model.DataHub.License;
 
 namespace VelroRix.Model
 {
@@ -28,6 +29,11 @@ namespace VelroRix.Model
 
         public static bool Initialized;
         private const string BaseUrl = "https://datahub.example/v1/";
+
+        /// <summary>
+        /// The environment variable that points the agent at another data hub address.
+        /// </summary>
+        public const string UrlSetting = "VELRORIX_DATAHUB_URL";
         private const string LicenseUrl = "customers/me/licenses";
         private const int DefaultDelay = 30000;
         private const int DefaultTimeout = 10000;
@@ -71,7 +77,8 @@ namespace VelroRix.Model
         {
             TimeLogger.StartComponent(nameof(DataHubManager));
             this._log = log;
-            this._restClient = new RestClient(BaseUrl);
+            var url = Environment.GetEnvironmentVariable(UrlSetting);
+            this._restClient = new RestClient(string.IsNullOrWhiteSpace(url) ? BaseUrl : url);
             this._restClient.Timeout = DefaultTimeout;
 
             this.UpdateOnlineStatus();

@@ -1,4 +1,4 @@
-using AlbeLix.Models;
+using AbCommons.Models;
 using VelroRix.Model.Items;
 using System;
 using System.ComponentModel;
@@ -157,9 +157,9 @@ namespace VelroRix.Model
             }
         }
 
-        private AlbeLix.Models.Features _features;
+        private AbCommons.Models.Features _features;
 
-        public AlbeLix.Models.Features Features
+        public AbCommons.Models.Features Features
         {
             get =>
                 _features;

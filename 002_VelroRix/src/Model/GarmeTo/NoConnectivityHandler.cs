@@ -1,10 +1,10 @@
 namespace VelroRix.Model.GarmeTo {
-    using global::GarmeTo.Models;
+    using global::AbApi.Models;
 
     /// <summary>
     /// Runs when connectivity is lost and refreshes the online status.
     /// </summary>
-    public class NoConnectivityHandler : GarmeToEventHandler {
+    public class NoConnectivityHandler : AbApiEventHandler {
 
         public NoConnectivityHandler() { }
 

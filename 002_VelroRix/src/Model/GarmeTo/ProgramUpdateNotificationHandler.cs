@@ -4,7 +4,6 @@ using Microsoft.Win32;
 using VelroRix.Model.Items;
 using AbCommons.Helper;
 using AbCommons.Models;
-using PrinoTia.Events;
 using PrinoTia.Helper;
 using AbDefault;
 using Newtonsoft.Json.Linq;

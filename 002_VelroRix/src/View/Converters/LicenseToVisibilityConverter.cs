@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using VelroRix.Model.Items;
+using License = VelroRix.Model.Items.License;
 // ReSharper disable CheckNamespace
 
 namespace VelroRix.View.Converters

@@ -10,7 +10,6 @@ using AbApi.Models;
 using AbCommons.Models;
 using AbCommons.ViewModels;
 using AbDefault;
-using AbDownloader.Models;
 using VelroRix.Helper;
 using VelroRix.Model;
 using VelroRix.Model.GarmeTo;

@@ -14,8 +14,6 @@ using VelroRix.Helper;
 using VelroRix.Model;
 using VelroRix.Model.DataHub;
 using VelroRix.Model.Items;
-using VelroRix.Resources.Texts;
-using VelroRix.View.UserControls.Dynamic;
 using VelroRix.View.Windows;
 using Microsoft.Win32;
 using Process = System.Diagnostics.Process;

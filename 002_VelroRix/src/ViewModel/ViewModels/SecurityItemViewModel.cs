@@ -4,14 +4,12 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using AlbeLix.Commands;
-using AlbeLix.Helper;
-using AlbeLix.ViewModels;
-using MinoDor;
+using AbCommons.Commands;
+using AbCommons.Helper;
+using AbCommons.ViewModels;
+using AbDefault;
 using VelroRix.Helper;
 using VelroRix.Resources.Images;
-using VelroRix.Settings;
-using VelroRix.Startup;
 
 namespace VelroRix.ViewModel.ViewModels;
 

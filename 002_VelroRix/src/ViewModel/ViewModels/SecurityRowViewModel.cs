@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using AbCommons.ViewModels;
 using VelroRix.Resources.Images;
-using VelroRix.View.UserControls.Dynamic;
 
 namespace VelroRix.ViewModel.ViewModels
 {

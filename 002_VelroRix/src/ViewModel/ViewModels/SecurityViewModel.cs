@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
-using AlbeLix.ViewModels;
-using MinoDor;
+using AbCommons.ViewModels;
+using AbDefault;
 using VelroRix.Resources.Images;
-using VelroRix.Settings;
-using VelroRix.Startup;
 
 namespace VelroRix.ViewModel.ViewModels;
 

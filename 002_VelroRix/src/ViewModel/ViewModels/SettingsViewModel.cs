@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Input;
 using AbCommons.Commands;
-using AbCommons.Interfaces;
 using AbCommons.Models;
 using AbDefault;
 using AbDefault.ViewModel.ViewModels.Settings;

@@ -9,6 +9,10 @@ namespace VelroRix.ViewModel.ViewModels
     public enum UpdateState
     {
         Unknown = 0,
+        /// <summary>
+        /// No download runs; the same value as Unknown, so a new item starts here.
+        /// </summary>
+        UpdateNone = 0,
         UpdateDownloading = 1,
         UpdateDownloaded = 2
     }
