@@ -427,44 +427,6 @@ namespace WashAndGo
         private Button m_startButton;
     }
 
-    public class SerializationHelper
-    {
-        /// <summary>
-        /// Uses the system ANSI code page, both here and in Deserialize. A string from Serialize
-        /// only round-trips through Deserialize on a machine with the same code page.
-        /// </summary>
-        public static string Serialize(object o)
-        {
-            XmlSerializer xmlSerializer = new XmlSerializer(o.GetType());
-            MemoryStream memoryStream = new MemoryStream();
-            xmlSerializer.Serialize(memoryStream, o);
-
-            // The stream has to be rewound to 0 after writing, or Read would return nothing.
-            memoryStream.Position = 0;
-            byte[] data = new byte[memoryStream.Length];
-            memoryStream.Read(data, 0, data.Length);
-            memoryStream.Close();
-
-            return System.Text.Encoding.Default.GetString(data);
-        }
-
-
-        public static object Deserialize(Type type, string xml)
-        {
-            MemoryStream memoryStream = new MemoryStream();
-            byte[] data = System.Text.Encoding.Default.GetBytes(xml);
-            memoryStream.Write(data, 0, data.Length);
-            memoryStream.Position = 0;
-
-            XmlSerializer xmlSerializer = new XmlSerializer(type);
-            object o = xmlSerializer.Deserialize(memoryStream);
-            memoryStream.Close();
-
-            return o;
-
-        }
-    }
-
     /// <summary>
     /// Clas for decting if .NET is running as 32 or 64 bit app.
     /// </summary>

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
@@ -5,7 +6,7 @@ using Newtonsoft.Json;
 namespace AbCommons.Helper
 {
     /// <summary>
-    /// Objects to and from JSON and XML files. Reading a missing file throws FileNotFoundException.
+    /// Objects to and from JSON and XML files and XML text. Reading a missing file throws FileNotFoundException.
     /// </summary>
     public static class SerializationHelper
     {
@@ -30,6 +31,41 @@ namespace AbCommons.Helper
             {
                 return (T)new XmlSerializer(typeof(T)).Deserialize(stream);
             }
+        }
+
+        /// <summary>
+        /// Uses the system ANSI code page, both here and in Deserialize. A string from Serialize
+        /// only round-trips through Deserialize on a machine with the same code page.
+        /// </summary>
+        public static string Serialize(object o)
+        {
+            XmlSerializer xmlSerializer = new XmlSerializer(o.GetType());
+            MemoryStream memoryStream = new MemoryStream();
+            xmlSerializer.Serialize(memoryStream, o);
+
+            // The stream has to be rewound to 0 after writing, or Read would return nothing.
+            memoryStream.Position = 0;
+            byte[] data = new byte[memoryStream.Length];
+            memoryStream.Read(data, 0, data.Length);
+            memoryStream.Close();
+
+            return System.Text.Encoding.Default.GetString(data);
+        }
+
+
+        public static object Deserialize(Type type, string xml)
+        {
+            MemoryStream memoryStream = new MemoryStream();
+            byte[] data = System.Text.Encoding.Default.GetBytes(xml);
+            memoryStream.Write(data, 0, data.Length);
+            memoryStream.Position = 0;
+
+            XmlSerializer xmlSerializer = new XmlSerializer(type);
+            object o = xmlSerializer.Deserialize(memoryStream);
+            memoryStream.Close();
+
+            return o;
+
         }
     }
 }
