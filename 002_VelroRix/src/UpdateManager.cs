@@ -158,6 +158,12 @@ namespace VelroRix
             versionInfo.Ignored = IsUpdateIgnored(baseItem.AppId, versionInfo);
             program.UpdateVersionInfo = versionInfo;
 
+            // The notification manager is made after the view models, on the UI thread; an update found
+            // before that is shown in the list only.
+            if (App.NotificationManager == null)
+            {
+                return;
+            }
             BaseItemViewModel viewModel = AgentBaseViewModel.Instance.SoftwareViewModel.BaseItemViewModels
                 .FirstOrDefault(x => x.AppId == baseItem.AppId);
             if (viewModel == null || versionInfo.Ignored || viewModel.ProgramView != ProgramView.UpdatesAvailable)
