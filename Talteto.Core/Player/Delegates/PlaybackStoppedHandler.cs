@@ -1,0 +1,4 @@
+namespace Talteto.Core.Player.Delegates
+{
+    public delegate void PlaybackStoppedHandler(PlaybackStoppedEventArgs e);
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Talteto.Radio.Commons.Models
+{
+    public class Genre
+    {
+        public Guid Id { get; set; }
+
+        public string Name { get; set; }
+    }
+}
