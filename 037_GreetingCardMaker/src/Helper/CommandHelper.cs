@@ -1,5 +1,6 @@
 namespace GreetingCardMaker.Helper
 {
+    using AbDefault.ViewModel.Commands;
     using GreetingCardMaker.ViewModel.Commands;
 
     /// <summary>

@@ -12,7 +12,7 @@ namespace GreetingCardMaker.Utils
         /// The search starts at the parent, so the object itself never matches even if it is a T.
         /// Returns null after passing the root.
         /// </summary>
-        public static T FindAncestor<T>(DependencyObject dependencyObject)
+        public static T FindAncestor<T>(this DependencyObject dependencyObject)
             where T : class
         {
             DependencyObject target = dependencyObject;

@@ -14,6 +14,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using AbCommons.Helper;
+using AbCommons.Commands;
 using AbDefault;
 using GreetingCardMaker.Model;
 using GreetingCardMaker.Tools;
@@ -2085,6 +2086,25 @@ namespace GreetingCardMaker.View.Windows
                 SelectedText.FontSize = newsize;
                 UpdateTextPopupPosition();
             }
+        }
+
+        /// <summary>
+        /// The size list, the text colour and the shape colour hand the user's choice to the view model when their
+        /// drop-down closes.
+        /// </summary>
+        private void SizeComboBox_DropDownClosed(object sender, EventArgs e)
+        {
+            _vm.SizeChanged.Execute(SizeComboBox);
+        }
+
+        private void CustomColorButton_DropDownClosed(object sender, EventArgs e)
+        {
+            _vm.ColorChanged.Execute(CustomColorButton);
+        }
+
+        private void FormsColorButton_DropDownClosed(object sender, EventArgs e)
+        {
+            _vm.FormColorChanged.Execute(FormsColorButton);
         }
 
         #endregion Size

@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
+using AbCommons.Commands;
 using AbDefault;
 using GreetingCardMaker.Utils;
 using GreetingCardMaker.View.Views;

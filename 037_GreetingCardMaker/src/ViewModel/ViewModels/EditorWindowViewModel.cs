@@ -1,5 +1,6 @@
 namespace GreetingCardMaker.ViewModel.ViewModels
 {
+    using AbCommons.Commands;
     using AbDefault;
     using AbLanguage.Model;
     using GreetingCardMaker.Model;
@@ -8,6 +9,8 @@ namespace GreetingCardMaker.ViewModel.ViewModels
     using GreetingCardMaker.Utils;
     using GreetingCardMaker.View.Windows;
     using Microsoft.Win32;
+    using PdfSharp.Drawing;
+    using PdfSharp.Pdf;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
@@ -2190,24 +2193,28 @@ namespace GreetingCardMaker.ViewModel.ViewModels
                         try
                         {
                             // The page starts at the bitmap's pixel size taken as points.
-                            iTextSharp.text.Document document = new iTextSharp.text.Document(new iTextSharp.text.Rectangle(new System.util.RectangleJ(0.0f, 0.0f, bmp.Width, bmp.Height)));
-                            iTextSharp.text.pdf.PdfWriter.GetInstance(document, new FileStream(FileName, FileMode.Create));
-                            document.Open();
+                            PdfDocument document = new PdfDocument();
+                            PdfPage page = document.AddPage();
+                            page.Width = XUnit.FromPoint(bmp.Width);
+                            page.Height = XUnit.FromPoint(bmp.Height);
                             // The bitmap is embedded as JPEG data.
-                            iTextSharp.text.Image pdfimage = iTextSharp.text.Image.GetInstance(bmp, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            var jpeg = new MemoryStream();
+                            bmp.Save(jpeg, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            XImage pdfimage = XImage.FromStream(new MemoryStream(jpeg.ToArray()));
                             // A landscape card uses a rotated A4 page instead. The image is then
                             // stretched to whatever the page size is, without keeping its aspect
                             // ratio.
                             if (C.SelectedOrientation == CardOrientation.Landscape)
                             {
-                                document.SetPageSize(iTextSharp.text.PageSize.A4.Rotate());
+                                page.Size = PdfSharp.PageSize.A4;
+                                page.Orientation = PdfSharp.PageOrientation.Landscape;
                             }
 
-                            pdfimage.SetAbsolutePosition(0, 0);
-                            pdfimage.ScaleAbsoluteWidth(document.PageSize.Width);
-                            pdfimage.ScaleAbsoluteHeight(document.PageSize.Height);
-                            document.Add(pdfimage);
-                            document.Close();
+                            using (XGraphics graphics = XGraphics.FromPdfPage(page))
+                            {
+                                graphics.DrawImage(pdfimage, 0, 0, page.Width.Point, page.Height.Point);
+                            }
+                            document.Save(FileName);
                         }
                         catch (Exception ex)
                         {
@@ -2598,13 +2605,18 @@ namespace GreetingCardMaker.ViewModel.ViewModels
                 // The upload is started from a thread-pool item, so this callback and
                 // UploadFileCompleted are not tied to the UI thread. The notification window is
                 // therefore opened through the dispatcher.
-                ThreadPool.QueueUserWorkItem(o => webClient.UploadFileAsync(new Uri("https://upload.example/api/upload.php"), imagePath));
+                ThreadPool.QueueUserWorkItem(o => webClient.UploadFileAsync(new Uri(Environment.GetEnvironmentVariable(UploadUrlSetting) ?? "https://upload.example/api/upload.php"), imagePath));
             }
             catch (Exception e)
             {
                 AbDefault.AbstractApplication.Log.Error("Error while uploading screenshot! " + e);
             }
         }
+
+        /// <summary>
+        /// The environment variable that points the share upload at another server.
+        /// </summary>
+        public const string UploadUrlSetting = "HAPPYCARD_UPLOAD_URL";
 
         /// <summary>
         /// Shared by UploadCard and the completion handler. A second upload started before the

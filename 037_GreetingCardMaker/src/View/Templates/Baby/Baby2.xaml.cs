@@ -1,4 +1,3 @@
-using Abdefault.ViewModel.AppMgr;
 
 namespace GreetingCardMaker.View.Templates.Baby
 {

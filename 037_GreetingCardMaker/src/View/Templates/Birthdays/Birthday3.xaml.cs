@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Abdefault.ViewModel.AppMgr;
 
 namespace GreetingCardMaker.View.Templates.Birthdays
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Abdefault.ViewModel.AppMgr;
 
 namespace GreetingCardMaker.View.Templates.Birthdays
 {

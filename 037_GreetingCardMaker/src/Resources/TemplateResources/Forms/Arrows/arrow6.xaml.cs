@@ -1,6 +1,4 @@
 using AbCommons.Models;
-using GreetingCardMaker.Resources.Forms.DecorationForms;
-using Microsoft.Practices.ServiceLocation;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
