@@ -70,12 +70,13 @@ namespace BrowserMask
             var arguments = e.Args;
             var autoStart = false;
             // Arguments are honoured only when there is exactly one; any other count starts
-            // normally. "-disable" shuts down without the single-instance check, while "-start"
-            // and "-exit" go through the check first.
+            // normally. "-disable" turns off the user-agent changes and shuts down without the
+            // single-instance check, while "-start" and "-exit" go through the check first.
             if (arguments.Length == 1) // behalte diese ifs so, dass es klar bei leich erkennbar ist, welche argumente es gibt
             {
                 if (arguments[0].Equals("-disable"))
                 {
+                    DisableUserAgentChanges();
                     ShutDownBrowserMask();
                     return;
                 }

@@ -14,6 +14,8 @@ namespace BrowserMask.View
             // In the designer, no view model or drag handler is wired.
             if (DesignerProperties.GetIsInDesignMode(this)) return;
             Instance = this;
+            // The tray icon of a window that is not shown is only created when asked to.
+            TaskbarIcon.ForceCreate(false);
             DataContext = BrowserMaskViewModel.Instance;
             InitMoveWindow();
         }

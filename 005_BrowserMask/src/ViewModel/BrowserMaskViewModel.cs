@@ -7,7 +7,7 @@ using AntiBrowserSpyLibrary.Entities;
 using AntiBrowserSpyLibrary.Utils;
 using BrowserMask.Helper;
 using BrowserMask.View;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using AbSettings;
 
 namespace BrowserMask.ViewModel

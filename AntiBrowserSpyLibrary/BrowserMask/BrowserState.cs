@@ -1,0 +1,9 @@
+namespace AntiBrowserSpyLibrary.BrowserMask
+{
+    public enum BrowserState
+    {
+        BrowserActive,
+        BrowserNotActive,
+        BrowserNotInstalled
+    }
+}

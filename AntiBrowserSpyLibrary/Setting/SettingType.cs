@@ -1,0 +1,7 @@
+namespace AntiBrowserSpyLibrary.Setting
+{
+    public enum SettingType
+    {
+        UserAgent
+    }
+}
