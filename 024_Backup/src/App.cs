@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Threading;
 using AbBugReporter;
 using AbCommons.Enums;
+using AbCommons.Helper;
 using Backup.Api;
 using Backup.View.Windows;
 using Environment = System.Environment;
@@ -295,7 +296,7 @@ namespace Backup
 
             try
             {
-                AES.AESCrypter aes = new AES.AESCrypter();
+                AESCrypter aes = new AESCrypter(null);
                 var content = default(string);
                 using (MemoryStream ms = new MemoryStream())
                 {
@@ -360,7 +361,7 @@ namespace Backup
         {
             Directory.CreateDirectory(Path.GetDirectoryName(JobsFile));
 
-            AES.AESCrypter aes = new AES.AESCrypter();
+            AESCrypter aes = new AESCrypter(null);
             File.Delete(JobsFile);
             using (FileStream stream = File.Create(JobsFile))
             {
@@ -371,7 +372,7 @@ namespace Backup
 
             // Autostart is on whenever at least one job is not Manual. Detection jobs count too,
             // because they need the app running to see a drive arrive.
-            Settings.Autostart = Jobs.Where(item => item.Interval != Backup.View.Views.IntervalSelection.IntervalTypes.Manual).Count() > 0;
+            Settings.Autostart = Jobs.Where(item => item.Interval != Backup.View.Views.IntervalTypes.None).Count() > 0;
 
 
         }
@@ -379,7 +380,7 @@ namespace Backup
         {
             Directory.CreateDirectory(Path.GetDirectoryName(JobsFile));
             File.WriteAllText(JobsFile, SerializationHelper.Serialize(Jobs.ToArray()));
-            Settings.Autostart = Jobs.Where(item => item.Interval != Backup.View.Views.IntervalSelection.IntervalTypes.Manual).Count() > 0;
+            Settings.Autostart = Jobs.Where(item => item.Interval != Backup.View.Views.IntervalTypes.None).Count() > 0;
         }
 
         private void Application_Exit(object sender, ExitEventArgs e)

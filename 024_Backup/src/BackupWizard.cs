@@ -2,7 +2,7 @@ using DeviceNotificationService;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Backup.Controls;
+using GuiUtils;
 using System.Windows.Controls;
 using IO = System.IO;
 using Backup.View.Controls;
@@ -82,7 +82,7 @@ namespace Backup
                 _model.Name = GetDefaultBackupPlanName();
                 m_newJob = true;
                 m_job = new BackupJob();
-                m_oti.Result = IntervalSelection.IntervalTypes.None;
+                m_oti.Result = IntervalTypes.None;
             }
             else
             {
@@ -203,7 +203,7 @@ namespace Backup
 
             // Detection means the backup goes to a USB drive that is recognised later, so the USB
             // page replaces the path page.
-            if (m_oti.Result == IntervalSelection.IntervalTypes.Detection)
+            if (m_oti.Result == IntervalTypes.Detection)
             {
                 m_formSwitscher.ShowForm(m_detectUSB);
             }

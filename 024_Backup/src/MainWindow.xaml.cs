@@ -73,7 +73,7 @@ namespace Backup
             });
         }
 
-        public Backup.Controls.FormSwitcher FormStwitcher
+        public GuiUtils.FormSwitcher FormStwitcher
         {
             get { return m_formSwitcher; }
         }

@@ -5,7 +5,8 @@ using System.Windows.Forms;
 using System.IO;
 using System.Text;
 using System.Security.Cryptography;
-using AES;
+using AbCommons.Collections;
+using AbCommons.Helper;
 
 namespace Backup
 {
@@ -85,7 +86,7 @@ namespace Backup
             {
                 if (s_passwords == null)
                 {
-                    AESCrypter aes = new AESCrypter();
+                    AESCrypter aes = new AESCrypter(null);
                     string xmlData = null;
                     try
                     {
@@ -130,7 +131,7 @@ namespace Backup
         /// </summary>
         static void savePasswords()
         {
-            AESCrypter aes = new AESCrypter();
+            AESCrypter aes = new AESCrypter(null);
             File.Delete(s_passwordFile);
             using (FileStream fs = File.Create(s_passwordFile))
             {
@@ -263,9 +264,9 @@ namespace Backup
                 {
                     SettingsKeeper.SetEntry("Autostart", value);
                     if (value)
-                        new AbScheduler.ScheduleTask(Application.ExecutablePath, "ObrotiaBackupStart", "-minimized").CreateLogonTask();
+                        new ScheduleTasks.ScheduleTask(Application.ExecutablePath, "ObrotiaBackupStart", "-minimized").CreateLogonTask();
                     else
-                        AbScheduler.ScheduleTask.RemoveJobFromScheduler("ObrotiaBackupStart");
+                        ScheduleTasks.ScheduleTask.RemoveJobFromScheduler("ObrotiaBackupStart");
                 }
             }
         }

@@ -176,7 +176,7 @@ namespace Backup
             foreach (var job in App.Jobs)
             {
                 // Detection and Manual jobs are never started by the timer.
-                if (!job.IsRunning && job.Interval != View.Views.IntervalSelection.IntervalTypes.Detection && job.Interval != View.Views.IntervalSelection.IntervalTypes.Manual)
+                if (!job.IsRunning && job.Interval != View.Views.IntervalTypes.Detection && job.Interval != View.Views.IntervalTypes.None)
                 {
                     // LastRun is compared with UTC now. For example, with a one-day interval and
                     // LastRun at 08:00 UTC, the job becomes due after 08:00 UTC the next day.

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Input;
 using Backup.Api;
-using Backup.Controls;
+using GuiUtils;
 using System.Windows.Controls;
 
 namespace Backup.View.Views

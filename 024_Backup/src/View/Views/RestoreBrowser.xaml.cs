@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Backup.Controls;
+using GuiUtils;
 using Backup.Model.Vo;
 using Backup.ViewModel;
 

@@ -6,22 +6,22 @@ using System.Windows.Controls;
 
 namespace Backup.View.Views
 {
+    /// <summary>
+    /// Numeric values are not in display order; Detection is 4 and Monthly 5, so keep these
+    /// numbers when adding members.
+    /// </summary>
+    public enum IntervalTypes
+    {
+        None = 0,
+        Hourly = 1,
+        Daily = 2,
+        Weekly = 3,
+        Detection = 4,
+        Monthly = 5
+    }
+
     public partial class IntervalSelection : UserControl
     {
-        /// <summary>
-        /// Numeric values are not in display order; Detection is 4 and Monthly 5, so keep these
-        /// numbers when adding members.
-        /// </summary>
-        public enum IntervalTypes
-        {
-            None = 0,
-            Hourly = 1,
-            Daily = 2,
-            Weekly = 3,
-            Detection = 4,
-            Monthly = 5
-        }
-
         public static string IntervalTypeToString(IntervalTypes value)
         {
             switch (value)

@@ -31,7 +31,7 @@ namespace Backup.View.Windows
 
       m_version.Text = String.Format("{0} ({1})", year, App.GetVersion().ToString());
 
-      List<LanguageInfo> langs = Settings.GetLanguages();
+      LanguageInfo[] langs = Settings.GetLanguages();
       foreach (LanguageInfo info in langs)
       {
         m_languageList.Items.Add(info);
