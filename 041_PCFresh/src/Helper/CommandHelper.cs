@@ -1,3 +1,4 @@
+using AbDefault.ViewModel.Commands;
 using PCFresh.ViewModel.Commands;
 
 namespace PCFresh.Helper

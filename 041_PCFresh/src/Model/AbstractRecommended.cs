@@ -1,6 +1,5 @@
 using AbCommons.ViewModels;
 using RecommendationProvider.Model;
-using static RecommendationProvider.RecommendationProvider;
 
 namespace PCFresh.Model
 {

@@ -1,7 +1,6 @@
 using AbCommons.Helper;
 using AbCommons.ViewModels;
 using RecommendationProvider.Model;
-using AbCommons.Characteristics;
 using VelneRa.Interfaces;
 using RecommendationProvider;
 using System.Windows.Media;

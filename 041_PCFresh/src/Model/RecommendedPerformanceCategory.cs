@@ -1,4 +1,3 @@
-using PerformanceManager.Data;
 using System.Collections.ObjectModel;
 using AbCommons.ViewModels;
 using RecommendationProvider.Model;

@@ -1,7 +1,6 @@
 using System;
 using AbCommons.Helper;
 using AbCommons.ViewModels;
-using PerformanceManager.Data;
 using PerformanceManager.Interfaces;
 using RecommendationProvider.Model;
 using PCFresh.Model.Enums;

@@ -1,7 +1,6 @@
 using AbCommons.ViewModels;
 using AbServiceManager.Model;
 using RecommendationProvider.Model;
-using static RecommendationProvider.RecommendationProvider;
 
 namespace PCFresh.Model
 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using PCFresh.ViewModel.ViewModels;
 using PCFresh.View.Windows;
-using TelriTec.Models.Explorer;
 using System.Windows.Media.Effects;
 using TelriTec.Models.Hardware;
 

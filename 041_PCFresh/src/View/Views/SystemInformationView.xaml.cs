@@ -2,7 +2,6 @@ using PCFresh.ViewModel.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using PCFresh.ViewModel.ViewModels.Controls.SystemInformationInformationSpeedometerGauge;
 using TelriTec.Models.Hardware;
 using PCFresh.View.Windows;
 

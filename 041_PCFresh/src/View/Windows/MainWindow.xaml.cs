@@ -15,7 +15,6 @@ using DialogResult = System.Windows.Forms.DialogResult;
 using MessageBox = System.Windows.MessageBox;
 using ProgressBar = System.Windows.Controls.ProgressBar;
 using TextBlock = System.Windows.Controls.TextBlock;
-using TelriTec.HardwareInformation.CPU;
 using TelriTec.Models.Hardware;
 
 namespace PCFresh.View.Windows

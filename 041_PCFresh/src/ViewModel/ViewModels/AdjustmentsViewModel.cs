@@ -2,7 +2,6 @@ using AbCommons.Commands;
 using AbCommons.ViewModels;
 using AbDefault;
 using AdjustmentsManager;
-using AdjustmentsManager.Model.ActionItems;
 using AdjustmentsManager.Model.Entries;
 using AdjustmentsManager.Models.ActionItems;
 using Microsoft.Win32;

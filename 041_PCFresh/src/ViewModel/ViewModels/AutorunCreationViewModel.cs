@@ -118,9 +118,9 @@ namespace PCFresh.ViewModel.ViewModels
         /// <param name="param">The parameter passed by the command (not used here).</param>
         private void createAutostart(object param)
         {
-            // Created as a Task Scheduler entry for StartUser.All, with "PCFresh" passed as the
+            // Created as a Task Scheduler entry for StartUser.AllUsers, with "PCFresh" passed as the
             // third argument, using the current name and path without checking them.
-            AutostartEntryBase autostarter = new TaskSchedulerEntry(StartUser.All, AutostartName, "PCFresh", true, FilePath);
+            AutostartEntryBase autostarter = new TaskSchedulerEntry(StartUser.AllUsers, AutostartName, "PCFresh", true, FilePath, null, null, false);
             autostarter.Create();
         }
         /// <summary>

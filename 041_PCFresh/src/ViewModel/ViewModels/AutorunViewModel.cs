@@ -12,7 +12,6 @@ using RecommendationProvider;
 using RecommendationProvider.Model;
 using RecommendationProvider.Model.Autostarts;
 using RecommendationProvider.Model.Enums;
-using RecommendationProvider.Model.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -467,11 +466,11 @@ namespace PCFresh.ViewModel.ViewModels
                             {
                                 string test = ((RegistryEntry)parameter).RegistryKey.Name;
                             }
-                            ((IAutostartEntry)parameter).ChangeStatus(VelneRa.Enums.Status.AUTOSTART_DISABLE);
+                            ((IAutostartEntry)parameter).ChangeStatus(VelneRa.Enums.Status.Deactivated);
                         }
                         else
                         {
-                            ((IAutostartEntry)parameter).ChangeStatus(VelneRa.Enums.Status.AUTOSTART_ENABLE);
+                            ((IAutostartEntry)parameter).ChangeStatus(VelneRa.Enums.Status.Activated);
                         }
                     }
                     catch (UnauthorizedAccessException e)
@@ -534,25 +533,25 @@ namespace PCFresh.ViewModel.ViewModels
                     // The recommendation item is cast without a null check, so this must only be
                     // called for entries that have a recommendation. AcceptAllRecommendations
                     // keeps to that rule.
-                    if (((AutostartRecommendation)autostart.AutostartRecommendationItem).Suggestion == AutostartSuggestion.DELETE_RECOMMENDATION)
+                    if (((AutostartRecommendation)autostart.AutostartRecommendationItem).Suggestion == AutostartSuggestion.Delete)
                     {
                         autostart.AutostartItem.Delete();
                         RecommendedAutostarts.Remove(autostart);
                         AbstractApplication.Log.Info("Recommendation Delete Autostart executed: " + autostart.AutostartItem.Name + " - " + autostart.AutostartItem.Path);
                     }
-                    else if (((AutostartRecommendation)autostart.AutostartRecommendationItem).Suggestion == AutostartSuggestion.CHANGE_RECOMMENDATION)
+                    else if (((AutostartRecommendation)autostart.AutostartRecommendationItem).Suggestion == AutostartSuggestion.Restructure)
                     {
                         autostart.AutostartItem.ChangeStatus(((AutostartRecommendation)autostart.AutostartRecommendationItem).SuggestedAutostart.Status);
                         AbstractApplication.Log.Info("Recommendation Restructure Autostart executed: " + autostart.AutostartItem.Name + " - " + autostart.AutostartItem.Path);
                     }
-                    else if (((AutostartRecommendation)autostart.AutostartRecommendationItem).Suggestion == AutostartSuggestion.DEACTIVATE_RECOMMENDATION)
+                    else if (((AutostartRecommendation)autostart.AutostartRecommendationItem).Suggestion == AutostartSuggestion.Deactivate)
                     {
-                        autostart.AutostartItem.ChangeStatus(VelneRa.Enums.Status.AUTOSTART_DISABLE);
+                        autostart.AutostartItem.ChangeStatus(VelneRa.Enums.Status.Deactivated);
                         AbstractApplication.Log.Info("Recommendation Deactivate Autostart executed: " + autostart.AutostartItem.Name + " - " + autostart.AutostartItem.Path);
                     }
-                    else if (((AutostartRecommendation)autostart.AutostartRecommendationItem).Suggestion == AutostartSuggestion.DELAY_RECOMMENDATION)
+                    else if (((AutostartRecommendation)autostart.AutostartRecommendationItem).Suggestion == AutostartSuggestion.Delay_Autostart)
                     {
-                        autostart.AutostartItem.ChangeStatus(VelneRa.Enums.Status.AUTOSTART_DELAYED);
+                        autostart.AutostartItem.ChangeStatus(VelneRa.Enums.Status.Delayed);
                         AbstractApplication.Log.Info("Recommendation Delay Autostart executed: " + autostart.AutostartItem.Name + " - " + autostart.AutostartItem.Path);
                     }
                     // The counts are rebuilt by crawling the autostarts again instead of being

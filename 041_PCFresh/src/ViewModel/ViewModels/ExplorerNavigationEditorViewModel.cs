@@ -65,18 +65,18 @@ namespace PCFresh.ViewModel.ViewModels
             // Folder, drive and special entries are merged into one list; a category that returns
             // null is skipped.
             List<IExplorerEntry> entries = new List<IExplorerEntry>();
-            List<IExplorerEntry> cur = controller.GetCurrentSidebarEntries(ExplorerCategory.Folder);
+            List<IExplorerEntry> cur = controller.GetCurrentSidebarEntries(ExplorerCategory.Favourites);
             if (cur != null)
             {
 
                 entries.AddRange(cur);
             }
-            List<IExplorerEntry> curv = controller.GetCurrentSidebarEntries(ExplorerCategory.Drive);
+            List<IExplorerEntry> curv = controller.GetCurrentSidebarEntries(ExplorerCategory.CloudProvider);
             if (curv != null)
             {
                 entries.AddRange(curv);
             }
-            List<IExplorerEntry> curv2 = controller.GetCurrentSidebarEntries(ExplorerCategory.Special);
+            List<IExplorerEntry> curv2 = controller.GetCurrentSidebarEntries(ExplorerCategory.GroupFolder);
             if (curv2 != null)
             {
                 entries.AddRange(curv2);
@@ -86,9 +86,9 @@ namespace PCFresh.ViewModel.ViewModels
             List<IExplorerCandidate> cad = new List<IExplorerCandidate>();
             // Unlike the entry queries, these results are not null-checked, so a null candidate
             // list throws here.
-            cad.AddRange(controller.GetSideBarCandidates(ExplorerCategory.Folder));
-            cad.AddRange(controller.GetSideBarCandidates(ExplorerCategory.Drive));
-            cad.AddRange(controller.GetSideBarCandidates(ExplorerCategory.Special));
+            cad.AddRange(controller.GetSideBarCandidates(ExplorerCategory.Favourites));
+            cad.AddRange(controller.GetSideBarCandidates(ExplorerCategory.CloudProvider));
+            cad.AddRange(controller.GetSideBarCandidates(ExplorerCategory.GroupFolder));
             PickCollection = new ObservableCollection<IExplorerCandidate>(cad);
             CandidateCollectionView = CollectionViewSource.GetDefaultView(PickCollection);
             // Candidates already present in the sidebar are hidden by the filter rather than

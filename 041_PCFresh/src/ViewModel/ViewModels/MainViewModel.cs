@@ -82,9 +82,9 @@ namespace PCFresh.ViewModel.ViewModels
             }
         }
 
-        public void InvokeViewChanged(View view, bool fullscreen, object parameter)
+        public void InvokeViewChanged(View view, bool fullscreen = false, object specifiedModel = null)
         {
-            ViewChanged?.Invoke(view, fullscreen, parameter);
+            ViewChanged?.Invoke(view, fullscreen, specifiedModel);
         }
     }
 }

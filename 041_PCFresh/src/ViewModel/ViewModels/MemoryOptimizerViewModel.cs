@@ -163,7 +163,7 @@ namespace PCFresh.ViewModel.ViewModels
             LineSeries.MarkerSize = 3;
             LineSeries.MarkerType = MarkerType.Star;
             LineSeries.CanTrackerInterpolatePoints = false;
-            LineSeries.Smooth = false;
+            LineSeries.InterpolationAlgorithm = null;
             OxyColor axisColor = OxyColor.FromRgb(39, 172, 255);
             LineSeries.Color = axisColor;
             LineSeries.Points.Add(new DataPoint(xValue, CalculateConsumption()));

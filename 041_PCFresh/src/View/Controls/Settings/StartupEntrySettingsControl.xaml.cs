@@ -1,6 +1,3 @@
-using AbBackupManager.Managers;
-using AbBackupManager.Models;
-using AutostartManager;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -18,7 +18,7 @@ namespace PCFresh.ViewModel.Converter.AdjustmentConverter
             // below.
             if (value.GetType() == typeof(AdjustmentSimpleEntry))
             {
-                if (((AdjustmentSimpleEntry)value).InteractionBehaviour == AdjustmentsManager.Model.Enum.InteractionBehaviour.Button && ((string)parameter).Equals("Button"))
+                if (((AdjustmentSimpleEntry)value).InteractionBehaviour == AdjustmentsManager.Model.Enum.InteractionBehaviour.ClickButton && ((string)parameter).Equals("Button"))
                 {
                     return Visibility.Visible;
                 }
@@ -30,14 +30,14 @@ namespace PCFresh.ViewModel.Converter.AdjustmentConverter
 
                 // Only simple entries can show a combobox; multi and combined entries never match
                 // "Combobox".
-                if (((AdjustmentSimpleEntry)value).InteractionBehaviour == AdjustmentsManager.Model.Enum.InteractionBehaviour.Combobox && ((string)parameter).Equals("Combobox"))
+                if (((AdjustmentSimpleEntry)value).InteractionBehaviour == AdjustmentsManager.Model.Enum.InteractionBehaviour.ComboBox && ((string)parameter).Equals("Combobox"))
                 {
                     return Visibility.Visible;
                 }
             }
             else if (value.GetType() == typeof(AdjustmentMultiEntry))
             {
-                if (((AdjustmentMultiEntry)value).InteractionBehaviour == AdjustmentsManager.Model.Enum.InteractionBehaviour.Button && ((string)parameter).Equals("Button"))
+                if (((AdjustmentMultiEntry)value).InteractionBehaviour == AdjustmentsManager.Model.Enum.InteractionBehaviour.ClickButton && ((string)parameter).Equals("Button"))
                 {
                     return Visibility.Visible;
                 }
@@ -49,7 +49,7 @@ namespace PCFresh.ViewModel.Converter.AdjustmentConverter
             }
             else if (value.GetType() == typeof(AdjustmentCombinedEntry))
             {
-                if (((AdjustmentCombinedEntry)value).InteractionBehaviour == AdjustmentsManager.Model.Enum.InteractionBehaviour.Button && ((string)parameter).Equals("Button"))
+                if (((AdjustmentCombinedEntry)value).InteractionBehaviour == AdjustmentsManager.Model.Enum.InteractionBehaviour.ClickButton && ((string)parameter).Equals("Button"))
                 {
                     return Visibility.Visible;
                 }

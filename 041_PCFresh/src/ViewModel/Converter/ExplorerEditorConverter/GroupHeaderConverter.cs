@@ -17,13 +17,13 @@ namespace PCFresh.ViewModel.Converter.ExplorerEditorConverter
             {
                 switch ((ExplorerCategory)value)
                 {
-                    case ExplorerCategory.CLOUDSERVICES:
+                    case ExplorerCategory.CloudProvider:
                         // Uses the indexer, not FindResource, so a missing key yields null instead
                         // of throwing. It also looks only in the application resources.
                         return (string)App.Current.Resources["PCFresh.MinitoolsView.ExplorerEditor.Category.CloudServices"];
-                    case ExplorerCategory.FAVORITES:
+                    case ExplorerCategory.Favourites:
                         return (string)App.Current.Resources["PCFresh.MinitoolsView.ExplorerEditor.Category.Favorites"];
-                    case ExplorerCategory.GROUPFOLDER:
+                    case ExplorerCategory.GroupFolder:
                         return (string)App.Current.Resources["PCFresh.MinitoolsView.ExplorerEditor.Category.GroupFolder"];
                     // Categories without their own header are grouped under Others.
                     default:

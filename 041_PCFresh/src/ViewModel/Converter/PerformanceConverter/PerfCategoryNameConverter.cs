@@ -21,17 +21,17 @@ namespace PCFresh.ViewModel.Converter.PerformanceConverter
             var perf = (PerformanceCategory)Enum.Parse(typeof(PerformanceCategory), val);
             switch (perf)
             {
-                case PerformanceCategory.SYSTEM:
+                case PerformanceCategory.System:
                     return Application.Current.FindResource("PCFresh.PerformanceView.PerformanceCategory.System");
-                case PerformanceCategory.SYSTEM_START:
+                case PerformanceCategory.SystemStart:
                     return Application.Current.FindResource("PCFresh.PerformanceView.PerformanceCategory.SystemStart");
-                case PerformanceCategory.MEMORY:
+                case PerformanceCategory.Memory:
                     return Application.Current.FindResource("PCFresh.PerformanceView.PerformanceCategory.Memory");
-                case PerformanceCategory.NETWORK:
+                case PerformanceCategory.Network:
                     return Application.Current.FindResource("PCFresh.PerformanceView.PerformanceCategory.Network");
                 case PerformanceCategory.NTFS:
                     return Application.Current.FindResource("PCFresh.PerformanceView.PerformanceCategory.NTFS");
-                case PerformanceCategory.VISUALISATION:
+                case PerformanceCategory.Visualization:
                     return Application.Current.FindResource("PCFresh.PerformanceView.PerformanceCategory.Visualisation");
                 // Members without a label get the unlocalized "Unknown".
                 default:

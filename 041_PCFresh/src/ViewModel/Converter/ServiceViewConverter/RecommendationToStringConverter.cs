@@ -46,7 +46,7 @@ namespace PCFresh.ViewModel.Converter.ServiceViewConverter
                 {
                     // Only REDUCE suggestions get an autostart text; any other suggestion ends at
                     // the no-recommendation text.
-                    if (((AutostartRecommendation)value).ActionScope.ActionSuggestion == RecommendationSuggestion.REDUCE)
+                    if (((AutostartRecommendation)value).ActionScope.ActionSuggestion == RecommendationSuggestion.Delete)
                     {
                         if (((AutostartRecommendation)value).ActionScope.Reason.Equals(AutostartReasons.AUTOSTART_DUPLICATE))
                         {

@@ -7,7 +7,6 @@ using System.ComponentModel;
 using AbCommons.Commands;
 using System.Windows.Threading;
 using AbServiceManager.Model;
-using AbServiceManager.WindowsServiceController;
 using AbDefault;
 using RecommendationProvider;
 using RecommendationProvider.Model;
@@ -78,16 +77,15 @@ namespace PCFresh.ViewModel.ViewModels.Controls.LiveTiles
                 // Matches a service by exact name; First throws if no service of that name is in
                 // the last scan.
                 WindowsService service = WindowsServices.Where(s => s.Name == rec.Name).First();
-                service.changeStartMode(((ServiceRecommendation)rec).StartTypeSuggestion);
-
                 BackupEntry entry = new BackupEntry();
                 entry.Name = service.Name;
-                // The description and old value read StartMode after changeStartMode, so they hold
-                // whatever the service object reports after the change.
-                entry.Description = Application.Current.FindResource("PCFresh.ServiceView.LiveTile.ChangeFrom") + service.StartMode + Application.Current.FindResource("PCFresh.ServiceView.LiveTile.To") + ((ServiceRecommendation)rec).StartTypeSuggestion.ToString();
+                // The description and old value read StartMode before changeStartMode, so they hold
+                // the mode the backup restores.
+                entry.Description = (string)Application.Current.FindResource("PCFresh.ServiceView.LiveTile.ChangeFrom") + service.StartMode + Application.Current.FindResource("PCFresh.ServiceView.LiveTile.To") + ((ServiceRecommendation)rec).StartTypeSuggestion.ToString();
                 entry.OldValue = new object[] { service.StartMode.ToString() };
                 entry.NewValue = new object[] { ((ServiceRecommendation)rec).StartTypeSuggestion.ToString() };
                 entry.Type = BackupTargetType.Service;
+                service.changeStartMode(((ServiceRecommendation)rec).StartTypeSuggestion);
                 Backups.Add(entry);
             }
 

@@ -1,0 +1,31 @@
+namespace PCFresh.Properties
+{
+    /// <summary>
+    /// What the program says of itself (AppInformationFactory reads these properties) and where the
+    /// activation dialog checks its code: CBCodeURL + code answers "true" for a valid code.
+    /// </summary>
+    internal sealed class Settings : global::System.Configuration.ApplicationSettingsBase
+    {
+        public static Settings Default { get; } = (Settings)Synchronized(new Settings());
+
+        [global::System.Configuration.ApplicationScopedSetting]
+        [global::System.Configuration.DefaultSettingValue("PCFresh")]
+        public string AppName => (string)this["AppName"];
+
+        [global::System.Configuration.ApplicationScopedSetting]
+        [global::System.Configuration.DefaultSettingValue("PCFresh")]
+        public string Title => (string)this["Title"];
+
+        [global::System.Configuration.ApplicationScopedSetting]
+        [global::System.Configuration.DefaultSettingValue("Obrotia")]
+        public string CompanyName => (string)this["CompanyName"];
+
+        [global::System.Configuration.ApplicationScopedSetting]
+        [global::System.Configuration.DefaultSettingValue("1.0")]
+        public double Version => (double)this["Version"];
+
+        [global::System.Configuration.ApplicationScopedSetting]
+        [global::System.Configuration.DefaultSettingValue("http://127.0.0.1:8790/")]
+        public string CBCodeURL => (string)this["CBCodeURL"];
+    }
+}
