@@ -1,19 +1,13 @@
 using System;
 using System.IO;
 using System.Windows;
-using AbApi.Events.EventArgs;
 using AbCommons.Factories;
 using AbCommons.Helper;
-using AbCommons.Interfaces;
-using AbCommons.Manager;
 using AbCommons.Models;
 using AbDefault;
-using AbGui.Elements;
 using AbLanguage.Model;
 using AbLog;
-using AbLog.Manager;
 using PrinoTia;
-using PrinoTia.Events.EventArgs;
 using BeatStar.Gui.Helper;
 using BeatStar.Gui.Model;
 using BeatStar.Gui.ViewModel.ViewModels.ContentViewModels;
@@ -56,7 +50,7 @@ namespace BeatStar.Gui
 			// they always decide purpose and features.
 			var appInformation =
 				EvaluateCompilerFeatureFlags(
-					AppInformationFactory.Create(Properties.Settings.Default.Properties, null));
+					AppInformationFactory.Create(BeatStar.Gui.Properties.Settings.Default.Properties, null));
 			return appInformation;
 		}
 

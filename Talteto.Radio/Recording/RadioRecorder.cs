@@ -55,7 +55,7 @@ namespace Talteto.Radio.Recording
                 }
                 var folder = string.IsNullOrWhiteSpace(TempFolder) ? Path.GetTempPath() : TempFolder;
                 Directory.CreateDirectory(folder);
-                var name = new string((station.Name ?? "Radio").Select(c => Path.GetInvalidFileNameChars().Contains(c) ? '_' : c).ToArray());
+                var name = new string((station.Name ?? "Radio").Select(c => Path.GetInvalidFileNameChars().Concat("<>:\"/\\|?*").Contains(c) ? '_' : c).ToArray());
                 _file = new FileStream(Path.Combine(folder, $"{name} {DateTime.Now:yyyy-MM-dd HH-mm-ss}.mp3"), FileMode.Create, FileAccess.Write);
                 _station = station;
                 _written = 0;

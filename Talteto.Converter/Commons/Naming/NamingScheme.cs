@@ -8,7 +8,8 @@ using Talteto.Core.Commons.Models;
 namespace Talteto.Converter.Commons.Naming
 {
     /// <summary>
-    /// How converted songs are named, by its features.
+    /// How converted songs are named, by its features. Characters that Windows does not allow in file names
+    /// become "_", on every system.
     /// </summary>
     public class NamingScheme
     {
@@ -28,7 +29,7 @@ namespace Talteto.Converter.Commons.Naming
         public List<NamingFeaturesFlags> Features { get; }
 
         /// <summary>
-        /// The file name without extension; characters a file name can't hold become "_".
+        /// The file name without extension.
         /// </summary>
         public string GetFileName(Song song)
         {
@@ -46,7 +47,7 @@ namespace Talteto.Converter.Commons.Naming
             var name = artist.Length == 0 ? title
                 : title.Length == 0 ? artist
                 : Features.Contains(NamingFeaturesFlags.ArtistBeforeTitle) ? $"{artist} - {title}" : $"{title} - {artist}";
-            var invalid = Path.GetInvalidFileNameChars();
+            var invalid = Path.GetInvalidFileNameChars().Concat("<>:\"/\\|?*").ToArray();
             name = new string(name.Select(c => invalid.Contains(c) ? '_' : c).ToArray());
             return name.Length == 0 ? Guid.NewGuid().ToString() : name;
         }

@@ -45,6 +45,8 @@ namespace BeatStar.Gui.View.Views
 		/// <param name="e"></param>
 		private void Grid_Loaded(object sender, RoutedEventArgs e)
 		{
+			// The slide-in panel hides its content until it is made the current slide.
+			Stations.SetCurrentSlide(Stations.Children[0]);
 			_appInformation = AbstractApplication.AppInformation;
 			// Without application information, the view stays without a DataContext and does no
 			// station loading.

@@ -1,8 +1,6 @@
 using AbCommons.Collections;
-using AbCommons.Decorators;
 using AbCommons.ViewModels;
 using AbDefault;
-using AbLanguage.Languages;
 using AbLog.Interfaces;
 using Ookii.Dialogs.Wpf;
 using System;
@@ -16,7 +14,6 @@ using BeatStar.Gui.Interfaces;
 using BeatStar.Gui.Patterns;
 using BeatStar.Gui.Patterns.Interfaces;
 using BeatStar.Gui.Services.Interfaces;
-using BeatStar.Gui.ViewModel.Models;
 using Talteto.Converter;
 using Talteto.Converter.Commons.Delegates;
 using Talteto.Converter.Commons.Interfaces;
@@ -28,7 +25,6 @@ using Talteto.Core.Player;
 using Talteto.Core.Player.Delegates;
 using Talteto.Core.Storage;
 using Talteto.Core.Library;
-using Talteto.Core.Library.Extension;
 using Talteto.Radio.Commons.Models;
 using Talteto.Radio.Indexing;
 using Talteto.Radio.Playback;
@@ -36,7 +32,6 @@ using Talteto.Radio.Playback.Enums;
 using Talteto.Radio.Playback.Interfaces;
 using Talteto.Radio.Recording;
 using Talteto.Radio.Recording.Interfaces;
-using Talteto.Radio.Tags.Json;
 using BeatStar.Gui.Helper;
 
 namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels

@@ -1,11 +1,9 @@
 using AbCommons.Collections;
 using AbCommons.Commands;
-using AbCommons.Decorators;
 using AbCommons.Helper;
 using AbCommons.ViewModels;
 using AbDefault;
 using AbDefault.ViewModel.ViewModels.Settings;
-using AbLanguage.Languages;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,14 +21,10 @@ using BeatStar.Gui.Interfaces;
 using BeatStar.Gui.Patterns.Interfaces;
 using MessageBox = System.Windows.MessageBox;
 using Talteto.Converter.Commons;
-using OpenFileDialog = Ookii.Dialogs.Wpf.VistaOpenFileDialog;
 using FolderBrowserDialog = Ookii.Dialogs.Wpf.VistaFolderBrowserDialog;
-using BeatStar.Gui.Webserver;
-using AbApi.Webserver.Utils;
 using AbApi.Interfaces;
 using BeatStar.Gui.Patterns;
 using Settings = BeatStar.Gui.Model.Settings;
-using Storage = Talteto.Core.Storage.Storage;
 
 namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels
 {

@@ -238,6 +238,7 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels
             CustomStationsCommand = new RelayCommand(CustomStations);
             _mediator.Register(MediatorToken.StationDisconnected, StationDisconnected);
             _mediator.Register(MediatorToken.StationConnected, StationConnected);
+            _mediator.Register(MediatorToken.FavouritesChanged, FavouritesChanged);
             SetGenreListView(null);
         }
 
