@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using AbGui;
-using AbGui.Commands;
+using AbCommons.Commands;
 using AbCommons.Collections;
 using AbSettings;
 using AbSettings.Properties;
@@ -17,6 +17,7 @@ using TTCommons.Utils;
 using Timer = System.Threading.Timer;
 using TTBackgroundGuard.Watcher;
 using AbSettingsKeeper;
+using H.NotifyIcon;
 
 namespace TTBackgroundGuard
 {
@@ -132,7 +133,9 @@ namespace TTBackgroundGuard
                 
             // Throws when AppName or AppVersion is empty, so no watcher is started then.
             InitApp();
-            var notifyIcon = FindResource("NotifyIcon");
+            var notifyIcon = (TaskbarIcon)FindResource("NotifyIcon");
+            // A tray icon kept as a resource is only created when asked to.
+            notifyIcon.ForceCreate(false);
             StartWatcher();
         }
 
@@ -223,7 +226,7 @@ namespace TTBackgroundGuard
             get
             {
                 if (_closeCommand == null)
-                    return _closeCommand = new DelegateCommand(o =>
+                    return _closeCommand = new RelayCommand(o =>
                     {
                         ForceQuitNow();
                     });
@@ -238,7 +241,7 @@ namespace TTBackgroundGuard
             get
             {
                 if (_openMainWindow == null)
-                    return _openMainWindow = new DelegateCommand(o =>
+                    return _openMainWindow = new RelayCommand(o =>
                     {
                         ProcessStartInfo psi = new ProcessStartInfo(Path.Combine(G.GetAppDirectory(), G.S.AppName + ".exe"));
                         Process.Start(psi);
@@ -255,7 +258,7 @@ namespace TTBackgroundGuard
             get
             {
                 if (_resetCommand == null)
-                    return _resetCommand = new DelegateCommand(o =>
+                    return _resetCommand = new RelayCommand(o =>
                     {
                         // Deletes every stored "ignore this notification" choice so all balloons
                         // can show again.

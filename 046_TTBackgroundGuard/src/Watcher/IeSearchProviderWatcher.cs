@@ -68,10 +68,10 @@ namespace TTBackgroundGuard.Watcher
 
         private void KeyValueChanged(object sender, RegistryMonitor.RegChangedEventArgs eventArgs)
         {
-            // The event's RegKey must equal one of the _regKeys strings, or the dictionary lookup
+            // The event's KeyName must equal one of the _regKeys strings, or the dictionary lookup
             // throws.
-            List<string> currentSearchProvider = readSearchProvider(RegistryHelper.OpenRegKey(eventArgs.RegKey, false));
-            string regEventArgsRegKey = eventArgs.RegKey;
+            List<string> currentSearchProvider = readSearchProvider(RegistryHelper.OpenRegKey(eventArgs.KeyName, false));
+            string regEventArgsRegKey = eventArgs.KeyName;
             // The snapshot is never updated here, so a provider kept by the user is reported again
             // on every later subkey change.
             var newSearchProviders = currentSearchProvider.Except(_searchProvider[regEventArgsRegKey]).ToList();

@@ -1,0 +1,10 @@
+namespace TTCommons
+{
+    public enum BrowserType
+    {
+        Chrome,
+        Firefox,
+        InternetExplorer,
+        ChromeShortcut
+    }
+}
