@@ -6,7 +6,7 @@ namespace AbGui
 {
     /// <summary>
     /// Keeps one instance of a program: a second start signals the first one, which brings its main window
-    /// forward, and ends itself.
+    /// forward, and ends there, before the rest of its start-up runs.
     /// </summary>
     public static class WpfSingleInstance
     {
@@ -20,8 +20,7 @@ namespace AbGui
             if (!createdNew)
             {
                 signal.Set();
-                application.Shutdown();
-                return;
+                Environment.Exit(0);
             }
             ThreadPool.RegisterWaitForSingleObject(signal, (state, timedOut) => application.Dispatcher.BeginInvoke(new Action(() =>
             {
