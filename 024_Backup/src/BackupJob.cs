@@ -176,7 +176,7 @@ namespace Backup
 
                     var known = new Dictionary<string, ApiFile>(StringComparer.OrdinalIgnoreCase);
                     foreach (ApiFile file in previous) known[Normalize(file.Path)] = file;
-                    var changed = new List<BackupFile>();
+                    var changed = new List<KeyValuePair<BackupFile, ApiFile>>();
                     foreach (string file in files)
                     {
                         BackupFile backupFile;
@@ -189,11 +189,10 @@ namespace Backup
                             continue; // gone since it was found
                         }
                         ApiFile old;
-                        if (!known.TryGetValue(file, out old) || old.LastWriteTimeUtc < backupFile.LastWriteTimeUtc)
-                            changed.Add(backupFile);
+                        known.TryGetValue(file, out old);
+                        if (old == null || old.LastWriteTimeUtc < backupFile.LastWriteTimeUtc)
+                            changed.Add(new KeyValuePair<BackupFile, ApiFile>(backupFile, old));
                     }
-                    var current = new HashSet<string>(files, StringComparer.OrdinalIgnoreCase);
-                    backuper.Index.DeleteFiles(previous.Where(f => !current.Contains(Normalize(f.Path))).ToList());
 
                     var status = new StatusHandler(TimeSpan.FromSeconds(1));
                     StatusHandler.StatusEventHandler progress = (sender, value, count) =>
@@ -202,10 +201,16 @@ namespace Backup
                     };
                     status.Begin += progress;
                     status.Update += progress;
-                    backuper.AddFiles(changed.ToArray(), status);
+                    backuper.AddFiles(changed.Select(item => item.Key).ToArray(), status);
                     ThrowIfCanceled();
-
                     if (backuper.NotBackuped.Count > 0) BackupLockedFiles(backuper);
+
+                    // In this part, files that are gone and the versions that a new one replaced are marked
+                    // deleted, so the newest state lists each file once; earlier parts still list them.
+                    var current = new HashSet<string>(files, StringComparer.OrdinalIgnoreCase);
+                    var deleted = previous.Where(f => !current.Contains(Normalize(f.Path))).ToList();
+                    deleted.AddRange(changed.Where(item => item.Value != null && item.Key.Id != 0).Select(item => item.Value));
+                    backuper.Index.DeleteFiles(deleted);
                     if (ClosingBackup != null) ClosingBackup(this);
                 }
                 finally
