@@ -167,7 +167,7 @@ namespace GreetingCardMaker.Utils
                 case "Normal":
                     textbox.FontWeight = System.Windows.FontWeights.Normal;
                     break;
-                case "Underline":
+                case "Bold":
                     textbox.FontWeight = System.Windows.FontWeights.Bold;
                     break;
             }

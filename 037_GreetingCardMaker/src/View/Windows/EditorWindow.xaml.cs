@@ -2234,6 +2234,7 @@ namespace GreetingCardMaker.View.Windows
                             var cv = TypeDescriptor.GetConverter(typeof(FontFamily));
                             txz.FontFamily = cv.ConvertToString(textBox.FontFamily);
                             txz.FontStyle = textBox.FontStyle.ToString();
+                            txz.TextDecoration = textBox.TextDecorations == TextDecorations.Underline ? TextFieldTextDecoration.Underline.ToString() : TextFieldTextDecoration.Normal.ToString();
                             List_TextField.Add(txz);
                             break;
 
@@ -2396,6 +2397,7 @@ namespace GreetingCardMaker.View.Windows
                             var cv = TypeDescriptor.GetConverter(typeof(FontFamily));
                             txz.FontFamily = cv.ConvertToString(textBox.FontFamily);
                             txz.FontStyle = textBox.FontStyle.ToString();
+                            txz.TextDecoration = textBox.TextDecorations == TextDecorations.Underline ? TextFieldTextDecoration.Underline.ToString() : TextFieldTextDecoration.Normal.ToString();
                             List_TextField.Add(txz);
                             break;
 

@@ -2,6 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
+using AbDefault;
+using AbDefault.ViewModel.ViewModels.Settings;
 using GreetingCardMaker.Utils;
 using System;
 using System.Windows;
@@ -25,6 +27,7 @@ namespace GreetingCardMaker.View.Windows
         public SettingsWindow()
         {
             InitializeComponent();
+            DataContext = new SettingsViewModelBase(AbstractApplication.AppInformation, AbstractApplication.Settings, AbstractApplication.Log, AbstractApplication.Language, null);
             isopen = true;
             Handle = this;
         }
