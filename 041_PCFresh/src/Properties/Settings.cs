@@ -25,7 +25,7 @@ namespace PCFresh.Properties
         public double Version => (double)this["Version"];
 
         [global::System.Configuration.ApplicationScopedSetting]
-        [global::System.Configuration.DefaultSettingValue("http://127.0.0.1:8790/")]
+        [global::System.Configuration.DefaultSettingValue("https://api.vendor.example/cobireg/index.php?type=win&app=PCFresh&code=")]
         public string CBCodeURL => (string)this["CBCodeURL"];
     }
 }
