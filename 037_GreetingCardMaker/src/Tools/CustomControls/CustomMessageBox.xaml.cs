@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using AbDefault;
@@ -10,6 +11,15 @@ namespace GreetingCardMaker.Tools.CustomControls
     /// </summary>
     public partial class CustomMessageBox
     {
+        /// <summary>
+        /// The text keys of the buttons; named here because Ok, Cancel and Yes share their values with Button1 to Button3.
+        /// </summary>
+        private static readonly Dictionary<EnumDialogResults, string> ButtonKeys = new Dictionary<EnumDialogResults, string>
+        {
+            { EnumDialogResults.Ok, "Ok" }, { EnumDialogResults.Cancel, "Cancel" }, { EnumDialogResults.Yes, "Yes" },
+            { EnumDialogResults.No, "No" }, { EnumDialogResults.Save, "Save" }, { EnumDialogResults.DontSave, "DontSave" }
+        };
+
         public CustomMessageBox()
         {
             InitializeComponent();
@@ -64,7 +74,7 @@ namespace GreetingCardMaker.Tools.CustomControls
             {
                 var button = new Button
                 {
-                    Content = AbstractApplication.Language.GetTranslation("HappyCard", "GreetingCardMaker.Buttons." + result),
+                    Content = AbstractApplication.Language.GetTranslation("HappyCard", "GreetingCardMaker.Buttons." + ButtonKeys[result]),
                     MinWidth = 80,
                     Margin = new Thickness(6, 0, 0, 0),
                     IsCancel = result == EnumDialogResults.Cancel
