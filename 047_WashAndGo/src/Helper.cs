@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Windows;
 using System.Threading;
 using System.Windows.Controls;
-using Forms = System.Windows.Forms;
 using System.IO;
 using System.Xml.Serialization;
 using GuiUtils;
@@ -152,7 +151,7 @@ namespace WashAndGo
             // Old logs are rotated before log4net opens the new file, so the current log isn't
             // compressed while it is in use.
             LogCompress.CompressAndCleanup(3, App.Settings.ApplicationName);
-            String filename = System.IO.Path.Combine(AbCommons.Helper.ApplicationHelper.GetApplicationLocalAppDataPath(appInfo), "WashAndGo.log");
+            String filename = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Obrotia", App.Settings.ApplicationName, "log", "WashAndGo.log");
             // This has to be set before Configure. The XML config can then use WAGLogName as the
             // log file path.
             log4net.GlobalContext.Properties["WAGLogName"] = filename;
@@ -179,8 +178,7 @@ namespace WashAndGo
         public static void CompressAndCleanup(int maxNo, string progName)
         {
             DateTime dtstart = DateTime.Now;
-            // This path is built separately from the one InitLogging writes to, so it only affects
-            // logs that actually live under this folder.
+            // The folder InitLogging writes the log to.
             String dirname = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Obrotia\\" + progName + "\\log\\";
             string logname = progName + ".log.";
             var logDir = new DirectoryInfo(dirname);
@@ -375,10 +373,10 @@ namespace WashAndGo
             App.MainViewModel.TraceSize = m_search.SizeOfAllTracesThatWillBeDeletedPermanently.ToString("N0", System.Globalization.CultureInfo.CurrentCulture);
 
 
-            // Falls back to LoadingDataSearch while no action is running yet, so the view always
+            // Falls back to INITIALIZE while no action is running yet, so the view always
             // has a step to show.
             if (App.MainViewModel.CurrentAction == null)
-                App.MainViewModel.CurrentAction = ActionStep.LoadingDataSearch;
+                App.MainViewModel.CurrentAction = ActionStep.INITIALIZE;
 
 
             var detailstring = m_search.CurrentFilesystemOrRegistrySearchLocation;
@@ -449,9 +447,9 @@ namespace WashAndGo
             {
                 throw new ArgumentNullException("assemblyName");
             }
-            string assemblyPath    = Path.Combine(Forms.Application.StartupPath, assemblyName);
-            string assembly32Path  = Path.Combine(Forms.Application.StartupPath, ASSEMBLY32_SUBDIR, assemblyName);
-            string assembly64Path  = Path.Combine(Forms.Application.StartupPath, ASSEMBLY64_SUBDIR, assemblyName);
+            string assemblyPath    = Path.Combine(System.Windows.Forms.Application.StartupPath, assemblyName);
+            string assembly32Path  = Path.Combine(System.Windows.Forms.Application.StartupPath, ASSEMBLY32_SUBDIR, assemblyName);
+            string assembly64Path  = Path.Combine(System.Windows.Forms.Application.StartupPath, ASSEMBLY64_SUBDIR, assemblyName);
             // Chosen by the bitness of the process, not of the OS. A 32-bit process on 64-bit
             // Windows gets the x86 copy.
             string targetAssemblyPath = Environment.Is64BitProcess ? assembly64Path : assembly32Path; 

@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 using WashAndGo.Api;
 using WashAndGo.Api.Results.ResultTree;
 using WashAndGo.Dialog;
-using WashAndGo.Model.Settings;
+using static WashAndGo.Model.Settings;
 using Main = WashAndGo.Forms.Cleaner.Main;
 using NmGui.WebApi;
 using OutlookCleaner;
@@ -47,11 +47,6 @@ namespace WashAndGo
 
         private System.Windows.Forms.MenuItem m_menuClose = new System.Windows.Forms.MenuItem() { Text = "Schließen" };
         private bool m_close = false;
-        private Item m_overviewMenuItem;
-        private Item m_cleaningMenuItem;
-        private Item m_automationMenuItem;
-        private Item m_backupcenterMenuItem;
-        private Item m_toolsMenuItem;
         private bool windowSizeInitiated;
 
         // Initialize all WindowsForms items
@@ -64,6 +59,7 @@ namespace WashAndGo
             // this instance through Handle.
             Handle = this;
             InitializeComponent();
+            m_automation.DataContext = App.SettingsVM;
             Title = App.APPLICATION_NAME;
 
             // initialize tray Icon (right down menu with systemtray-items)
@@ -171,22 +167,35 @@ namespace WashAndGo
 
         public void GoToOverview()
         {
+            MainTabControl.SelectedIndex = 0;
         }
 
         public void GoToCleaning()
         {
+            MainTabControl.SelectedIndex = 0;
         }
 
         public void GoToAutomation()
         {
+            MainTabControl.SelectedIndex = 1;
         }
 
+        /// <summary>
+        /// Lists the protocols of the cleanings kept in the backup folder.
+        /// </summary>
         public void GoToBackupCenter()
         {
+            var backups = new StackPanel();
+            foreach (CleanProtocol protocol in CleanProtocol.LoadAll(App.Settings.BackupFolder))
+            {
+                backups.Children.Add(new Controls.Backup(protocol));
+            }
+            SwitchToDialogOnTabControl(new UserControl { Content = new ScrollViewer { Content = backups } });
         }
 
         public void GoToTools()
         {
+            SwitchToDialogOnTabControl(new Forms.Tools());
         }
 
         private void m_overview_Click(object sender, EventArgs e)
@@ -216,6 +225,7 @@ namespace WashAndGo
 
         public void m_settings_Click(object sender, EventArgs e)
         {
+            SwitchToDialogOnTabControl(new Forms.Settings());
         }
 
         /// <summary>
@@ -278,7 +288,8 @@ namespace WashAndGo
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-           new Main();
+           var main = new Main { FormSwitcher = m_mainSwitcher };
+           m_mainSwitcher.ShowForm(main);
 
             var settingsVM = App.SettingsVM;
            
@@ -465,7 +476,7 @@ namespace WashAndGo
 
                     // Ignoring temporarily only blacklists the ids in the current search instead
                     // of closing the browsers.
-                    if (action == CloseBrowser.Actions.TEMPORARILY_IGNORE_BROWSER_CLEANER)
+                    if (action == CloseBrowser.Actions.IgnoreBrowser)
                     {
                         Main.CurrentSearch.TemporaryBlacklistedIds.AddRange(ids);
                     }

@@ -3,7 +3,6 @@ using WashAndGo.Api;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Launcher = AbLauncher.Launcher;
 using MessageBox = System.Windows.MessageBox;
 
 namespace WashAndGo.Controls

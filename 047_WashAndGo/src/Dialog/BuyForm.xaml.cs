@@ -21,7 +21,7 @@ namespace WashAndGo.Dialog
 
         private void m_yes_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            Helper.CreateProcess(App.Settings.GetTranslatedString("dlg.buy.link"));
+            GuiUtils.Helper.CreateProcess(App.Settings.GetTranslatedString("dlg.buy.link"));
             Close();
         }
 

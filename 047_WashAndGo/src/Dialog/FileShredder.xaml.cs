@@ -15,7 +15,6 @@ using WashAndGo.Api;
 using System.Threading;
 using WashAndGo.Controls;
 
-using Log = AbLog.Log;
 
 namespace WashAndGo.Dialog
 {

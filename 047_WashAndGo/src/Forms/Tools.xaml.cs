@@ -57,7 +57,7 @@ namespace WashAndGo.Forms
         private void m_folderVisualizer_Click(object sender, RoutedEventArgs e)
         {
             // Starts an executable expected to sit beside the application.
-            GuiUtils.Helper.CreateProcess(AbCommons.Helper.ApplicationHelper.GetApplicationPath() + "\\FolderVisualizer.exe");
+            GuiUtils.Helper.CreateProcess(AbCommons.Helper.ApplicationPathHelper.GetApplicationPath() + "\\FolderVisualizer.exe");
         }
 
         private void m_uninstaller_Click(object sender, RoutedEventArgs e)
@@ -73,7 +73,7 @@ namespace WashAndGo.Forms
 
         private void m_fileshredder_Click(object sender, RoutedEventArgs e)
         {
-            Forms.MainWindow.SwitchToDialog(new WashAndGo.Dialog.FileShredder());
+            MainWindow.SwitchToDialog(new WashAndGo.Dialog.FileShredder());
         }
     }
 }

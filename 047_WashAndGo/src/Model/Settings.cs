@@ -63,7 +63,7 @@ namespace WashAndGo.Model
         /// </summary>
         [IgnoreDataMember]
         public string WashAndGoStartingPath { get; set; } =
-            AbLauncher.Api.GetInstallationPath(AbLauncher.Api.GenerateIdFromAppId(AbDefault.AbstractApplication.AppInformation.AppId)) + "AbLauncher.exe";
+            AbLauncher.Api.GetInstallationPath(GenerateIdFromAppId(AbDefault.AbstractApplication.AppInformation.AppId.ToString())) + "AbLauncher.exe";
 
         public bool AutoCleaningForce { get; set; } = true;
 
@@ -219,7 +219,7 @@ namespace WashAndGo.Model
             }
         }                
 
-        private Dialog.Schedule.Container.Types autoCleaningOwnTimingType { get; set; } = Dialog.Schedule.Container.Types.Weekly;
+        private Dialog.Schedule.ETypeOfContainer autoCleaningOwnTimingType { get; set; } = Dialog.Schedule.ETypeOfContainer.Weekly;
 
         public Dialog.CloseBrowser.Actions BrowserAction { get; set; }
 

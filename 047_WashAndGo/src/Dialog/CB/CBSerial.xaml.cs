@@ -84,7 +84,7 @@ namespace WashAndGo.Dialog.CB
 
         private void SaveLicense()
         {
-            var p = AbCommons.Helper.ApplicationHelper.GetApplicationLocalAppDataPath(AbDefault.AbstractApplication.AppInformation) + ".cblicense";
+            var p = AbCommons.Helper.ApplicationPathHelper.GetApplicationLocalAppDataPath(AbDefault.AbstractApplication.AppInformation) + ".cblicense";
             if (!File.Exists(p))
             {
                 var sha1 = new SHA256Managed();

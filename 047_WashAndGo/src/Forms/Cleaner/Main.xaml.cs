@@ -97,6 +97,7 @@ namespace WashAndGo.Forms.Cleaner
             {
                 ruleExceptions.DisableRuleExceptionsAfterUpdate(false);
             }
+            App.Settings.SettingsVersion = AbDefault.AbstractApplication.AppInformation.VersionString;
             // Runs on every construction, independent of first start or update.
             ruleExceptions.DisableProblematicRules();
             Clean = new RecleanEventHandler(reclean);
@@ -115,7 +116,7 @@ namespace WashAndGo.Forms.Cleaner
             // --------------------------
             // Get current program version
             // --------------------------
-            double.TryParse(AbDefault.AbstractApplication.AppInformation.Version, out var version);
+            double.TryParse(AbDefault.AbstractApplication.AppInformation.VersionString, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var version);
 
             // ------------------------
             // Get version of settings
@@ -686,7 +687,7 @@ namespace WashAndGo.Forms.Cleaner
         /// <param name="e"></param>
         private void m_restart_Click(object sender, MouseButtonEventArgs e)
         {
-            MessageBoxResult result = MessageBox.Show("LanguageStrings.Instance.RestartComputer", "", MessageBoxButton.YesNo, MessageBoxImage.Question);
+            MessageBoxResult result = MessageBox.Show(App.Settings.GetTranslatedString("msg.restart.computer"), "", MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (result == MessageBoxResult.Yes)
                 Utils.SystemRestart();
         }
@@ -790,7 +791,7 @@ namespace WashAndGo.Forms.Cleaner
                 }
                 var slowdown = 1.0;
                 int from = Math.Min(pValue, _minProgress);
-                // Guards the division when the step has no span, such as FindDriveChecks where min
+                // Guards the division when the step has no span, such as SCANNING_FOR_REGISTRY_DATA where min
                 // and max are both 99; the sleep then stays at the full interval.
                 if (_maxProgress - from != 0)
                 {
@@ -812,19 +813,19 @@ namespace WashAndGo.Forms.Cleaner
 
             switch (GetCurrentRunningAction())
             {
-                case ActionStep.LoadRulesForApplications:
+                case ActionStep.INITIALIZE:
                     _minProgress = 0;
                     _maxProgress = 2;
                     break;
-                case ActionStep.FindInstalledApps:
+                case ActionStep.SCANNING_FOR_SYSTEM_INFOS:
                     _minProgress = 2;
                     _maxProgress = 3;
                     break;
-                case ActionStep.CollectFiles:
+                case ActionStep.SCANNING_FOR_DRIVES:
                     _minProgress = 3;
                     _maxProgress = 10;
                     break;
-                case ActionStep.UpdateDiskInfo:
+                case ActionStep.READING_DISK_INFORMATION:
                     _minProgress = 10;
                     _maxProgress = 22;
                     // When the database already holds files and folders, this step is given the
@@ -836,23 +837,23 @@ namespace WashAndGo.Forms.Cleaner
                     }
 
                     break;
-                case ActionStep.MatchRules:
+                case ActionStep.SCANNING_FOR_FILES:
                     _minProgress = 70;
                     _maxProgress = 85;
                     break;
-                case ActionStep.PackRules:
+                case ActionStep.SCANNING_FOR_DIRECTORIES:
                     _minProgress = 85;
                     _maxProgress = 90;
                     break;
-                case ActionStep.AfterCheck:
+                case ActionStep.SCANNING_FOR_FILE_CONTENT:
                     _minProgress = 90;
                     _maxProgress = 98;
                     break;
-                case ActionStep.FindTraces:
+                case ActionStep.SCANNING_FOR_REGISTRY_KEYS:
                     _minProgress = 98;
                     _maxProgress = 99;
                     break;
-                case ActionStep.FindDriveChecks:
+                case ActionStep.SCANNING_FOR_REGISTRY_DATA:
                     _minProgress = 99;
                     _maxProgress = 99;
                     break;
@@ -872,7 +873,7 @@ namespace WashAndGo.Forms.Cleaner
         {
             // With no running action known yet, the first step is assumed so the bar starts in the
             // 0 to 2 range.
-            return CurrentSearch?.ActionPerformer?.NotificationMediator?._runningActions?.LastOrDefault() ?? ActionStep.LoadRulesForApplications;
+            return CurrentSearch?.ActionPerformer?.NotificationMediator?._runningActions?.LastOrDefault() ?? ActionStep.INITIALIZE;
         }
 
         private static void CheckForRunningEmailClients()
@@ -1019,7 +1020,7 @@ namespace WashAndGo.Forms.Cleaner
                     }
                     switch (action)
                     {
-                        case CloseBrowser.Actions.IgnoreClientForThisRun:
+                        case CloseBrowser.Actions.IgnoreBrowser:
                             // user want s to ignore browser
                             // temporary blacklist all browser.
                             CurrentSearch.TemporaryBlacklistedIds.AddRange(ignoreIds);

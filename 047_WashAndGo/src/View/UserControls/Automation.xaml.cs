@@ -2,12 +2,11 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using WashAndGo.Model.Settings;
+using static WashAndGo.Model.Settings;
 using WashAndGo.Model.ValueObject.Settings;
 
 using System.Diagnostics;
 
-using Microsoft.Win32.TaskScheduler;
 
 namespace WashAndGo.View.UserControls
 {
@@ -30,8 +29,24 @@ namespace WashAndGo.View.UserControls
             }
         }
 
+        /// <summary>
+        /// Selects the clicked way of cleaning; an own schedule opens its times to be set.
+        /// </summary>
         private void AutomatisationChangedEventHandler(object sender, RoutedEventArgs e)
         {
+            var item = (sender as FrameworkElement)?.DataContext as AutomatisationValueObject;
+            automatisationListbox.SelectedItem = item;
+            var daily = item as AutomatisationDailyValueObject;
+            var weekly = item as AutomatisationWeeklyValueObject;
+            if (daily == null && weekly == null)
+                return;
+            var interval = new Dialog.Schedule.Interval(daily != null ? (Dialog.Schedule.Container)daily.Schedule : weekly.Schedule);
+            if (interval.ShowDialog() != true)
+                return;
+            if (daily != null && interval.CreatedContainer is Dialog.Schedule.DailyContainer dailyContainer)
+                daily.Schedule = dailyContainer;
+            if (weekly != null && interval.CreatedContainer is Dialog.Schedule.WeeklyContainer weeklyContainer)
+                weekly.Schedule = weeklyContainer;
         }
 
         private void VisibilityChangedEventHandler(object sender, DependencyPropertyChangedEventArgs e)

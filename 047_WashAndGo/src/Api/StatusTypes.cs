@@ -1,0 +1,7 @@
+namespace WashAndGo.Api
+{
+    /// <summary>
+    /// Where a search stands.
+    /// </summary>
+    public enum StatusTypes { NotStarted, Processing, Finished }
+}
