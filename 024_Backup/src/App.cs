@@ -218,6 +218,8 @@ namespace Backup
                 Jobs = loadJobsCrypto();
             }
             catch { }
+            // A run changes its job's last run and error, which the job file keeps.
+            BackupJob.JobDone += (c, d) => SaveJobs();
 
 
 

@@ -4,8 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
+using AbApi.Models;
+using AbCommons.Enums;
 using Backup;
 using Backup.Api;
+using VelroRix;
 using DeviceNotificationService;
 using Xunit;
 
@@ -146,6 +149,33 @@ namespace BackupProgram.Tests
             };
             RunToEnd(job);
             Assert.True(job.LastException == null, job.LastException?.Message);
+        }
+
+        [Fact]
+        public void The_update_check_tells_an_update_of_the_installed_major_version_from_a_new_one()
+        {
+            using (var server = new UpdateApiServer.UpdateApiServer(0, "ObrotiaBackup=7.5=http://127.0.0.1/setup.exe"))
+            {
+                Environment.SetEnvironmentVariable(AbApiCall.UrlSetting, server.Url);
+                try
+                {
+                    ManualUpdateCheck Check(float version)
+                    {
+                        var check = new ManualUpdateCheck("ObrotiaBackup", version, LicenseTypeEnum.FULL, Settings.Language, Settings.SettingsKeeper);
+                        check.DownloadUpdateInfo();
+                        return check;
+                    }
+                    ManualUpdateCheck same = Check(7.0f), older = Check(6.0f), current = Check(7.5f);
+                    Assert.True(same.HasSettingsUpdate() && !same.HasMajorUpdate());
+                    Assert.Equal("7.5", (string)same.UpdateInfo.Data["version"]);
+                    Assert.True(older.HasMajorUpdate() && !older.HasSettingsUpdate());
+                    Assert.False(current.HasMajorUpdate() || current.HasSettingsUpdate());
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(AbApiCall.UrlSetting, null);
+                }
+            }
         }
 
         [Fact]
