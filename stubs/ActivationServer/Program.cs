@@ -1,8 +1,9 @@
 // Stand-in for the activation-code server that the programs' CBSerial dialogs ask (CBCodeURL + code):
-// it refuses every code. Start: mono ActivationServer.exe http://127.0.0.1:8790/ and point CBCodeURL there.
+// it refuses every code. Start: mono ActivationServer.exe [port=8790] and point CBCodeURL at http://127.0.0.1:port/.
 using System;
 using System.Net;
 using System.Text;
+using LoopbackServer;
 
 namespace ActivationServer
 {
@@ -10,34 +11,18 @@ namespace ActivationServer
     {
         public static void Main(string[] args)
         {
-            using (var listener = Start(args.Length > 0 ? args[0] : "http://127.0.0.1:8790/"))
+            using (var server = new LoopbackHttpServer(args.Length > 0 ? int.Parse(args[0]) : 8790, "/", Answer))
             {
-                Console.WriteLine("Refusing activation codes at " + string.Join(" ", listener.Prefixes) + "; Enter ends.");
+                Console.WriteLine("Refusing activation codes at " + server.Url + "; Enter ends.");
                 Console.ReadLine();
             }
         }
 
         /// <summary>
-        /// Listens at the prefix and answers "false" to every request.
+        /// Answers "false" to every request.
         /// </summary>
-        public static HttpListener Start(string prefix)
+        private static void Answer(HttpListenerContext context)
         {
-            var listener = new HttpListener();
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            listener.BeginGetContext(Answer, listener);
-            return listener;
-        }
-
-        private static void Answer(IAsyncResult result)
-        {
-            var listener = (HttpListener)result.AsyncState;
-            if (!listener.IsListening)
-            {
-                return;
-            }
-            HttpListenerContext context = listener.EndGetContext(result);
-            listener.BeginGetContext(Answer, listener);
             byte[] body = Encoding.UTF8.GetBytes("false");
             context.Response.ContentType = "text/plain";
             context.Response.OutputStream.Write(body, 0, body.Length);

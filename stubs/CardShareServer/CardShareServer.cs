@@ -3,7 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
+using LoopbackServer;
 using System.Security;
 using System.Text;
 using System.Threading;
@@ -18,20 +18,17 @@ namespace CardShareServer
     /// </summary>
     public class CardShareServer : IDisposable
     {
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly LoopbackHttpServer _server;
         private readonly string _folder;
 
         public CardShareServer(string folder, int port = 0)
         {
             _folder = folder;
             Directory.CreateDirectory(folder);
-            Url = "http://127.0.0.1:" + (port == 0 ? FreePort() : port) + "/";
-            _listener.Prefixes.Add(Url);
-            _listener.Start();
-            Task.Run(Serve);
+            _server = new LoopbackHttpServer(port, "/", Answer);
         }
 
-        public string Url { get; }
+        public string Url => _server.Url;
 
         /// <summary>Arguments: the port (default 8791) and the folder the cards are stored in (default ./shared-cards).</summary>
         public static void Main(string[] args)
@@ -45,44 +42,23 @@ namespace CardShareServer
 
         public void Dispose()
         {
-            _listener.Close();
+            _server.Dispose();
         }
 
-        private static int FreePort()
+        private void Answer(HttpListenerContext context)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        private async Task Serve()
-        {
-            while (_listener.IsListening)
+            using (HttpListenerResponse response = context.Response)
             {
-                HttpListenerContext context;
-                try
+                if (context.Request.HttpMethod == "GET")
                 {
-                    context = await _listener.GetContextAsync().ConfigureAwait(false);
+                    ServeFile(context.Request, response);
                 }
-                catch (Exception)
+                else
                 {
-                    return;
-                }
-                using (HttpListenerResponse response = context.Response)
-                {
-                    if (context.Request.HttpMethod == "GET")
-                    {
-                        ServeFile(context.Request, response);
-                    }
-                    else
-                    {
-                        string answer = Store(context.Request);
-                        byte[] body = Encoding.UTF8.GetBytes(answer);
-                        response.ContentType = "text/xml; charset=utf-8";
-                        response.OutputStream.Write(body, 0, body.Length);
-                    }
+                    string answer = Store(context.Request);
+                    byte[] body = Encoding.UTF8.GetBytes(answer);
+                    response.ContentType = "text/xml; charset=utf-8";
+                    response.OutputStream.Write(body, 0, body.Length);
                 }
             }
         }

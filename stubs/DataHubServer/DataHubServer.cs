@@ -3,7 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
+using LoopbackServer;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -20,29 +20,19 @@ namespace DataHubServer
     /// </summary>
     public sealed class DataHubServer : IDisposable
     {
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly LoopbackHttpServer _server;
         private readonly string _catalogueFile;
 
         public DataHubServer(string catalogueFile, int port = 0)
         {
             _catalogueFile = catalogueFile;
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            BaseUrl = "http://127.0.0.1:" + port + "/v1/";
-            _listener.Prefixes.Add(BaseUrl);
-            _listener.Start();
-            Task.Run(() => Serve());
+            _server = new LoopbackHttpServer(port, "/v1/", Answer);
         }
 
         /// <summary>
         /// The address to give the agent in its VELRORIX_DATAHUB_URL setting.
         /// </summary>
-        public string BaseUrl { get; }
+        public string BaseUrl => _server.Url;
 
         public static void Main(string[] args)
         {
@@ -60,33 +50,21 @@ namespace DataHubServer
 
         public void Dispose()
         {
-            _listener.Close();
+            _server.Dispose();
         }
 
-        private void Serve()
+        private void Answer(HttpListenerContext context)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                HttpListenerRequest request = context.Request;
-                string resource = request.Url.AbsolutePath.Substring(new Uri(BaseUrl).AbsolutePath.Length);
-                JObject answer = resource == "products" && request.HttpMethod == "GET"
-                    ? Products(request.QueryString["category_type"], request.QueryString["per_page"], request.QueryString["page"])
-                    : SignIn.Answer(resource);
-                context.Response.StatusCode = answer == null ? 404 : 200;
-                context.Response.ContentType = "application/json";
-                byte[] body = Encoding.UTF8.GetBytes((answer ?? SignIn.Refusal(404, "Not found")).ToString(Formatting.None));
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            }
+            HttpListenerRequest request = context.Request;
+            string resource = request.Url.AbsolutePath.Substring(new Uri(BaseUrl).AbsolutePath.Length);
+            JObject answer = resource == "products" && request.HttpMethod == "GET"
+                ? Products(request.QueryString["category_type"], request.QueryString["per_page"], request.QueryString["page"])
+                : SignIn.Answer(resource);
+            context.Response.StatusCode = answer == null ? 404 : 200;
+            context.Response.ContentType = "application/json";
+            byte[] body = Encoding.UTF8.GetBytes((answer ?? SignIn.Refusal(404, "Not found")).ToString(Formatting.None));
+            context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
         }
 
         private JObject Products(string categoryType, string perPage, string page)

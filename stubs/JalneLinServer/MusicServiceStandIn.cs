@@ -3,7 +3,7 @@ using System;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
+using LoopbackServer;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -16,42 +16,23 @@ namespace JalneLinServer
     /// </summary>
     public sealed class MusicServiceStandIn : IDisposable
     {
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly LoopbackHttpServer _server;
 
-        public Uri BaseUrl { get; }
+        public Uri BaseUrl => new Uri(_server.Url);
 
         public MusicServiceStandIn()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            BaseUrl = new Uri($"http://127.0.0.1:{port}/v5/");
-            _listener.Prefixes.Add(BaseUrl.ToString());
-            _listener.Start();
-            Task.Run(() => Serve());
+            _server = new LoopbackHttpServer(0, "/v5/", Respond);
         }
 
-        private void Serve()
+        private void Respond(HttpListenerContext context)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                object answer = Answer(context.Request.Url.AbsolutePath.Substring(BaseUrl.AbsolutePath.Length), context.Request.QueryString);
-                context.Response.StatusCode = answer == null ? 404 : 200;
-                context.Response.ContentType = "application/json";
-                byte[] body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer ?? new { error = "not found" }));
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            }
+            object answer = Answer(context.Request.Url.AbsolutePath.Substring(BaseUrl.AbsolutePath.Length), context.Request.QueryString);
+            context.Response.StatusCode = answer == null ? 404 : 200;
+            context.Response.ContentType = "application/json";
+            byte[] body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer ?? new { error = "not found" }));
+            context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
         }
 
         private static object Answer(string resource, NameValueCollection query)
@@ -98,7 +79,7 @@ namespace JalneLinServer
 
         public void Dispose()
         {
-            _listener.Close();
+            _server.Dispose();
         }
     }
 }

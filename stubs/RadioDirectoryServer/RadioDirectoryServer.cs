@@ -8,7 +8,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
+using LoopbackServer;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -28,7 +28,7 @@ namespace RadioDirectoryServer
         // One silent MPEG-1 Layer III frame: 128 kbps, 44.1 kHz, joint stereo, empty granules.
         private static readonly byte[] SilentFrame = CreateSilentFrame();
 
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly LoopbackHttpServer _server;
         private readonly JObject _data;
         private readonly DateTime _start = DateTime.UtcNow;
         private readonly CancellationTokenSource _stopping = new CancellationTokenSource();
@@ -36,13 +36,10 @@ namespace RadioDirectoryServer
         public RadioDirectoryServer(int port, string dataFile)
         {
             _data = JObject.Parse(File.ReadAllText(dataFile));
-            Url = "http://127.0.0.1:" + (port == 0 ? FreePort() : port) + "/api/";
-            _listener.Prefixes.Add(Url);
-            _listener.Start();
-            Task.Run(Serve);
+            _server = new LoopbackHttpServer(port, "/api/", Answer);
         }
 
-        public string Url { get; }
+        public string Url => _server.Url;
 
         public static void Main(string[] args)
         {
@@ -57,16 +54,7 @@ namespace RadioDirectoryServer
         public void Dispose()
         {
             _stopping.Cancel();
-            _listener.Close();
-        }
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
+            _server.Dispose();
         }
 
         private static byte[] CreateSilentFrame()
@@ -77,23 +65,6 @@ namespace RadioDirectoryServer
             frame[2] = 0x90;
             frame[3] = 0x64;
             return frame;
-        }
-
-        private async Task Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await _listener.GetContextAsync().ConfigureAwait(false);
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                var _ = Task.Run(() => Answer(context));
-            }
         }
 
         private void Answer(HttpListenerContext context)

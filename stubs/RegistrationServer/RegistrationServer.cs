@@ -5,7 +5,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
+using LoopbackServer;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -22,19 +22,16 @@ namespace RegistrationServer
     {
         public const string DefaultToken = "prinotia-dotnet";
 
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly LoopbackHttpServer _server;
         private readonly string _token;
 
         public RegistrationServer(int port = 0, string token = DefaultToken)
         {
             _token = token;
-            Url = "http://127.0.0.1:" + (port == 0 ? FreePort() : port) + "/";
-            _listener.Prefixes.Add(Url);
-            _listener.Start();
-            Task.Run(Serve);
+            _server = new LoopbackHttpServer(port, "/", Answer);
         }
 
-        public string Url { get; }
+        public string Url => _server.Url;
 
         public static void Main(string[] args)
         {
@@ -47,33 +44,7 @@ namespace RegistrationServer
 
         public void Dispose()
         {
-            _listener.Close();
-        }
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        private async Task Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await _listener.GetContextAsync().ConfigureAwait(false);
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                Answer(context);
-            }
+            _server.Dispose();
         }
 
         private void Answer(HttpListenerContext context)

@@ -6,7 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
+using LoopbackServer;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -21,20 +21,17 @@ namespace UpdateApiServer
     /// </summary>
     public class UpdateApiServer : IDisposable
     {
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly LoopbackHttpServer _server;
         private readonly Dictionary<string, string[]> _versions;
 
         public UpdateApiServer(int port, params string[] versionList)
         {
             _versions = versionList.Select(entry => entry.Split(new[] { '=' }, 3))
                 .ToDictionary(parts => parts[0], parts => parts, StringComparer.OrdinalIgnoreCase);
-            Url = "http://127.0.0.1:" + (port == 0 ? FreePort() : port) + "/api/";
-            _listener.Prefixes.Add(Url);
-            _listener.Start();
-            Task.Run(Serve);
+            _server = new LoopbackHttpServer(port, "/api/", Answer);
         }
 
-        public string Url { get; }
+        public string Url => _server.Url;
 
         public static void Main(string[] args)
         {
@@ -47,33 +44,7 @@ namespace UpdateApiServer
 
         public void Dispose()
         {
-            _listener.Close();
-        }
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        private async Task Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await _listener.GetContextAsync().ConfigureAwait(false);
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                Answer(context);
-            }
+            _server.Dispose();
         }
 
         private void Answer(HttpListenerContext context)
