@@ -6,7 +6,7 @@ using System.Windows.Media;
 namespace Backup.View.Controls
 {
     /// <summary>
-    /// A flat button: a text that leaves its mouse events to the handlers set on it and runs its command (with its
+    /// A flat button: a text that leaves its mouse events to the handlers set on it, or runs its command (with its
     /// parameter) on a left click.
     /// </summary>
     public class EffectButton : Border
@@ -47,10 +47,16 @@ namespace Backup.View.Controls
             set { SetValue(CommandParameterProperty, value); }
         }
 
-        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        /// <summary>
+        /// A button with a command takes the click for itself, so a panel below (a title bar that drags its
+        /// window) doesn't see it.
+        /// </summary>
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
-            base.OnMouseLeftButtonUp(e);
-            if (Command != null && Command.CanExecute(CommandParameter)) Command.Execute(CommandParameter);
+            base.OnMouseLeftButtonDown(e);
+            if (Command == null) return;
+            e.Handled = true;
+            if (Command.CanExecute(CommandParameter)) Command.Execute(CommandParameter);
         }
     }
 }
