@@ -92,8 +92,13 @@ namespace WashAndGo.Api
                         performer.ExecuteGroup(_search.SyncLock, group, _deleteMethod, ignored, false);
                 }
                 List<CGroup> groups = Backup.Groups(performer, GroupAction.DELETE, GroupAction.REPLACE_REGEXES, GroupAction.CHANGE_REGISTRY_VALUES);
+                foreach (CGroup group in groups)
+                {
+                    foreach (AbstractState state in group.States.GetCopyOfElements().Where(state => !Search.IsTrace(state) && Search.IsLeftOut(state, ignored)))
+                        group.States.Remove(state);
+                }
                 traces = groups.SelectMany(group => group.States.GetCopyOfElements()).Distinct()
-                    .Where(state => !state.IsBlacklisted(ignored)).ToList();
+                    .Where(state => Search.IsTrace(state) && !Search.IsLeftOut(state, ignored)).ToList();
                 TracesToBeDeletedCount = traces.Count;
                 StatusChanged?.Invoke(this, EventArgs.Empty);
                 long offset = 0;

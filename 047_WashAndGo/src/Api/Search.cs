@@ -40,7 +40,7 @@ namespace WashAndGo.Api
         public event EventHandler Finished;
 
         /// <summary>The rules file that 031_ChuckCore ships beside the program.</summary>
-        internal static string RulesPath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rules", "Rules.xml");
+        internal static string RulesPath { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rules", "Rules.xml");
 
         internal ErrorHandler ErrorHandler { get; }
         internal object SyncLock { get; }
@@ -193,7 +193,31 @@ namespace WashAndGo.Api
         /// <summary>The traces the scan found, each once.</summary>
         internal List<AbstractState> States()
         {
-            return _results == null ? new List<AbstractState>() : _results.GetAllStatesForGroup(null).Distinct().ToList();
+            Dictionary<long, bool> ignored = IgnoredPatternIds();
+            return _results == null
+                ? new List<AbstractState>()
+                : _results.GetAllStatesForGroup(null).Distinct().Where(state => IsTrace(state) && !IsLeftOut(state, ignored)).ToList();
+        }
+
+        /// <summary>
+        /// A registry data state is the change a rule makes to the values its key rule found, not a
+        /// trace of its own.
+        /// </summary>
+        internal static bool IsTrace(AbstractState state)
+        {
+            return !(state is RegistryDataState);
+        }
+
+        /// <summary>
+        /// Whether a state belongs to a rule left out; a registry data state goes with its key rule,
+        /// which the engine doesn't ask.
+        /// </summary>
+        internal static bool IsLeftOut(AbstractState state, IDictionary<long, bool> ignored)
+        {
+            var data = state as RegistryDataState;
+            if (data != null)
+                return data.RegistryDataPattern?.ParentRegistryKey?.IsBlacklisted(ignored) == true;
+            return state.IsBlacklisted(ignored);
         }
 
         /// <summary>

@@ -116,7 +116,7 @@ namespace WashAndGo.Forms.Cleaner
             // --------------------------
             // Get current program version
             // --------------------------
-            double.TryParse(AbDefault.AbstractApplication.AppInformation.VersionString, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var version);
+            double.TryParse(AbDefault.AbstractApplication.AppInformation.VersionString, out var version);
 
             // ------------------------
             // Get version of settings
