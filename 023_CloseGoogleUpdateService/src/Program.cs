@@ -579,38 +579,38 @@ namespace CloseGoogleUpdateService
             Logger.Info("Close GU process");
             foreach (Process proc in Process.GetProcesses())
             {
-                if (proc.ProcessName.ToLower().StartsWith("googleupdate"))
+                try
                 {
-                    try
+                    if (proc.ProcessName.ToLower().StartsWith("googleupdate"))
                     {
                         proc.Close();
                     }
-                    catch (Exception ex) { Logger.Info(ex); }
                 }
+                catch (Exception ex) { Logger.Info(ex); }
             }
             Thread.Sleep(200);
             foreach (Process proc in Process.GetProcesses())
             {
-                if (proc.ProcessName.ToLower().StartsWith("googleupdate"))
+                try
                 {
-                    try
+                    if (proc.ProcessName.ToLower().StartsWith("googleupdate"))
                     {
                         proc.CloseMainWindow();
                     }
-                    catch (Exception ex) { Logger.Info(ex); }
                 }
+                catch (Exception ex) { Logger.Info(ex); }
             }
             Thread.Sleep(200);
             foreach (Process proc in Process.GetProcesses())
             {
-                if (proc.ProcessName.ToLower().StartsWith("googleupdate"))
+                try
                 {
-                    try
+                    if (proc.ProcessName.ToLower().StartsWith("googleupdate"))
                     {
                         proc.Kill();
                     }
-                    catch (Exception ex) { Logger.Info(ex); }
                 }
+                catch (Exception ex) { Logger.Info(ex); }
             }            
         }
 
