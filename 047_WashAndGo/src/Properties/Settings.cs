@@ -30,7 +30,7 @@ namespace WashAndGo.Properties
         public string OverrideAffiliate => (string)this["OverrideAffiliate"];
 
         [global::System.Configuration.ApplicationScopedSetting]
-        [global::System.Configuration.DefaultSettingValue("http://127.0.0.1:8790/")]
+        [global::System.Configuration.DefaultSettingValue("https://api.vendor.example/cobireg/index.php?type=win&app=WashAndGo&code=")]
         public string CBCodeURL => (string)this["CBCodeURL"];
     }
 }
