@@ -101,6 +101,7 @@ namespace WashAndGo.Api
                     .Where(state => Search.IsTrace(state) && !Search.IsLeftOut(state, ignored)).ToList();
                 TracesToBeDeletedCount = traces.Count;
                 StatusChanged?.Invoke(this, EventArgs.Empty);
+                var traceSet = new HashSet<AbstractState>(traces);
                 long offset = 0;
                 EventHandler<TracesDeletedEventArgs> deleting = (sender, e) =>
                 {
@@ -112,7 +113,7 @@ namespace WashAndGo.Api
                 {
                     foreach (CGroup group in groups)
                     {
-                        int count = group.States.GetCopyOfElements().Count(traces.Contains);
+                        int count = group.States.GetCopyOfElements().Count(traceSet.Contains);
                         performer.ExecuteGroup(_search.SyncLock, group, _deleteMethod, ignored);
                         offset += count;
                         CurrentOffset = Math.Min(TracesToBeDeletedCount, offset);
@@ -142,17 +143,18 @@ namespace WashAndGo.Api
             DateTime time = DateTime.Now;
             string basePath = Backup?.BackupFile?.LocalPath ?? Path.Combine(Api.Backup.Folder, "Clean_" + time.ToString("yyyyMMdd_HHmmss"));
             bool hasBackup = Backup != null && Backup.HasBackupFile;
+            var notDeleted = new HashSet<string>(NotDeletedFiles);
             return new CleanProtocol
             {
                 Time = time,
                 TracesCount = TracesToBeDeletedCount,
-                FileGarbageMegaBytes = traces.OfType<DiskDataState>().Where(state => !NotDeletedFiles.Contains(state.GetName())).Sum(state => state.Size) / 1048576.0,
+                FileGarbageMegaBytes = traces.OfType<DiskDataState>().Where(state => !notDeleted.Contains(state.GetName())).Sum(state => state.Size) / 1048576.0,
                 BasePath = basePath,
                 BackupFile = hasBackup ? basePath : null,
                 HasUserDefinedPassword = hasBackup && !string.IsNullOrEmpty(Backup.UserDefinedPassword),
                 ProtocolsType = _protocolsType,
                 German = _german,
-                Lines = traces.Select(state => (NotDeletedFiles.Contains(Search.Describe(state)) ? "! " : "") + Search.Describe(state)).ToList()
+                Lines = traces.Select(Search.Describe).Select(name => (notDeleted.Contains(name) ? "! " : "") + name).ToList()
             };
         }
 
