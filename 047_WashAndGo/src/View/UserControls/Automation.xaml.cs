@@ -30,12 +30,12 @@ namespace WashAndGo.View.UserControls
         }
 
         /// <summary>
-        /// Selects the clicked way of cleaning; an own schedule opens its times to be set.
+        /// The clicked way of cleaning is selected through its radio button's binding; an own schedule
+        /// opens its times to be set.
         /// </summary>
         private void AutomatisationChangedEventHandler(object sender, RoutedEventArgs e)
         {
             var item = (sender as FrameworkElement)?.DataContext as AutomatisationValueObject;
-            automatisationListbox.SelectedItem = item;
             var daily = item as AutomatisationDailyValueObject;
             var weekly = item as AutomatisationWeeklyValueObject;
             if (daily == null && weekly == null)
