@@ -12,10 +12,7 @@ namespace IndexDatFileDeleter.ViewModel
         [Bindable(false)]
         TModel Model { get; set; }
     }
-}
 
-namespace IndexDatFileDeleter.ViewModel
-{
     /// <summary>
     /// What every view model of the program is.
     /// </summary>
