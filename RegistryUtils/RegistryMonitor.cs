@@ -46,8 +46,6 @@ namespace RegistryUtils
 
         public event ErrorEventHandler Error;
 
-        public bool IsMonitoring => _thread != null;
-
         public void Start()
         {
             if (_thread != null)

@@ -46,13 +46,4 @@ namespace CefSharp
         public string SourceUrl { get; set; } = "";
         public bool HasImageContents { get; set; }
     }
-
-    /// <summary>The place and size a page asks for its popup.</summary>
-    public class WindowInfo : IWindowInfo
-    {
-        public int X { get; set; }
-        public int Y { get; set; }
-        public int Width { get; set; }
-        public int Height { get; set; }
-    }
 }

@@ -115,15 +115,6 @@ namespace CefSharp.WinForms
             DisplayHandler?.OnFullscreenModeChange(this, _browser, fullscreen);
         }
 
-        /// <summary>The page opens a window; true when it would open (the handler may change its place and size).</summary>
-        public bool OpenPopup(string targetUrl, IWindowInfo windowInfo)
-        {
-            bool noJavascriptAccess = false;
-            IWebBrowser newBrowser;
-            return LifeSpanHandler == null || !LifeSpanHandler.OnBeforePopup(this, _browser, _browser.Frame, targetUrl, "",
-                WindowOpenDisposition.NewPopup, true, null, windowInfo, BrowserSettings, ref noJavascriptAccess, out newBrowser);
-        }
-
         /// <summary>The page calls alert, confirm or prompt; true when the engine would show its own dialog.</summary>
         public bool ShowJsDialog(CefJsDialogType dialogType, string messageText)
         {
