@@ -94,8 +94,8 @@ namespace WashAndGo
         }
 
         /// <summary>
-        /// The menu items may still be null when this runs from the constructor; the empty catch
-        /// swallows that, so any label after the first null one keeps its old text.
+        /// Labels the tray menu and the side menu; the empty catch swallows a failure, so any label
+        /// after it keeps its old text.
         /// </summary>
         private void setLang()
         {
