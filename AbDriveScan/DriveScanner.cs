@@ -103,12 +103,12 @@ namespace AbDriveScan
 
         public List<Info> GetDirectories()
         {
-            return Query("SELECT path, type FROM entries WHERE type = @type", null, null, false, EntryType.Directory);
+            return Query("SELECT path, type FROM entries WHERE type = @type", null, null, EntryType.Directory);
         }
 
         public List<Info> GetDirectories(string pathPattern)
         {
-            return Query("SELECT path, type FROM entries WHERE type = @type AND path LIKE @path ESCAPE '!'", pathPattern, null, false, EntryType.Directory);
+            return Query("SELECT path, type FROM entries WHERE type = @type AND path LIKE @path ESCAPE '!'", pathPattern, null, EntryType.Directory);
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace AbDriveScan
             var paths = new List<string>();
             string sql = "SELECT path, type FROM entries WHERE type = @type AND name LIKE @name ESCAPE '!' AND (parent LIKE @path ESCAPE '!'"
                          + (recursive ? " OR parent LIKE @path || '\\%' ESCAPE '!')" : ")");
-            foreach (Info info in Query(sql, directoryPattern.TrimEnd('\\'), fileNamePattern, recursive, EntryType.File))
+            foreach (Info info in Query(sql, directoryPattern.TrimEnd('\\'), fileNamePattern, EntryType.File))
                 paths.Add(info.Path);
             return paths;
         }
@@ -143,7 +143,7 @@ namespace AbDriveScan
             _abort = true;
         }
 
-        private List<Info> Query(string sql, string pathPattern, string namePattern, bool recursive, EntryType type)
+        private List<Info> Query(string sql, string pathPattern, string namePattern, EntryType type)
         {
             var result = new List<Info>();
             lock (_syncLock)
