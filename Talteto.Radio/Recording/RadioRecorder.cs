@@ -15,6 +15,7 @@ namespace Talteto.Radio.Recording
     /// </summary>
     public class RadioRecorder : IRadioRecorder
     {
+        private static readonly char[] InvalidNameChars = Path.GetInvalidFileNameChars().Concat("<>:\"/\\|?*").ToArray();
         private readonly object _lock = new object();
         private readonly Stopwatch _clock = new Stopwatch();
         private FileStream _file;
@@ -55,7 +56,7 @@ namespace Talteto.Radio.Recording
                 }
                 var folder = string.IsNullOrWhiteSpace(TempFolder) ? Path.GetTempPath() : TempFolder;
                 Directory.CreateDirectory(folder);
-                var name = new string((station.Name ?? "Radio").Select(c => Path.GetInvalidFileNameChars().Concat("<>:\"/\\|?*").Contains(c) ? '_' : c).ToArray());
+                var name = new string((station.Name ?? "Radio").Select(c => InvalidNameChars.Contains(c) ? '_' : c).ToArray());
                 _file = new FileStream(Path.Combine(folder, $"{name} {DateTime.Now:yyyy-MM-dd HH-mm-ss}.mp3"), FileMode.Create, FileAccess.Write);
                 _station = station;
                 _written = 0;
