@@ -69,11 +69,7 @@ namespace Talteto.Core.Player
         {
             lock (_lock)
             {
-                if (_song == null)
-                {
-                    return PlaybackState.Stopped;
-                }
-                return _clock.IsRunning ? PlaybackState.Playing : (_offset > 0 ? PlaybackState.Paused : PlaybackState.Stopped);
+                return _clock.IsRunning ? PlaybackState.Playing : PlaybackState.Stopped;
             }
         }
 
