@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using AbBugReporter.Model.BugReports;
 using AbCommons.Enums;
 using AbSettingsKeeper;
@@ -38,8 +37,7 @@ namespace AbBugReporter
                 AdditionalInformation = "License: " + _licenseType,
                 LogLines = LogLinesToAdd
             };
-            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), _applicationName, "BugReports");
-            return BugReporter.Save(report, folder, null, !_silent);
+            return BugReporter.ShowBugReporterPopup(report, null, !_silent, true);
         }
     }
 }

@@ -37,11 +37,6 @@ namespace AbBugReporter
         {
             string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                 bugReport.ApplicationName ?? "Application", "BugReports");
-            return Save(bugReport, folder, log, showMessage);
-        }
-
-        internal static string Save(BugReport bugReport, string folder, IAbLog log, bool showMessage)
-        {
             Directory.CreateDirectory(folder);
             string file = Path.Combine(folder, $"BugReport_{bugReport.Date:yyyyMMdd_HHmmss_fff}.txt");
             File.WriteAllText(file, bugReport.ToString());
