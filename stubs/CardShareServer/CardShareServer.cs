@@ -7,7 +7,6 @@ using LoopbackServer;
 using System.Security;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace CardShareServer
 {

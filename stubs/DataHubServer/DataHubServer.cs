@@ -6,7 +6,6 @@ using System.Net;
 using LoopbackServer;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

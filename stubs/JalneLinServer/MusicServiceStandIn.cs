@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using LoopbackServer;
 using System.Text;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 
 namespace JalneLinServer

@@ -11,7 +11,6 @@ using System.Net;
 using LoopbackServer;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace RadioDirectoryServer
 {

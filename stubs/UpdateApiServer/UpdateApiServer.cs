@@ -9,7 +9,6 @@ using System.Net;
 using LoopbackServer;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Web;
 
 namespace UpdateApiServer
