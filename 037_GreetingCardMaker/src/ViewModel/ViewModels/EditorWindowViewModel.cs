@@ -2200,7 +2200,8 @@ namespace GreetingCardMaker.ViewModel.ViewModels
                             // The bitmap is embedded as JPEG data.
                             var jpeg = new MemoryStream();
                             bmp.Save(jpeg, System.Drawing.Imaging.ImageFormat.Jpeg);
-                            XImage pdfimage = XImage.FromStream(new MemoryStream(jpeg.ToArray()));
+                            jpeg.Position = 0;
+                            XImage pdfimage = XImage.FromStream(jpeg);
                             // A landscape card uses a rotated A4 page instead. The image is then
                             // stretched to whatever the page size is, without keeping its aspect
                             // ratio.
