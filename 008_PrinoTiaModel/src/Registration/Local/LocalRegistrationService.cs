@@ -47,7 +47,7 @@ namespace PrinoTia.Model.Registration.Local
 
         public bool IsMajorVersionActivated(int appId, double version)
         {
-            return Load().ProgramRegistrations.Any(r => r.IsActivated && r.ProgramInformation.AppId == appId && Math.Floor(r.ProgramInformation.Version) == Math.Floor(version));
+            return OfMajorVersion(Load(), appId, version).Any(r => r.IsActivated);
         }
 
         /// <summary>
@@ -55,8 +55,7 @@ namespace PrinoTia.Model.Registration.Local
         /// </summary>
         public ProgramRegistration GetProgramRegistration(int appId, double version)
         {
-            return Load().ProgramRegistrations
-                .Where(r => r.ProgramInformation.AppId == appId && Math.Floor(r.ProgramInformation.Version) == Math.Floor(version))
+            return OfMajorVersion(Load(), appId, version)
                 .OrderBy(r => Math.Abs(r.ProgramInformation.Version - version))
                 .FirstOrDefault();
         }
@@ -81,14 +80,18 @@ namespace PrinoTia.Model.Registration.Local
             var information = programRegistration.ProgramInformation;
             Change(store =>
             {
-                var launches = store.ProgramRegistrations
-                    .Where(r => r.ProgramInformation.AppId == information.AppId && Math.Floor(r.ProgramInformation.Version) == Math.Floor(information.Version))
+                var launches = OfMajorVersion(store, information.AppId, information.Version)
                     .Select(r => r.FirstLaunchDateTime)
                     .Concat(new[] { programRegistration.FirstLaunchDateTime == default(DateTime) ? DateTime.Now : programRegistration.FirstLaunchDateTime });
                 programRegistration.FirstLaunchDateTime = launches.Min();
                 store.ProgramRegistrations.RemoveAll(r => Equals(r.ProgramInformation, information));
                 store.ProgramRegistrations.Add(programRegistration);
             });
+        }
+
+        private static IEnumerable<ProgramRegistration> OfMajorVersion(Store store, int appId, double version)
+        {
+            return store.ProgramRegistrations.Where(r => r.ProgramInformation.AppId == appId && Math.Floor(r.ProgramInformation.Version) == Math.Floor(version));
         }
 
         private Store Load()
