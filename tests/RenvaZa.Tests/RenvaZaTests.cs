@@ -1,9 +1,7 @@
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
+using LoopbackServer;
 using RenvaZa.SocialNetworks;
 using RenvaZa.Utils;
 using Xunit;
@@ -37,39 +35,30 @@ public class RenvaZaTests
     [Fact]
     public void UploadImageReportsTheLinkTheServerAnswers()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        string url = $"http://127.0.0.1:{port}/upload/";
         string file = Path.GetTempFileName();
         File.WriteAllText(file, "PNGDATA");
-        var listener = new HttpListener();
-        listener.Prefixes.Add(url);
-        listener.Start();
         var result = new TaskCompletionSource<string>();
         ImageUploader.OnUploadSuccessful += (name, link) => result.TrySetResult(link);
         ImageUploader.OnUploadError += (name, message, ex) => result.TrySetResult("error: " + message);
         try
         {
-            Task.Run(() =>
+            using (var server = new LoopbackHttpServer(0, "/upload/", context =>
             {
-                HttpListenerContext context = listener.GetContext();
                 string body = new StreamReader(context.Request.InputStream).ReadToEnd();
                 string answer = body.Contains("PNGDATA") ? "<upload><link>http://127.0.0.1/i/" + body.Length + "</link></upload>" : "<error/>";
                 byte[] bytes = Encoding.UTF8.GetBytes(answer);
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 context.Response.Close();
-            });
+            }))
+            {
+                ImageUploader.UploadImage(server.Url, file);
 
-            ImageUploader.UploadImage(url, file);
-
-            Assert.True(result.Task.Wait(10000));
-            Assert.StartsWith("http://127.0.0.1/i/", result.Task.Result);
+                Assert.True(result.Task.Wait(10000));
+                Assert.StartsWith("http://127.0.0.1/i/", result.Task.Result);
+            }
         }
         finally
         {
-            listener.Close();
             File.Delete(file);
         }
     }
