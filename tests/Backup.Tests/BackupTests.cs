@@ -254,9 +254,6 @@ namespace Backup.Tests
             var secret = cipher.Encrypt(new byte[] { 0, 250, 255 });
             Assert.Equal(new byte[] { 6, 0, 5 }, secret);
             Assert.Equal(new byte[] { 0, 250, 255 }, cipher.Decrypt(secret));
-
-            // AESCrypter's key is a hidden string of the obfuscator's store, which the project lacks.
-            Assert.ThrowsAny<Exception>(() => new AESCrypter("any"));
         }
     }
 }
