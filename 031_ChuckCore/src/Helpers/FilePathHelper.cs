@@ -18,17 +18,6 @@ namespace ChuckCore.Helpers
                 { "%localappdata%", () => Folders(Environment.SpecialFolder.LocalApplicationData) },
                 { "%locallowappdata%", LocalLowAppData },
                 { "%temp%", () => new[] { Path.GetTempPath().TrimEnd('\\', '/') } },
-                { "%userprofile%", () => Folders(Environment.SpecialFolder.UserProfile) },
-                { "%mydocuments%", () => Folders(Environment.SpecialFolder.MyDocuments) },
-                { "%windir%", () => Folders(Environment.SpecialFolder.Windows) },
-                { "%systemdrive%", SystemDrive },
-                // On 64-bit Windows programs live in both program folders.
-                { "%programfiles%", () => Folders(Environment.SpecialFolder.ProgramFiles, Environment.SpecialFolder.ProgramFilesX86) },
-                { "%commonappdata%", () => Folders(Environment.SpecialFolder.CommonApplicationData) },
-                { "%cookies%", () => Folders(Environment.SpecialFolder.Cookies) },
-                { "%history%", () => Folders(Environment.SpecialFolder.History) },
-                { "%recent%", () => Folders(Environment.SpecialFolder.Recent) },
-                { "%internetcache%", () => Folders(Environment.SpecialFolder.InternetCache) },
             };
 
         /// <summary>
@@ -58,20 +47,16 @@ namespace ChuckCore.Helpers
             return result;
         }
 
-        private static IEnumerable<string> Folders(params Environment.SpecialFolder[] folders)
+        private static IEnumerable<string> Folders(Environment.SpecialFolder folder)
         {
-            return folders.Select(Environment.GetFolderPath).Where(folder => folder.Length > 0).Distinct();
+            string path = Environment.GetFolderPath(folder);
+            return path.Length > 0 ? new[] { path } : new string[0];
         }
 
         private static IEnumerable<string> LocalLowAppData()
         {
             return Folders(Environment.SpecialFolder.LocalApplicationData)
                 .Select(local => Path.Combine(Path.GetDirectoryName(local), "LocalLow"));
-        }
-
-        private static IEnumerable<string> SystemDrive()
-        {
-            return Folders(Environment.SpecialFolder.Windows).Select(windows => Path.GetPathRoot(windows).TrimEnd('\\'));
         }
     }
 }
