@@ -57,18 +57,13 @@ namespace RecommendationProvider
             {
                 return null;
             }
-            bool ignored = false;
-            if (ignoreList.Entries != null)
-            {
-                ignored = ignoreList.Entries.Exists(i => i.Name == entry.Name && i.Category == RecommendationCategory.Performance);
-            }
             return new PerformanceRecommendation(appInfo)
             {
                 Name = entry.Name,
                 Category = RecommendationCategory.Performance,
                 ActionScope = new RecommendedActionScope { Reason = entry.Description, ActionSuggestion = RecommendationSuggestion.ChangeValue },
                 RecommendedValue = SetValueHelper.getToggleTargetValue(registryEntry.RegKeyItems[0]),
-                Ignore = ignored
+                Ignore = ignoreList.Contains(entry.Name, RecommendationCategory.Performance)
             };
         }
     }

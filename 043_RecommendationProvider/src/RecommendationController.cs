@@ -132,8 +132,7 @@ namespace RecommendationProvider
             recommendation.Category = RecommendationCategory.Autostart;
             recommendation.Suggestion = AutostartSuggestion.Delete;
             recommendation.ActionScope = new RecommendedActionScope { Reason = reason, ActionSuggestion = RecommendationSuggestion.Delete };
-            recommendation.Ignore = ignoreList.Entries != null
-                && ignoreList.Entries.Any(i => i.Name == entry.Name && i.Category == RecommendationCategory.Autostart);
+            recommendation.Ignore = ignoreList.Contains(entry.Name, RecommendationCategory.Autostart);
             return recommendation;
         }
 

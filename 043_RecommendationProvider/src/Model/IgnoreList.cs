@@ -29,6 +29,14 @@ namespace RecommendationProvider.Model
 
         public List<IgnoreListItem> Entries {get;set;}
 
+        /// <summary>
+        /// Whether an item of this name and category is listed; like RemoveItem, isIgnored is not compared.
+        /// </summary>
+        public bool Contains(string name, Enums.RecommendationCategory category)
+        {
+            return Entries != null && Entries.Exists(i => i.Name == name && i.Category == category);
+        }
+
         public void AddItem(IgnoreListItem item)
         {
             if (Entries == null)
