@@ -24,7 +24,6 @@ namespace VelroRix
         private readonly float _version;
         private readonly LicenseTypeEnum _licenseType;
         private readonly LanguageInfo _language;
-        private readonly SettingsKeeper _settingsKeeper;
 
         public ManualUpdateCheck(string applicationName, float version, LicenseTypeEnum licenseType, LanguageInfo language, SettingsKeeper settingsKeeper)
         {
@@ -32,7 +31,6 @@ namespace VelroRix
             _version = version;
             _licenseType = licenseType;
             _language = language;
-            _settingsKeeper = settingsKeeper;
         }
 
         /// <summary>

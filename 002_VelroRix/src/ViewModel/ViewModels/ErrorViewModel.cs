@@ -9,12 +9,10 @@ namespace VelroRix.ViewModel.ViewModels
     /// </summary>
     public class ErrorViewModel : BaseViewModel
     {
-        private readonly AgentBaseViewModel _agentBaseViewModel;
         private string _loginErrorMessage;
 
         public ErrorViewModel(AgentBaseViewModel agentBaseViewModel)
         {
-            _agentBaseViewModel = agentBaseViewModel;
         }
 
         public string LoginErrorMessage

@@ -20,14 +20,12 @@ namespace BeatStar.Gui.ViewModel.ViewModels
     {
         private readonly HorizontalFloatingNotificationStack _notificationStack;
         private readonly IMediator _mediator;
-        private readonly IAbLog _log;
         private bool _isOffline;
 
         public MainWindowViewModel(AppInformation appInformation, HorizontalFloatingNotificationStack notificationStack, IMediator mediator, IAbLog log)
         {
             _notificationStack = notificationStack;
             _mediator = mediator;
-            _log = log;
             Title = appInformation.Title;
             DisplayPageCommand = new RelayCommand(page => _mediator.NotifyColleagues(MediatorToken.DisplayPage, page as string));
 

@@ -18,7 +18,6 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels.PlayerViewModels
     /// </summary>
     public class PlayerBarViewModel : BaseViewModel, IBeatStarViewModel
     {
-        private readonly IAbLog _log;
         private readonly IMediator _mediator;
         private readonly Timer _positionTimer;
         private double _position;
@@ -33,7 +32,6 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels.PlayerViewModels
 
         public PlayerBarViewModel(IAbLog log, IMediator mediator)
         {
-            _log = log;
             _mediator = mediator;
             StopCommand = new RelayCommand(_ => _mediator.NotifyColleagues(IsPlayingRecording ? MediatorToken.StopRecordingPlayback : MediatorToken.PlayPauseCommand),
                 _ => IsStationConnected || IsPlayingRecording);

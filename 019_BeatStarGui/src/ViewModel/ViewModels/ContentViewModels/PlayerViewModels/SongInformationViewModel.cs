@@ -14,7 +14,6 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels.PlayerViewModels
     /// </summary>
     public class SongInformationViewModel : BaseViewModel, IBeatStarViewModel
     {
-        private readonly IAbLog _log;
         private readonly IMediator _mediator;
         private string _stationName;
         private string _songText;
@@ -23,7 +22,6 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels.PlayerViewModels
 
         public SongInformationViewModel(IAbLog log, IMediator mediator)
         {
-            _log = log;
             _mediator = mediator;
             _mediator.Register(MediatorToken.ShowStationConnectingMessage, StationConnecting);
             _mediator.Register(MediatorToken.StationConnected, obj => { if (obj is Station station) StationName = station.Name; });
