@@ -68,8 +68,10 @@ namespace TaltetoRadio.Tests
             Assert.Equal(new StationCountry { CountryCode = "de" }, countries[1]);
 
             _server.Dispose();
-            Assert.Equal(2, StationCollectionFactory.GetStations(_app, english, storage).Result.Stations.Count);
-            Assert.Equal(2, GenreCollectionFactory.GetGenres(_app, english, _folder).Result.Genres.Count);
+            var cached = StationCollectionFactory.GetStations(_app, english, storage).Result.Stations;
+            Assert.Equal(stations.Select(s => s.Id), cached.Select(s => s.Id));
+            Assert.Equal(stations.SelectMany(s => s.GenreIds), cached.SelectMany(s => s.GenreIds));
+            Assert.Equal(new[] { "Pop", "Jazz" }, GenreCollectionFactory.GetGenres(_app, english, _folder).Result.Genres.Select(g => g.Name));
             GenreCollectionFactory.ForceRefresh(_folder);
             Assert.ThrowsAny<Exception>(() => GenreCollectionFactory.GetGenres(_app, english, _folder).Result);
         }
@@ -155,18 +157,12 @@ namespace TaltetoRadio.Tests
         }
 
         [Fact]
-        public void Serializers_save_and_load_station_and_genre_lists()
+        public void Serializers_write_one_line_and_skip_or_refuse_an_empty_path()
         {
             var stationFile = Path.Combine(_folder, "stations.json");
-            var genreFile = Path.Combine(_folder, "genres.json");
-            var stations = new StationCollection { Stations = { new Station { Id = Guid.NewGuid(), Name = "A", CountryCode = "DE", GenreIds = { Guid.Parse(Pop) } } } };
+            var stations = new StationCollection { Stations = { new Station { Id = Guid.NewGuid(), Name = "A" } } };
             StationCollectionSerializer.SerializeToFile(stations, stationFile);
-            GenreCollectionSerializer.SerializeToFile(new GenreCollection { Genres = { new Genre { Id = Guid.Parse(Jazz), Name = "Jazz" } } }, genreFile);
 
-            var station = StationCollectionSerializer.DeserializeFromString(File.ReadAllText(stationFile)).Stations.Single();
-            Assert.Equal(stations.Stations[0].Id, station.Id);
-            Assert.Equal(Guid.Parse(Pop), station.GenreIds.Single());
-            Assert.Equal("Jazz", GenreCollectionSerializer.DeserializeFromString(File.ReadAllText(genreFile)).Genres.Single().Name);
             Assert.DoesNotContain("\n", File.ReadAllText(stationFile));
             GenreCollectionSerializer.SerializeToFile(new GenreCollection(), "");
             Assert.ThrowsAny<ArgumentException>(() => StationCollectionSerializer.SerializeToFile(stations, ""));
