@@ -45,7 +45,6 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels
             _mediator.Register(MediatorToken.RecordingStopped, obj => { if (obj is Song) IsCurrentlyPlaying = false; });
             _mediator.Register(MediatorToken.HideConversionNotification, _ => LoadSongs());
             _mediator.Register(MediatorToken.DisplayPage, page => { if (page as string == "Recordings") LoadSongs(); });
-            LoadSongs();
         }
 
         public ObservableCollection<Song> Songs
