@@ -3,6 +3,7 @@
 using System;
 using System.Net;
 using System.Text;
+using System.Threading;
 using LoopbackServer;
 
 namespace ActivationServer
@@ -13,8 +14,8 @@ namespace ActivationServer
         {
             using (var server = new LoopbackHttpServer(args.Length > 0 ? int.Parse(args[0]) : 8790, "/", Answer))
             {
-                Console.WriteLine("Refusing activation codes at " + server.Url + "; Enter ends.");
-                Console.ReadLine();
+                Console.WriteLine("Refusing activation codes at " + server.Url);
+                new ManualResetEvent(false).WaitOne();
             }
         }
 

@@ -1,10 +1,12 @@
 // Stand-in for the music recognition service that JalneLin calls: answers release search and track lists on 127.0.0.1, built from each request.
+// Start: mono JalneLinServer.exe [port=5000]; the service is then at http://127.0.0.1:port/v5/.
 using System;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
 using LoopbackServer;
 using System.Text;
+using System.Threading;
 using Newtonsoft.Json;
 
 namespace JalneLinServer
@@ -19,9 +21,18 @@ namespace JalneLinServer
 
         public Uri BaseUrl => new Uri(_server.Url);
 
-        public MusicServiceStandIn()
+        public MusicServiceStandIn(int port = 0)
         {
-            _server = new LoopbackHttpServer(0, "/v5/", Respond);
+            _server = new LoopbackHttpServer(port, "/v5/", Respond);
+        }
+
+        public static void Main(string[] args)
+        {
+            using (var server = new MusicServiceStandIn(args.Length > 0 ? int.Parse(args[0]) : 5000))
+            {
+                Console.WriteLine("Music service stand-in listening on " + server.BaseUrl);
+                new ManualResetEvent(false).WaitOne();
+            }
         }
 
         private void Respond(HttpListenerContext context)
