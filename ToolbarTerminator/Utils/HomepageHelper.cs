@@ -12,7 +12,7 @@ namespace ToolbarTerminator.Utils
     /// <summary>
     /// The homepage of each browser, read from and written to its own settings: Chrome's Preferences file of the
     /// Default profile, prefs.js of Firefox's default profile, Internet Explorer's "Start Page" registry value.
-    /// A homepage that can't be read is null.
+    /// A homepage that can't be read is null, and null written removes the setting (the browser's default).
     /// </summary>
     public static class HomepageHelper
     {
@@ -50,7 +50,10 @@ namespace ToolbarTerminator.Utils
         {
             string prefs = FirefoxPrefsFile();
             List<string> lines = File.ReadAllLines(prefs).Where(l => !FirefoxHomepageLine.IsMatch(l)).ToList();
-            lines.Add("user_pref(\"" + FirefoxHomepage + "\", \"" + homepage.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\");");
+            if (homepage != null)
+            {
+                lines.Add("user_pref(\"" + FirefoxHomepage + "\", \"" + homepage.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\");");
+            }
             File.WriteAllLines(prefs, lines);
         }
 
@@ -66,31 +69,41 @@ namespace ToolbarTerminator.Utils
         {
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(IeMainKey))
             {
-                key.SetValue("Start Page", homepage);
+                if (homepage == null)
+                {
+                    key.DeleteValue("Start Page", false);
+                }
+                else
+                {
+                    key.SetValue("Start Page", homepage);
+                }
             }
         }
 
         private static readonly Regex FirefoxHomepageLine = new Regex(@"^\s*user_pref\(\s*""" + Regex.Escape(FirefoxHomepage) + @"""\s*,\s*""(.*)""\s*\)\s*;\s*$");
 
         /// <summary>
-        /// prefs.js of the profile profiles.ini marks as default, else of the first profile.
+        /// prefs.js of the profile profiles.ini names for the installed Firefox (its [Install...] section, Firefox 67
+        /// and later), else of the profile it marks as default, else of the first profile.
         /// </summary>
         private static string FirefoxPrefsFile()
         {
             string firefox = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Mozilla", "Firefox");
             string ini = Path.Combine(firefox, "profiles.ini");
-            string path = null;
+            string section = "", path = null, installed = null, marked = null;
             bool isDefault = false;
             foreach (string line in File.Exists(ini) ? File.ReadLines(ini).Append("[") : Enumerable.Empty<string>())
             {
-                if (line.StartsWith("[") && isDefault && path != null)
-                {
-                    return Path.Combine(firefox, path.Replace('/', Path.DirectorySeparatorChar), "prefs.js");
-                }
                 if (line.StartsWith("["))
                 {
+                    marked = marked ?? (isDefault ? path : null);
+                    section = line;
                     path = null;
                     isDefault = false;
+                }
+                else if (section.StartsWith("[Install") && line.StartsWith("Default="))
+                {
+                    installed = installed ?? line.Substring(8);
                 }
                 else if (line.StartsWith("Path="))
                 {
@@ -100,6 +113,10 @@ namespace ToolbarTerminator.Utils
                 {
                     isDefault = true;
                 }
+            }
+            if (installed != null || marked != null)
+            {
+                return Path.Combine(firefox, (installed ?? marked).Replace('/', Path.DirectorySeparatorChar), "prefs.js");
             }
             string profiles = Path.Combine(firefox, "Profiles");
             string first = Directory.Exists(profiles) ? Directory.GetDirectories(profiles).FirstOrDefault() : null;

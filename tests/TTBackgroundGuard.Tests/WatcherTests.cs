@@ -95,6 +95,33 @@ namespace TTBackgroundGuard.Tests
         }
 
         [Fact]
+        public void HomepageOfTheInstalledFirefoxsProfileIsRevertedToTheDefault()
+        {
+            string firefox = Path.Combine(AppData, "Mozilla", "Firefox");
+            string other = Directory.CreateDirectory(Path.Combine(firefox, "Profiles", "abc.default")).FullName;
+            string used = Directory.CreateDirectory(Path.Combine(firefox, "Profiles", "xyz.default-release")).FullName;
+            File.WriteAllText(Path.Combine(firefox, "profiles.ini"), "[Profile0]\nPath=Profiles/abc.default\nDefault=1\n\n[Profile1]\nPath=Profiles/xyz.default-release\n\n[Install4F96D1932A9F858E]\nDefault=Profiles/xyz.default-release\n");
+            File.WriteAllText(Path.Combine(other, "prefs.js"), Homepage("https://other.example"));
+            File.WriteAllText(Path.Combine(used, "prefs.js"), "");
+            RegisterBrowser("firefox.exe");
+            var watcher = new FirefoxHomepageWatcher();
+            watcher.Start();
+            try
+            {
+                File.WriteAllText(Path.Combine(used, "prefs.js"), Homepage("https://hijack.example"));
+                NextBalloon().Action();
+
+                Assert.Null(HomepageHelper.GetFirefoxHomepage());
+                Assert.Equal("", File.ReadAllText(Path.Combine(used, "prefs.js")));
+                Assert.Equal(Homepage("https://other.example"), File.ReadAllText(Path.Combine(other, "prefs.js")));
+            }
+            finally
+            {
+                watcher.Stop();
+            }
+        }
+
+        [Fact]
         public void ChromeHomepageChangeIsReported()
         {
             string profile = Directory.CreateDirectory(Path.Combine(_root, "LocalAppData", "Google", "Chrome", "User Data", "Default")).FullName;
