@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using AntiBrowserSpyLibrary.Browser;
 using AntiBrowserSpyLibrary.Entities;
 using AntiBrowserSpyLibrary.Setting;
 using AntiBrowserSpyLibrary.Utils;
@@ -21,13 +22,15 @@ namespace AntiBrowserSpyLibrary.Manager
         }
 
         /// <summary>
-        /// Whether the user chose to mask the browser's user agent (kept under StaticVariables.RegistryPath).
+        /// Whether the user chose to mask the browser's user agent (kept under StaticVariables.RegistryPath) and the
+        /// browser's settings hold a user agent to mask: Chrome and Opera hold none.
         /// </summary>
         public static bool IsUserAgentMasked(BrowserType browserType)
         {
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(StaticVariables.RegistryPath))
             {
-                return key?.GetValue("UserAgentMask." + browserType) as string == bool.TrueString;
+                return key?.GetValue("UserAgentMask." + browserType) as string == bool.TrueString
+                    && BrowserFiles.GetProfiles(browserType).Any(p => p.Settings.Any(s => s.SettingType == SettingType.UserAgent));
             }
         }
 

@@ -75,6 +75,18 @@ namespace BrowserMask.Tests
         }
 
         [Fact]
+        public void ChromeWhoseSettingsHoldNoUserAgentIsNotMasked()
+        {
+            string chrome = Directory.CreateDirectory(Path.Combine(_root, "LocalAppData", "Google", "Chrome", "User Data", "Default")).FullName;
+            File.WriteAllText(Path.Combine(chrome, "Preferences"), "{}");
+            SettingManager.SetUserAgentSetting(BrowserType.Chrome, true);
+            SettingManager.SetUserAgentSetting(BrowserType.Firefox, true);
+
+            Assert.False(SettingManager.IsUserAgentMasked(BrowserType.Chrome));
+            Assert.True(SettingManager.IsUserAgentMasked(BrowserType.Firefox));
+        }
+
+        [Fact]
         public void OverviewShowsEachBrowsersState()
         {
             var overview = new TabOverviewViewModel();
