@@ -131,6 +131,11 @@ namespace VelroRix.Model
                 {
                     AbstractApplication.Log.Error("Error while deserialising active products file.");
                 }
+                catch (FileNotFoundException)
+                {
+                    // No offline copy yet (a first start without the server): the catalogue starts empty.
+                    this.Products = new List<Product>();
+                }
             }
             else
             {
