@@ -2,6 +2,10 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.Net.Security;
+using System.Text;
 using System.Threading.Tasks;
 
 namespace CefSharp
@@ -11,8 +15,8 @@ namespace CefSharp
         public static TaskFactory UIThreadTaskFactory { get; } = new TaskFactory();
 
         /// <summary>
-        /// The stand-in fetches nothing: every request a browser makes is answered by this function
-        /// (set by a test or a host that serves pages). While it is unset, or answers null, loads fail as with no connection.
+        /// When set (by a test or a host that serves pages), it answers every request a browser makes, and an answer of
+        /// null fails the load as with no connection. While it is unset, the address is fetched (<see cref="Response.Fetch"/>).
         /// </summary>
         public static Func<IRequest, Response> Network { get; set; }
     }
@@ -29,14 +33,61 @@ namespace CefSharp
         }
     }
 
-    /// <summary>An answer of <see cref="Cef.Network"/>.</summary>
+    /// <summary>An answer to a request of a browser.</summary>
     public class Response : IResponse
     {
         public int StatusCode { get; set; } = 200;
         public NameValueCollection ResponseHeaders { get; set; } = new NameValueCollection();
-        public string Body { get; set; } = "";
+        public byte[] Content { get; set; } = new byte[0];
+        /// <summary>The content as text, UTF-8.</summary>
+        public string Body
+        {
+            get { return Encoding.UTF8.GetString(Content); }
+            set { Content = Encoding.UTF8.GetBytes(value); }
+        }
         /// <summary>A fault of the certificate the answer came with; None for a sound one.</summary>
         public CefErrorCode CertificateError { get; set; }
+
+        /// <summary>
+        /// The answer of the server at the request's address, with the request's headers, fetched with .NET (an answer
+        /// with a faulty certificate is fetched too, and carries the fault); null when no HTTP server answers.
+        /// </summary>
+        public static Response Fetch(IRequest request)
+        {
+            var response = new Response();
+            HttpWebResponse answer;
+            try
+            {
+                var web = (HttpWebRequest)WebRequest.Create(request.Url);
+                web.Headers.Add(request.Headers);
+                web.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
+                {
+                    response.CertificateError = errors == SslPolicyErrors.None ? CefErrorCode.None
+                        : (errors & SslPolicyErrors.RemoteCertificateNameMismatch) != 0 ? CefErrorCode.CertCommonNameInvalid
+                        : CefErrorCode.CertAuthorityInvalid;
+                    return true;
+                };
+                answer = (HttpWebResponse)web.GetResponse();
+            }
+            catch (WebException e) when (e.Response is HttpWebResponse)
+            {
+                answer = (HttpWebResponse)e.Response;
+            }
+            catch (Exception)
+            {
+                // No server, or an address that is no HTTP(S) one.
+                return null;
+            }
+            using (answer)
+            using (var content = new MemoryStream())
+            {
+                answer.GetResponseStream().CopyTo(content);
+                response.StatusCode = (int)answer.StatusCode;
+                response.ResponseHeaders = new NameValueCollection(answer.Headers);
+                response.Content = content.ToArray();
+            }
+            return response;
+        }
     }
 
     /// <summary>Where the user right-clicked.</summary>

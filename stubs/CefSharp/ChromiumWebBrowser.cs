@@ -1,4 +1,4 @@
-// Stand-in for CefSharp.WinForms (the Chromium engine is native and not served): a browser control that fetches and renders nothing, but calls its handlers as the engine does.
+// Stand-in for CefSharp.WinForms (the Chromium engine is native and not served): a browser control that renders nothing, but fetches its pages and calls its handlers as the engine does.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -11,8 +11,8 @@ using System.Windows.Forms;
 namespace CefSharp.WinForms
 {
     /// <summary>
-    /// A navigation runs on the caller's thread: before-browse, before-resource-load, the answer of
-    /// <see cref="Cef.Network"/> (certificate fault, 401/407 sign-in, download), resource response, then the page is
+    /// A navigation runs on the caller's thread: before-browse, before-resource-load, the answer
+    /// (certificate fault, 401/407 sign-in, download), resource response, then the page is
     /// kept as its source (<see cref="Html"/>). A failed load goes to the load handler. A navigation that a newer one
     /// (or a stop) overtakes while a handler runs ends there.
     /// </summary>
@@ -152,7 +152,7 @@ namespace CefSharp.WinForms
             }
             while (true)
             {
-                Response response = Cef.Network?.Invoke(request);
+                Response response = (Cef.Network ?? Response.Fetch)(request);
                 if (response == null)
                 {
                     error = CefErrorCode.InternetDisconnected;
@@ -183,7 +183,7 @@ namespace CefSharp.WinForms
 
         private void Download(string url, Response response)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(response.Body);
+            byte[] bytes = response.Content;
             string disposition = response.ResponseHeaders["Content-Disposition"];
             var item = new DownloadItem
             {

@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using BrowserSubProcess;
 using CefSharp;
@@ -12,7 +15,7 @@ using CefSharp.WinForms;
 using LanleTor;
 using Xunit;
 
-// Each test navigates the selected tab's browser; the stand-in engine's network is Cef.Network.
+// Each test navigates the selected tab's browser; the stand-in engine's network is Cef.Network, or HTTP while it is unset.
 public class BrowserJobsTests : IClassFixture<TabProcess>
 {
     private readonly TabProcess _process;
@@ -63,9 +66,43 @@ public class BrowserJobsTests : IClassFixture<TabProcess>
         TabProcess.Until(() => Browser.Html == "results");
         Assert.EndsWith("site.test/missing", Browser.Address);
 
-        Cef.Network = null;
+        Cef.Network = r => null;
         Browser.Load("http://site.test/");
         Assert.Contains(LanguageHelper.g("noconnectionTitle"), Browser.Html);
+    }
+
+    [Fact]
+    public void WithNoNetworkSetTheTabShowsTheAnswersOfAnHttpServer()
+    {
+        var free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+        free.Stop();
+        var server = new HttpListener { Prefixes = { url } };
+        server.Start();
+        Task.Run(() =>
+        {
+            while (true)
+            {
+                HttpListenerContext context = server.GetContext();
+                context.Response.StatusCode = context.Request.Url.AbsolutePath == "/" ? 200 : 500;
+                byte[] page = Encoding.UTF8.GetBytes("local page");
+                context.Response.OutputStream.Write(page, 0, page.Length);
+                context.Response.Close();
+            }
+        });
+        Cef.Network = null;
+        try
+        {
+            Browser.Load(url);
+            Assert.Equal("local page", Browser.Html);
+            Browser.Load(url + "broken");
+            Assert.Contains(LanguageHelper.g("500Title"), Browser.Html);
+        }
+        finally
+        {
+            server.Close();
+        }
     }
 
     [Fact]
