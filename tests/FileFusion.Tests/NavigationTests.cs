@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using FileFusion.Helper;
 using FileFusion.Model.Mediator;
 using FileFusion.ViewModel.ViewModels;
+using FusionLogic.Models;
 using Xunit;
 
 namespace FileFusion.Tests
@@ -34,6 +35,23 @@ namespace FileFusion.Tests
                 new KeyValuePair<MediatorToken, object>(MediatorToken.RaiseShutdownDialog, null),
                 new KeyValuePair<MediatorToken, object>(MediatorToken.ChangeToLastView, null)
             }, received);
+        }
+
+        [Fact]
+        public void ExpertSettingsScanWithTheirConfigurationOrGoBack()
+        {
+            var scanned = new List<object>();
+            var back = new List<object>();
+            Mediator.Instance.Register(MediatorToken.ChangeToScanView, scanned.Add);
+            Mediator.Instance.Register(MediatorToken.ChangeToLastView, back.Add);
+            var configuration = new FusionConfiguration(ScanLocation.SelectedFolders, new[] { "/tmp" });
+            var viewModel = new ExpertSettingsViewModel(configuration);
+
+            viewModel.ScanCommand.Execute(null);
+            viewModel.GoBackCommand.Execute(null);
+
+            Assert.Same(configuration, Assert.Single(scanned));
+            Assert.Single(back);
         }
     }
 }

@@ -55,7 +55,7 @@ namespace FileFusion.View.Windows
                     Show(new UndoView(), new UndoViewModel());
                     break;
                 case View.ExpertSettings when App.Settings.CBActivated:
-                    Show(new ExpertSettings(), parameter);
+                    Show(new ExpertSettings(), new ExpertSettingsViewModel((FusionConfiguration)parameter));
                     break;
                 case View.ExpertSettings:
                 case View.TrialExpertSettings:
