@@ -52,6 +52,7 @@ namespace AdjustmentsManager
         public AdjustmentSimpleEntry getSystemstart_getDetailedSystemstart() => entries.getDetailedSystemStartEntry();
         public AdjustmentSimpleEntry getSystemstart_getNumlockAtAutostartEntry() => entries.getNumlockAtAutostartEntry();
         public AdjustmentMultiEntry getSystemstart_getTimelimitEntry() => entries.getTimelimitEntry();
+        public AdjustmentCombinedEntry getSystemstart_getStartMessageEntry() => entries.getStartMessageEntry();
         public AdjustmentSimpleEntry getVisualisationEntry_DesktopQuickInfoEntry() => entries.getDesktopQuickInfoEntry();
         public AdjustmentSimpleEntry getVisualisationEntry_FadingNotificationBalloonEntry() => entries.getFadingNotificationBalloonEntry();
         public AdjustmentSimpleEntry getVisualisationEntry_GroupTaskbarElementsEntry() => entries.getGroupTaskbarElementsEntry();

@@ -702,6 +702,13 @@ namespace PCFresh.ViewModel.ViewModels
             {
                 AbstractApplication.Log.Error("getNumlockAutostartEntry: " + e.Message);
             }
+            try
+            {
+                StartMessageEntry = controller.getSystemstart_getStartMessageEntry();
+            } catch(Exception e)
+            {
+                AbstractApplication.Log.Error("getStartMessageEntry: " + e.Message);
+            }
         }
         private void getNetworkEntries()
         {
