@@ -10,6 +10,11 @@ using ChuckCore.Model.Patterns;
 using ChuckCore.Model.Results;
 using ChuckCore.Perform;
 using Ionic.Zip;
+using log4net;
+using log4net.Appender;
+using log4net.Config;
+using log4net.Core;
+using log4net.Repository;
 using Microsoft.Win32;
 using NorneZa;
 using Xunit;
@@ -37,11 +42,11 @@ namespace ChuckCore.Tests
         }
 
         /// <summary>A performer over a rules file of the given patterns, scanned once.</summary>
-        private ActionPerformer Scan(string patterns, Action<ActionPerformer> beforeScan = null)
+        private ActionPerformer Scan(string patterns, Action<ActionPerformer> beforeScan = null, ErrorHandler errorHandler = null)
         {
             string path = Path.Combine(_dir, "rules.xml");
             File.WriteAllText(path, "<Rules>" + patterns + "</Rules>");
-            var performer = new ActionPerformer(new ErrorHandler(), path, "ChuckCoreTests");
+            var performer = new ActionPerformer(errorHandler ?? new ErrorHandler(), path, "ChuckCoreTests");
             performer.NotificationMediator.InvokeEventsSynchronus = true;
             performer.NotificationMediator.WashAndGoResultsCreated += results => _results = results;
             beforeScan?.Invoke(performer);
@@ -69,12 +74,12 @@ namespace ChuckCore.Tests
             return performer.Patterns.OfType<CGroup>().Single(group => group.Name == name);
         }
 
-        private FileState AddFileState(ActionPerformer performer, string group, string fileName)
+        private FileState AddFileState(ActionPerformer performer, string group, string fileName, bool deletePrevented = false)
         {
             string path = Path.Combine(_dir, fileName);
             if (!File.Exists(path))
                 File.WriteAllText(path, "trace of " + fileName);
-            var state = new FileState(new FileInfo(path), _disk, null, performer.Patterns.OfType<CFilePattern>().First(), false);
+            var state = new FileState(new FileInfo(path), _disk, null, performer.Patterns.OfType<CFilePattern>().First(), deletePrevented);
             GroupNamed(performer, group).States.Add(state);
             return state;
         }
@@ -187,6 +192,22 @@ namespace ChuckCore.Tests
             Assert.Equal("trace of plain.txt", File.ReadAllText(plainLink));
             Assert.All(File.ReadAllBytes(shreddedLink), value => Assert.Equal(0, value));
             Assert.Equal(new[] { plain, shredded }, GroupNamed(performer, "Deleted").States.GetListOfType<FileState>());
+        }
+
+        [Fact]
+        public void DeletingAProtectedFile_IsReportedThroughThePerformersErrorHandler()
+        {
+            ILoggerRepository repository = LogManager.CreateRepository("ChuckCoreTests" + Guid.NewGuid().ToString("N"));
+            var memory = new MemoryAppender();
+            BasicConfigurator.Configure(repository, memory);
+            var errorHandler = new ErrorHandler(LogManager.GetLogger(repository.Name, "ChuckCoreTests"), "ChuckCoreTests", 1);
+            ActionPerformer performer = Scan(TraceFilePattern + Group(10, "Delete", "DELETE", "", 11) + Group(11, "Deleted", "DO_NOTHING"), null, errorHandler);
+            FileState profiles = AddFileState(performer, "Delete", "profiles.ini", true);
+
+            performer.ExecuteGroupWithName(_sync, "Delete", DeleteMethods.NORMAL);
+
+            Assert.True(File.Exists(profiles.FileName));
+            Assert.Contains(memory.GetEvents(), logged => logged.Level == Level.Error);
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace ChuckCore.Perform
         private const bool RESCAN_DRIVES = true;
         private SystemScanStatus _scanStatus;
         private readonly IEnumerable<long> _onlySearchThesePatterns;
-        private CleanerNotificationsMediator _cleanerNotificationMediator = new CleanerNotificationsMediator(Log);
+        private CleanerNotificationsMediator _cleanerNotificationMediator;
         private readonly List<ActionStep> _runningActions = new List<ActionStep>();
         private static object _descriptionFileLoaderLock = new object();
         private static Dictionary<string, DescriptionFileLoader> _fileLoader = new Dictionary<string, DescriptionFileLoader>();
@@ -53,6 +53,8 @@ namespace ChuckCore.Perform
         public ActionPerformer(ErrorHandler errorLogger, string filePath, string applicationName,
             bool autoExecuteGroups = false, List<string> searchExceptions = null, IEnumerable<long> onlySearchThesePatterns = null)
         {
+            // Built first, so that the finalizer's Dispose finds it even when the constructor throws.
+            _cleanerNotificationMediator = new CleanerNotificationsMediator(errorLogger);
             _automaticallyExecuteGroups = autoExecuteGroups;
             _searchExceptions = searchExceptions ?? new List<string>();
 
@@ -90,6 +92,7 @@ namespace ChuckCore.Perform
         public ActionPerformer(ErrorHandler errorLogger, List<CPattern> patterns,
             GroupPatternMapping groupPatternMapping, string applicationName, IEnumerable<long> onlySearchThesePatterns = null)
         {
+            _cleanerNotificationMediator = new CleanerNotificationsMediator(errorLogger);
             GlobalVariables.ApplicationName = applicationName;
             this._patterns = patterns;
             this._groupPatternMapping = groupPatternMapping;
