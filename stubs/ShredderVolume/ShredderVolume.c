@@ -1,8 +1,9 @@
 /* Stand-in for the native shredder library ShredderVolume.dll / ShredderVolume64.dll that 012_Shredder calls:
  * the exports AddFile, ClearList, SetMethod, StartShredderFiles and StopShredderFiles, for Mono on Linux.
  * A run works through the queued files on its own thread: each file is overwritten with the passes of the
- * chosen method, flushed and deleted; the file-deleted callback gets the path as it was queued and the
- * progress callback the percentage done, then -1 when the run ends (done or stopped).
+ * chosen method, each pass synced to the disk before the next one, and then deleted; the file-deleted
+ * callback gets the path as it was queued and the progress callback the percentage done, then -1 when the
+ * run ends (done or stopped).
  * Build: gcc -shared -fPIC -O2 -o libShredderVolume.so ShredderVolume.c -lpthread */
 #include <pthread.h>
 #include <stdint.h>
@@ -10,6 +11,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <time.h>
+#include <unistd.h>
 
 typedef int32_t BOOL;
 typedef BOOL (*DeleteFileCallback)(const uint16_t *path);
@@ -129,7 +131,7 @@ static int overwrite(const char *path, const int *passes, int pass_count)
             if (fwrite(buffer, 1, chunk, f) != chunk) { fclose(f); return 0; }
             done += (long)chunk;
         }
-        fflush(f);
+        if (fflush(f) != 0 || fsync(fileno(f)) != 0) { fclose(f); return 0; }
     }
     return fclose(f) == 0;
 }
