@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using ChuckCore.Model.Patterns;
+using ChuckCore.Perform;
 using Ionic.Zip;
 using Microsoft.Win32;
 using NorneZa;
@@ -59,9 +62,9 @@ namespace WashAndGo.Tests
             }
         }
 
-        private Search Scan()
+        private Search Scan(bool scanRegistry = true)
         {
-            var search = new Search(new ErrorHandler(), "WashAndGoTests" + Guid.NewGuid().ToString("N"), new object(), false);
+            var search = new Search(new ErrorHandler(), "WashAndGoTests" + Guid.NewGuid().ToString("N"), new object(), false) { ScanRegistry = scanRegistry };
             Run(search.Start, handler => search.Finished += handler);
             Assert.Equal(StatusTypes.Finished, search.Status);
             return search;
@@ -118,6 +121,41 @@ namespace WashAndGo.Tests
         }
 
         [Fact]
+        public void ShippedRules_HoldTheApplicationsThatTheFirstRunQuestionsSet_EachWithARule()
+        {
+            Search.RulesPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rules", "Rules.xml");
+            var applications = Search.GetAllApplicationsInDictionary(Search.GetAllSoftwares("WashAndGo", new ErrorHandler()));
+            // The ids that Save of the first-run questions sets, browsers first, then mail programs, office files and downloads.
+            long[] browsers = { 634249845949564409, 634249845853038889, 634249845866019631, 634249845866319648, 634249845746782811,
+                634256795788775367, 634249845749782983, 634255087598004569, 634308782128499830, 634256937763345848, 634330213872374807,
+                634310473115455546, 634249845749082943, 635487910827286701, 635939010482799088 };
+            long[] mail = { 634363078405244768, 634363079210590831, 634363078607486336, 634383762309617317 };
+            long[] others = { 634263710574893307, 636289894816788481 };
+            Assert.All(browsers.Concat(mail).Concat(others), id => Assert.Equal(ResultTreeNodeType.Software, applications[id].TreeNodeType));
+
+            // The checks for running browsers and mail programs find one application of each among them.
+            Assert.Subset(new HashSet<long>(browsers), new HashSet<long>(new[] { ApplicationIdHepler.ChromeIds(), ApplicationIdHepler.InternetExplorerIds(),
+                ApplicationIdHepler.FirefoxIds(), ApplicationIdHepler.OperaIds(), ApplicationIdHepler.SafariIds(), ApplicationIdHepler.EdgeIds() }.Select(ids => ids.Single())));
+            Assert.Equal(mail, new[] { ApplicationIdHepler.OutlookIds(), ApplicationIdHepler.InternetThunderbirdIds(), ApplicationIdHepler.WinMailIds(),
+                ApplicationIdHepler.OutlookExpressIds() }.Select(ids => ids.Single()));
+
+            var performer = new ActionPerformer(new ErrorHandler(), Search.RulesPath, "WashAndGo");
+            var grouped = performer.Patterns.OfType<CGroup>().SelectMany(performer.GroupPatternMapping.GetPatternsForGroup).ToList();
+            Assert.All(browsers.Concat(mail).Concat(others), id => Assert.Contains(grouped, pattern =>
+                (pattern as CFilePattern)?.ParentDirectories.Any(directory => directory.Category.Id == id) == true || (pattern as CRegistryPattern)?.Category?.Id == id));
+        }
+
+        [Fact]
+        public void ScanRegistryOff_NoRegistryTraceIsFoundOrCleaned()
+        {
+            Search search = Scan(false);
+            Assert.Empty(search.ResultsTree.GetChildNodeWithName(Search.SEARCH).ChildNodes);
+            Cleaner cleaner = search.CreateClean(DeleteMethods.NORMAL, ProtocolsType.NO_PROTOCOL, false);
+            Run(cleaner.Start, handler => cleaner.Finished += handler);
+            Assert.Equal(new[] { "other", "trace1", "trace2" }, ValueNames());
+        }
+
+        [Fact]
         public void Restore_AsksForThePasswordAndPutsTheFilesBack_DeleteBackupRemovesTheArchive()
         {
             string archive = Path.Combine(_dir, "Backup.zip");
@@ -129,16 +167,20 @@ namespace WashAndGo.Tests
             var protocol = new CleanProtocol { BackupFile = archive, BasePath = Path.Combine(_dir, "Backup.zip"), HasUserDefinedPassword = true };
             Restore restore = protocol.Restore();
             restore.RestorePath = new Uri(Path.Combine(_dir, "restored"));
+            string restored = Path.Combine(_dir, "restored", "C", "Users", "me", "cookies.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(restored));
+            File.WriteAllText(restored, "newer cookie");
             bool badPassword = false;
             restore.BadPassword += (sender, e) => badPassword = true;
             restore.UserDefinedPassword = "wrong";
             Run(restore.Start, handler => restore.Finished += handler);
             Assert.True(badPassword && restore.IsBadPasswordOrException);
+            Assert.Equal("newer cookie", File.ReadAllText(restored));
 
             restore.UserDefinedPassword = "secret";
             Run(restore.Start, handler => restore.Finished += handler);
             Assert.False(restore.IsBadPasswordOrException);
-            Assert.Equal("cookie", File.ReadAllText(Path.Combine(_dir, "restored", "C", "Users", "me", "cookies.txt")));
+            Assert.Equal("cookie", File.ReadAllText(restored));
 
             protocol.DeleteBackup();
             Assert.False(File.Exists(archive) || protocol.HasBackup);

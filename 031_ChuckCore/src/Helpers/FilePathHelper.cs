@@ -18,6 +18,7 @@ namespace ChuckCore.Helpers
                 { "%localappdata%", () => Folders(Environment.SpecialFolder.LocalApplicationData) },
                 { "%locallowappdata%", LocalLowAppData },
                 { "%temp%", () => new[] { Path.GetTempPath().TrimEnd('\\', '/') } },
+                { "%userprofile%", () => Folders(Environment.SpecialFolder.UserProfile) },
             };
 
         /// <summary>

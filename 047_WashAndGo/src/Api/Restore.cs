@@ -70,8 +70,19 @@ namespace WashAndGo.Api
                             break;
                         string target = RestorePath == null ? OriginalPath(entry.FileName) : Path.Combine(RestorePath.LocalPath, entry.FileName);
                         Directory.CreateDirectory(Path.GetDirectoryName(target));
-                        using (FileStream stream = File.Create(target))
-                            entry.Extract(stream);
+                        // Extracted beside the target first, so that a wrong password or a broken
+                        // entry leaves a file already there as it was.
+                        string extracted = target + ".restoring";
+                        try
+                        {
+                            using (FileStream stream = File.Create(extracted))
+                                entry.Extract(stream);
+                            File.Copy(extracted, target, true);
+                        }
+                        finally
+                        {
+                            File.Delete(extracted);
+                        }
                         FileOffset++;
                         StatusChanged?.Invoke(this, EventArgs.Empty);
                     }

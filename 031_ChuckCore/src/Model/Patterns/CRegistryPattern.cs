@@ -114,12 +114,15 @@ namespace ChuckCore.Model.Patterns
         }
 
         /// <summary>
-        /// Without a category or with an empty dictionary the pattern is never blacklisted.
+        /// A true entry for this pattern blacklists it directly, as for directory and file patterns;
+        /// otherwise the category decides, and without one the pattern is not blacklisted.
         /// </summary>
         public bool IsBlacklisted(IDictionary<long, bool> ignoredPatternIds)
         {
             if (ignoredPatternIds == null)
                 return false;
+            if (ignoredPatternIds.Keys.Contains(Id) && ignoredPatternIds[Id])
+                return true;
             return Category != null && (ignoredPatternIds.Count != 0 //hat ignore liste Inhalt?
                 && (Category.IsBlacklisted(ignoredPatternIds)));   // oder ist DIE KATEGORIE in der Ignorierenliste
         }
