@@ -335,6 +335,17 @@ namespace Backup
 
         public static void SaveJobs()
         {
+            // Where the crypter can't be made (its key is not at hand), the list is written as plain
+            // XML, which loadJobsCrypto reads back when decryption fails.
+            Action save = saveJobsCrypto;
+            try
+            {
+                new AESCrypter(null).Dispose();
+            }
+            catch (Exception)
+            {
+                save = saveJobs;
+            }
             Exception error = null;
             // Makes up to 10 attempts, one second apart, and rethrows the last error. A file that
             // stays locked therefore throws after about 10 seconds.
@@ -342,7 +353,7 @@ namespace Backup
             {
                 try
                 {
-                    saveJobsCrypto();
+                    save();
                     error = null;
                 }
                 catch (Exception e)

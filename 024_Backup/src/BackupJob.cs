@@ -176,7 +176,7 @@ namespace Backup
 
                     var known = new Dictionary<string, ApiFile>(StringComparer.OrdinalIgnoreCase);
                     foreach (ApiFile file in previous) known[Normalize(file.Path)] = file;
-                    var changed = new List<KeyValuePair<BackupFile, ApiFile>>();
+                    var changed = new List<BackupFile>();
                     foreach (string file in files)
                     {
                         BackupFile backupFile;
@@ -191,7 +191,7 @@ namespace Backup
                         ApiFile old;
                         known.TryGetValue(file, out old);
                         if (old == null || old.LastWriteTimeUtc < backupFile.LastWriteTimeUtc)
-                            changed.Add(new KeyValuePair<BackupFile, ApiFile>(backupFile, old));
+                            changed.Add(backupFile);
                     }
 
                     var status = new StatusHandler(TimeSpan.FromSeconds(1));
@@ -201,16 +201,16 @@ namespace Backup
                     };
                     status.Begin += progress;
                     status.Update += progress;
-                    backuper.AddFiles(changed.Select(item => item.Key).ToArray(), status);
+                    backuper.AddFiles(changed.ToArray(), status);
                     ThrowIfCanceled();
                     if (backuper.NotBackuped.Count > 0) BackupLockedFiles(backuper);
 
-                    // In this part, files that are gone and the versions that a new one replaced are marked
-                    // deleted, so the newest state lists each file once; earlier parts still list them.
+                    // Each version of a file that is gone is marked deleted in this part, so the newest state no
+                    // longer lists it (nor do the earlier parts: the index leaves out a file marked later). A version
+                    // that a new one replaced stays unmarked: the file lists all its versions, each earlier part
+                    // gives its own and the newest state the newest one.
                     var current = new HashSet<string>(files, StringComparer.OrdinalIgnoreCase);
-                    var deleted = previous.Where(f => !current.Contains(Normalize(f.Path))).ToList();
-                    deleted.AddRange(changed.Where(item => item.Value != null && item.Key.Id != 0).Select(item => item.Value));
-                    backuper.Index.DeleteFiles(deleted);
+                    backuper.Index.DeleteFiles(backuper.Index.GetAllFiles().Where(f => !current.Contains(Normalize(f.Path))).ToList());
                     if (ClosingBackup != null) ClosingBackup(this);
                 }
                 finally

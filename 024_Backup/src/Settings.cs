@@ -86,10 +86,10 @@ namespace Backup
             {
                 if (s_passwords == null)
                 {
-                    AESCrypter aes = new AESCrypter(null);
                     string xmlData = null;
                     try
                     {
+                        AESCrypter aes = new AESCrypter(null);
                         using (MemoryStream ms = new MemoryStream())
                         {
                             // Copies the file into memory in 1 KB blocks and stops at the first

@@ -141,6 +141,7 @@ namespace Backup.Tests
                 var versions = index.GetAllVersionsOfAFile(index.GetAllFiles().First(f => f.Path.EndsWith("a.txt")));
                 Assert.Equal(new long[] { 1, 2 }, versions.Select(v => v.Length).OrderBy(l => l));
                 Assert.Equal("a.txt,c.txt", Names(index.GetIncrementalFiles()));
+                Assert.Equal(2, index.GetIncrementalFiles().Single(f => f.Path.EndsWith("a.txt")).Length);
                 // As of the first part: a's first version; b is left out as a file of that part deleted later.
                 var first = index.GetIncrementalFiles(parts[0]);
                 Assert.Equal("a.txt,c.txt", Names(first));

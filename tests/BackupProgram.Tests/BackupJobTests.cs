@@ -6,6 +6,7 @@ using System.Threading;
 using System.Xml.Linq;
 using AbApi.Models;
 using AbCommons.Enums;
+using AbCommons.Helper;
 using Backup;
 using Backup.Api;
 using VelroRix;
@@ -109,10 +110,28 @@ namespace BackupProgram.Tests
                 Assert.Equal(files.Count, latest.Count);
                 restorer.Restore(latest, new StatusHandler(TimeSpan.FromSeconds(1)), toPath: target);
                 Assert.Empty(restorer.NotRestored);
+
+                // The changed file lists both its versions, and the first part restores its first one.
+                ApiFile first = restorer.Index.GetIncrementalFiles(restorer.Index.GetBackupParts()[0]).Single(f => f.Path.EndsWith("a.txt"));
+                Assert.Equal(2, restorer.Index.GetAllVersionsOfAFile(first).Count);
+                restorer.Restore(new List<ApiFile> { first }, new StatusHandler(TimeSpan.FromSeconds(1)), toPath: target + "1");
             }
             foreach (var file in files)
                 Assert.Equal(file.Value, File.ReadAllText(target + file.Key));
             Assert.False(File.Exists(target + other));
+            Assert.Equal("a", File.ReadAllText(target + "1" + changed));
+        }
+
+        [Fact]
+        public void A_plan_loaded_from_the_plain_job_file_runs()
+        {
+            Write(Path.Combine("docs", "a.txt"), "a");
+            var loaded = (BackupJob[])SerializationHelper.Deserialize(typeof(BackupJob[]), SerializationHelper.Serialize(new[] { MakeJob() }));
+
+            RunToEnd(loaded.Single());
+            Assert.True(loaded[0].LastException == null, loaded[0].LastException?.Message);
+            using (var restorer = new Restorer(archive))
+                Assert.Single(restorer.Index.GetIncrementalFiles());
         }
 
         [Fact]
@@ -144,6 +163,8 @@ namespace BackupProgram.Tests
 
             Indexer.PasswordRequest = (object sender, string file, out bool cancel, int tryCount, Exception e) =>
             {
+                // As in App.PasswordRequest: with no stored password list (it can't be decrypted here) the user is asked.
+                Assert.False(Settings.HasPassword(file));
                 cancel = false;
                 return "secret";
             };

@@ -277,10 +277,9 @@ namespace Backup.ViewModel
                 return;
             }
             var path = GetFullPath();
-            var dirspath = path + "\\";
-            var directorys = _restorer.Index.GetDirsInPath(dirspath); ;
-            // Directories are always queried with a trailing backslash. Files get one only for a
-            // single-segment path, so "C:" becomes "C:\" while "C:\Users" stays as it is.
+            var directorys = _restorer.Index.GetDirsInPath(path); ;
+            // GetDirsInPath adds the backslash itself. Files get one only for a single-segment
+            // path, so "C:" becomes "C:\" while "C:\Users" stays as it is.
             if (path.IndexOf('\\') == -1) path += "\\";
             var files = _restorer.Index.GetFilesInPath(path);
             Entries.Clear();

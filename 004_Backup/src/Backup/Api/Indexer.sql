@@ -2,7 +2,8 @@
 CREATE TABLE IF NOT EXISTS `backupparts` (`id` INTEGER PRIMARY KEY AUTOINCREMENT, `date` DATETIME, `filescount` INTEGER, `deletecount` INTEGER);
 CREATE TABLE IF NOT EXISTS `fileinfo` (`id` INTEGER PRIMARY KEY AUTOINCREMENT, `name` TEXT, `path` TEXT, `lastwritetime` DATETIME, `length` INTEGER,
     `backuppartid` INTEGER, `partscount` INTEGER, `pathLength` INTEGER GENERATED ALWAYS AS (length(`path`)) VIRTUAL);
-CREATE INDEX IF NOT EXISTS `fileinfo_path` ON `fileinfo` (`path`, `name`);
+-- Grouped by path and name, the queries take a file's first row in this order: its newest version (up to the part asked for).
+CREATE INDEX IF NOT EXISTS `fileinfo_path` ON `fileinfo` (`path`, `name`, `id` DESC, `backuppartid`);
 CREATE TABLE IF NOT EXISTS `fileparts` (`id` INTEGER PRIMARY KEY AUTOINCREMENT, `fileid` INTEGER, `startpos` INTEGER, `endpos` INTEGER, `backupparts` INTEGER, `compression` INTEGER);
 CREATE INDEX IF NOT EXISTS `fileparts_fileid` ON `fileparts` (`fileid`);
 -- A deleted file: `id` is the deleted file's id, marked in part `backuppartid`.
