@@ -170,11 +170,11 @@ namespace WashAndGo.Tests
             string restored = Path.Combine(_dir, "restored", "C", "Users", "me", "cookies.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(restored));
             File.WriteAllText(restored, "newer cookie");
-            bool badPassword = false;
-            restore.BadPassword += (sender, e) => badPassword = true;
             restore.UserDefinedPassword = "wrong";
             Run(restore.Start, handler => restore.Finished += handler);
-            Assert.True(badPassword && restore.IsBadPasswordOrException);
+            // ZipCrypto's one-byte check lets a wrong password through now and then; decrypting then fails with
+            // another exception. Either way the dialog asks again.
+            Assert.True(restore.IsBadPasswordOrException);
             Assert.Equal("newer cookie", File.ReadAllText(restored));
 
             restore.UserDefinedPassword = "secret";
