@@ -77,7 +77,8 @@ namespace WashAndGo.Api
                         {
                             using (FileStream stream = File.Create(extracted))
                                 entry.Extract(stream);
-                            File.Copy(extracted, target, true);
+                            File.Delete(target);
+                            File.Move(extracted, target);
                         }
                         finally
                         {
