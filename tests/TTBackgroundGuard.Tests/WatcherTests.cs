@@ -66,6 +66,9 @@ namespace TTBackgroundGuard.Tests
         {
             Balloon balloon;
             Assert.True(_balloons.TryTake(out balloon, TimeSpan.FromSeconds(15)), "no balloon");
+            // A user answers a moment later, once the watcher has read the file on the change's further events; an
+            // answer during such a read meets the reader's lock.
+            System.Threading.Thread.Sleep(500);
             return balloon;
         }
 
