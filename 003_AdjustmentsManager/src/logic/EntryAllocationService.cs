@@ -877,7 +877,7 @@ namespace AdjustmentsManager.logic
             simpleEntry.Description = (string)Application.Current.FindResource("AdjustmentsManager.Category.OperatingSystem.OptimizePagefile");
             simpleEntry.InteractionBehaviour = InteractionBehaviour.Checkmark;
             simpleEntry.InCompatibility = new WindowsVersion[] { };
-            // This method assigns no RegistryItem.
+            simpleEntry.RegistryItem = new SimpleRegistryItem(RegistryHive.LocalMachine, RegistryValueKind.DWord, @"SYSTEM\CurrentControlSet\Control\Session Manager\Memory Management", "ClearPageFileAtShutdown", new List<object> { 0, 1 }, log);
             return simpleEntry;
         }
 

@@ -911,6 +911,10 @@ namespace PCFresh.ViewModel.ViewModels
         }
         private void OptimizePagefile(object parameter)
         {
+            if (parameter != null)
+            {
+                ChangeRegistryKey(parameter);
+            }
         }
         private void DisableWelcomeMessage(object parameter)
         {
