@@ -146,6 +146,25 @@ namespace WashAndGo.Tests
         }
 
         [Fact]
+        public void DownloadsAnsweredYesAtFirstStart_StaysInTheSearchesOfThisStartAndTheNext()
+        {
+            const long downloads = 636289894816788481;
+            Search.RulesPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rules", "Rules.xml");
+            var search = new Search(new ErrorHandler(), "WashAndGo", new object(), false);
+            // First start: the default exceptions, then the problematic rules of every start; the questions answer yes.
+            new Dialog.RuleExceptions(search).setExceptions();
+            new Dialog.RuleExceptions(search).DisableProblematicRules();
+            IResultTreeNode node = Search.GetAllApplicationsInDictionary(Search.GetAllSoftwares("WashAndGo", new ErrorHandler()))[downloads];
+            Assert.True(node.IgnoredByCleaner);
+            node.IgnoredByCleaner = false;
+            Assert.DoesNotContain(downloads, Api.Settings.Current.BlacklistedIds.Concat(search.TemporaryBlacklistedIds));
+
+            var next = new Search(new ErrorHandler(), "WashAndGo", new object(), false);
+            new Dialog.RuleExceptions(next).DisableProblematicRules();
+            Assert.DoesNotContain(downloads, Api.Settings.Current.BlacklistedIds.Concat(next.TemporaryBlacklistedIds));
+        }
+
+        [Fact]
         public void ScanRegistryOff_NoRegistryTraceIsFoundOrCleaned()
         {
             Search search = Scan(false);

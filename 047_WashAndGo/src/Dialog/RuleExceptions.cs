@@ -4,12 +4,16 @@ using WashAndGo.Api;
 namespace WashAndGo.Dialog
 {
     /// <summary>
-    /// The rules a search leaves out unless the user picks them: the downloads folder, whose files
-    /// are the user's own (InitQuestions asks for it).
+    /// The default exceptions, which cleaning leaves out until the user picks them: the downloads
+    /// folder, whose files are the user's own (InitQuestions asks for it); and the problematic rules,
+    /// which every search leaves out.
     /// </summary>
     public class RuleExceptions
     {
         private static readonly long[] ExceptionIds = { 636289894816788481 };
+
+        /// <summary>None of the shipped rules is problematic.</summary>
+        private static readonly long[] ProblematicRuleIds = { };
 
         private readonly Search _search;
 
@@ -36,10 +40,10 @@ namespace WashAndGo.Dialog
             setExceptions();
         }
 
-        /// <summary>Leaves the exceptions out of the running search too.</summary>
+        /// <summary>Leaves the problematic rules out of the running search.</summary>
         public void DisableProblematicRules()
         {
-            foreach (long id in ExceptionIds.Where(id => !_search.TemporaryBlacklistedIds.Contains(id)))
+            foreach (long id in ProblematicRuleIds.Where(id => !_search.TemporaryBlacklistedIds.Contains(id)))
                 _search.TemporaryBlacklistedIds.Add(id);
         }
     }

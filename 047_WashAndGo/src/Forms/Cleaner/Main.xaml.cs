@@ -75,7 +75,7 @@ namespace WashAndGo.Forms.Cleaner
         {
             this.InitializeComponent();
             init();
-            if (App.Settings.InitDialogShowed == true)
+            if (App.Settings.InitDialogShowed == false)
             {
                 App.Settings.IsFirstStart = true;
             }
