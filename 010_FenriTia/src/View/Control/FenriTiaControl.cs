@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using FenriTia.Events;
+using FenriTia.Scanner;
 
 namespace FenriTia.View.Control
 {
@@ -16,6 +20,9 @@ namespace FenriTia.View.Control
 
         private readonly AbScanner _registryScanner;
         private readonly List<CheckBox> _shouldExecuteCheckBoxes;
+
+        // The scanners that the check boxes name, in the boxes' order.
+        private static readonly Type[] CheckBoxScanners = { typeof(SoftwarePathScanner), typeof(FontsScanner), typeof(SystemSoftwareScanner), typeof(SharedDllScanner) };
 
         #endregion Private Fields
 
@@ -42,6 +49,22 @@ namespace FenriTia.View.Control
         #endregion Public Constructors
 
         #region Private Methods
+
+        private void ScanButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (_registryScanner.Scanners == null)
+            {
+                _registryScanner.Init(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "FenriTiaBlacklist.txt"));
+            }
+            for (int i = 0; i < _shouldExecuteCheckBoxes.Count; i++)
+            {
+                foreach (var scanner in _registryScanner.Scanners.Where(s => s.GetType() == CheckBoxScanners[i]))
+                {
+                    scanner.ShouldExecute = _shouldExecuteCheckBoxes[i].IsChecked == true;
+                }
+            }
+            new Thread(_registryScanner.ScanRegistry) { IsBackground = true }.Start();
+        }
 
         private void ScanProgress(ScanProgressEventArgs scanProgressEventArgs)
         {
