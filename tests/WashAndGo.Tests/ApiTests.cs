@@ -152,8 +152,9 @@ namespace WashAndGo.Tests
             Search.RulesPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rules", "Rules.xml");
             var search = new Search(new ErrorHandler(), "WashAndGo", new object(), false);
             // First start: the default exceptions, then the problematic rules of every start; the questions answer yes.
-            new Dialog.RuleExceptions(search).setExceptions();
-            new Dialog.RuleExceptions(search).DisableProblematicRules();
+            var exceptions = new Dialog.RuleExceptions(search);
+            exceptions.setExceptions();
+            exceptions.DisableProblematicRules();
             IResultTreeNode node = Search.GetAllApplicationsInDictionary(Search.GetAllSoftwares("WashAndGo", new ErrorHandler()))[downloads];
             Assert.True(node.IgnoredByCleaner);
             node.IgnoredByCleaner = false;
