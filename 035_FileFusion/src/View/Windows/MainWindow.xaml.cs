@@ -10,7 +10,7 @@ namespace FileFusion.View.Windows
 
     /// <summary>
     /// The shell: shows the screen that MainViewModel.ViewChanged names, with its view model, and answers the
-    /// navigation and shutdown messages of the screens.
+    /// navigation, shutdown and tutorial messages of the screens.
     /// </summary>
     public partial class MainWindow : Window
     {
@@ -28,6 +28,9 @@ namespace FileFusion.View.Windows
             mediator.Register(MediatorToken.UnlockNavigation, UnlockNavigation);
             mediator.Register(MediatorToken.RaiseShutdownDialog, RaiseShutdownDialog);
             mediator.Register(MediatorToken.CloseShutdownDialog, CloseShutdownDialog);
+            mediator.Register(MediatorToken.OpenTutorial, OpenTutorial);
+            mediator.Register(MediatorToken.CloseTutorial, CloseTutorial);
+            tutorial.Visibility = App.Settings.ShowTutorial ? Visibility.Visible : Visibility.Collapsed;
 
             mediator.NotifyColleagues(MediatorToken.ChangeView, View.OneClick);
         }
@@ -111,6 +114,21 @@ namespace FileFusion.View.Windows
         private void CloseShutdownDialog(object obj)
         {
             shutdownDialog.Visibility = Visibility.Collapsed;
+        }
+
+        private void OpenTutorial(object obj)
+        {
+            tutorial.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// Hides the tutorial and saves that it is not to be shown at the next start.
+        /// </summary>
+        private void CloseTutorial(object obj)
+        {
+            tutorial.Visibility = Visibility.Collapsed;
+            App.Settings.ShowTutorial = false;
+            App.Settings.Save();
         }
     }
 }

@@ -51,6 +51,7 @@ namespace FileFusion.ViewModel.ViewModels
         public ICommand ToggleNavigationPanelCommand { get; set; }
         public ICommand ShutdownCommand { get; set; }
         public ICommand CancelShutdownCommand { get; set; }
+        public ICommand CloseTutorialCommand { get; set; }
 
         #endregion
 
@@ -73,6 +74,7 @@ namespace FileFusion.ViewModel.ViewModels
             ToggleNavigationPanelCommand = new RelayCommand(ToggleNavigationPanel);
             ShutdownCommand = new RelayCommand(ShutdownApplication);
             CancelShutdownCommand = new RelayCommand(CancelShutdownApplication);
+            CloseTutorialCommand = new RelayCommand(obj => mediator.NotifyColleagues(MediatorToken.CloseTutorial));
         }
         #endregion
 
