@@ -34,7 +34,7 @@ namespace VelneRa.Helpers
                     int index = 0;
                     IntPtr pExe = IconHelper.ExtractIcon(Process.GetCurrentProcess().Handle, path, index);
 
-                    System.Drawing.Icon icoAlt = System.Drawing.Icon.FromHandle(pExe);
+                    System.Drawing.Icon icoAlt = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(pExe).Clone();
                     IconHelper.DestroyIcon(pExe);
 
                     icon = icoAlt;
