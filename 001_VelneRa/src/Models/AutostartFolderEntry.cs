@@ -155,21 +155,22 @@ namespace VelneRa.Models
 
             string path = null;
 
+            AutorunType newType;
             if (newStartUser == StartUser.AllUsers)
             {
-                // AutorunType is changed before the target folder is looked up, because the folder
-                // depends on it; it stays changed even if the move below is skipped.
-                this.AutorunType = AutorunType.AllUsersAutorun;
-                path = AutostartHelper.FolderPathOfItem(this.AutorunType, this.Status == Status.Activated);
+                // The target folder depends on the new type; AutorunType itself is only changed
+                // together with the shortcut path and start user below.
+                newType = AutorunType.AllUsersAutorun;
+                path = AutostartHelper.FolderPathOfItem(newType, this.Status == Status.Activated);
             }
             else
             {
-                this.AutorunType = AutorunType.UserAutorun;
-                path = AutostartHelper.FolderPathOfItem(this.AutorunType, this.Status == Status.Activated);
+                newType = AutorunType.UserAutorun;
+                path = AutostartHelper.FolderPathOfItem(newType, this.Status == Status.Activated);
             }
 
             // Unlike ChangeStatus, this does not check that the source exists or clear the target,
-            // so File.Move can throw on either.
+            // so File.Move can throw on either; the entry is then left unchanged.
             string file = System.IO.Path.GetFileName(this.PathToShortcut);
             if (!string.IsNullOrEmpty(path) && !string.IsNullOrEmpty(file))
             {
@@ -178,6 +179,7 @@ namespace VelneRa.Models
 
                 path = System.IO.Path.Combine(path, file);
                 File.Move(this.PathToShortcut, path);
+                this.AutorunType = newType;
                 this.PathToShortcut = path;
                 this.StartUser = newStartUser;
             }
