@@ -156,11 +156,18 @@ namespace VelneRa.Models
         /// </summary>
         public override void Create()
         {
-            // Create only registers the task when no task with this name exists, and it always
-            // uses a logon trigger, even for an AllUsers entry.
+            // Create only registers the task when no task with this name exists; ActualUser gets a
+            // logon trigger and AllUsers a boot trigger.
             if (!this.Exists)
             {
-                CreateTaskAtUserLogon(Name, TaskSchedulerFolderPath, null, null, DelayTime, HigherRights, Path, Arguments);
+                if (StartUser == StartUser.ActualUser)
+                {
+                    CreateTaskAtUserLogon(Name, TaskSchedulerFolderPath, null, null, DelayTime, HigherRights, Path, Arguments);
+                }
+                else
+                {
+                    CreateTaskAtSystemBoot(Name, TaskSchedulerFolderPath, null, null, DelayTime, HigherRights, Path, Arguments);
+                }
             }
         }
 
@@ -234,6 +241,7 @@ namespace VelneRa.Models
                         {
                             task.Enabled = false;
                         }
+                        this.Status = newStatus;
                     }
                 }
             }
