@@ -21,10 +21,10 @@ namespace VelneRa.Rating
             // A null or empty name gives "" rather than the bare base URL.
             if (!String.IsNullOrEmpty(entryName))
             {
-                // EscapeUriString escapes the whole string at once, including "?lang=". Spaces and
-                // non-ASCII characters are escaped; reserved characters such as '?', '&' and '/'
-                // are not. Example: "My App" with "en" gives ".../view/My%20App?lang=en".
-                return Uri.EscapeUriString(UrlForAutostartShowUserComments + entryName + "?lang=" + lang);
+                // The entry name is escaped as a single path segment, so spaces, non-ASCII and
+                // reserved characters such as '?', '&' and '/' are escaped; the "?lang=" part is
+                // escaped separately. Example: "My App" with "en" gives ".../view/My%20App?lang=en".
+                return UrlForAutostartShowUserComments + Uri.EscapeDataString(entryName) + Uri.EscapeUriString("?lang=" + lang);
             }
             return "";
 
@@ -40,7 +40,7 @@ namespace VelneRa.Rating
         {
             if (!String.IsNullOrEmpty(entryName))
             {
-                return Uri.EscapeUriString(UrlForAutostartRate + entryName + "?lang=" + lang);
+                return UrlForAutostartRate + Uri.EscapeDataString(entryName) + Uri.EscapeUriString("?lang=" + lang);
             }
             return "";
         }
