@@ -380,7 +380,7 @@ namespace VelroRix.Model
             {
                 var response = this.Execute<Response<List<Product>>>(request);
                 // On failure or null data the previous Products stay untouched.
-                if (response.Data != null)
+                if (response?.Data != null)
                 {
                     this.Products = response.Data;
                 }
