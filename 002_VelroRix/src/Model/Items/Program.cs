@@ -186,8 +186,7 @@ namespace VelroRix.Model.Items
             InstallDate = installDate;
             if (!installDate.HasValue)
             {
-                if (Type == AbCore.AbCore1) InstallDate = GetVersionInstallDate(this);
-                else throw new ArgumentException("#3");
+                if (Type != AbCore.AbCore1) throw new ArgumentException("#3");
             }
 
             DisplayIcon = displayIcon;
@@ -206,6 +205,8 @@ namespace VelroRix.Model.Items
             if (ConfigFilePath == null) throw new ArgumentException("#7 (" + DisplayIcon + ")");
 
             if (!ReadConfigFile()) throw new ArgumentException("#8 (" + ConfigFilePath + ")");
+
+            if (!installDate.HasValue) InstallDate = GetVersionInstallDate(this);
 
             if (Type == AbCore.AbCore2)
             {
@@ -223,8 +224,7 @@ namespace VelroRix.Model.Items
             InstallDate = installDate;
             if (!installDate.HasValue)
             {
-                if (Type == AbCore.AbCore1) InstallDate = GetVersionInstallDate(this);
-                else throw new ArgumentException("#3");
+                if (Type != AbCore.AbCore1) throw new ArgumentException("#3");
             }
 
             DisplayIcon = displayIcon;
@@ -243,6 +243,8 @@ namespace VelroRix.Model.Items
             if (ConfigFilePath == null) throw new ArgumentException("#7 (" + DisplayIcon + ")");
 
             if (!ReadConfigFile()) throw new ArgumentException("#8 (" + ConfigFilePath + ")");
+
+            if (!installDate.HasValue) InstallDate = GetVersionInstallDate(this);
 
             if (Type == AbCore.AbCore2 || Type == AbCore.AbCoreElectron)
             {
