@@ -124,15 +124,16 @@ namespace VelroRix.Model
 
         private void ShowNotification(object sender, System.Timers.ElapsedEventArgs elapsedEventArgs)
         {
+            // Re-reading the window visibility on every tick lets a pause lift once the main
+            // window is hidden. It also overrides PauseNotifications.
+            if (View.Windows.MainWindow.MainWindowInitialized)
+            {
+                Application.Current.Dispatcher.Invoke(() =>
+                    this.UpdateNotificationStatus(View.Windows.MainWindow.Instance));
+            }
+
             lock (this._notificationLock)
             {
-                // Re-reading the window visibility on every tick lets a pause lift once the main
-                // window is hidden. It also overrides PauseNotifications.
-                if (View.Windows.MainWindow.MainWindowInitialized)
-                {
-                    this.UpdateNotificationStatus(View.Windows.MainWindow.Instance);
-                }
-
                 // Returns without dequeuing, so the item waits for a later tick while a pop-up is
                 // open or notifications are paused.
                 if (this._currentNotification != null || this._notificationsPaused)
