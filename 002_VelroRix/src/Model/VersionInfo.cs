@@ -265,18 +265,9 @@ namespace VelroRix.Model
 
             result += " (v";
 
-            if (major > 0)
-            {
-                result += major;
-            }
-            else
-            {
-                result += Math.Truncate(version);
-            }
-
             // N2 always prints two decimals with the invariant separator, e.g. 5.1 is written as
             // 5.10.
-            result += $".{version.ToString("N2", CultureInfo.InvariantCulture)})";
+            result += $"{version.ToString("N2", CultureInfo.InvariantCulture)})";
 
             return result;
         }
