@@ -198,7 +198,14 @@ namespace VelroRix.ViewModel.ViewModels
             if (Updates.Count == 1)
                 CloseNotification(null);
             else
+            {
                 Updates.Remove(baseItemViewModel);
+                // Re-assigns the same list so that bound views, which ignore a set to an identical
+                // reference, reload the remaining items.
+                var remaining = Updates;
+                Updates = null;
+                Updates = remaining;
+            }
         }
 
         private void CloseNotification(object obj)
