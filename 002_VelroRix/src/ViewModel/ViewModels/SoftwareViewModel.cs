@@ -77,8 +77,8 @@ namespace VelroRix.ViewModel.ViewModels
             // The collection handler is attached after the initial copy so existing items are not
             // added twice.
             bim.BaseItems.CollectionChanged += BaseItemsOnCollectionChanged;
-            // Only view models present at this point get the ProgramView handler; items added
-            // later through the collection handler do not.
+            // View models present at this point get the ProgramView handler here; items added
+            // later get it in the collection handler.
             foreach (var baseItemViewModel in BaseItemViewModels)
             {
                 baseItemViewModel.PropertyChanged += BaseItemViewModelOnPropertyChanged;
@@ -95,7 +95,9 @@ namespace VelroRix.ViewModel.ViewModels
                         {
                             foreach (BaseItem item in e.NewItems)
                             {
-                                BaseItemViewModels.Add(new BaseItemViewModel(item));
+                                var baseItemViewModel = new BaseItemViewModel(item);
+                                baseItemViewModel.PropertyChanged += BaseItemViewModelOnPropertyChanged;
+                                BaseItemViewModels.Add(baseItemViewModel);
                             }
                         }
                     }break;
