@@ -55,6 +55,8 @@ namespace AdjustmentsManager.logic
                     return getSystemstartCategory();
                 case CategoryEnum.Network:
                     return getNetworkCategory();
+                case CategoryEnum.Startmenu:
+                    return getStartmenuCategory();
                 default:
                     return null;
             }
