@@ -669,9 +669,8 @@ namespace AdjustmentsManager.logic
             simpleEntry.InteractionBehaviour = InteractionBehaviour.Checkmark;
             simpleEntry.MustRestart = true;
             simpleEntry.InCompatibility = new WindowsVersion[] { };
-            // The value kind is String, but the list holds the integers 0 and 1. How they are
-            // turned into strings depends on SimpleRegistryItem.
-            simpleEntry.RegistryItem = new SimpleRegistryItem(RegistryHive.LocalMachine, RegistryValueKind.String, @"SYSTEM\CurrentControlSet\services\LanmanServer\Parameters", "AutoShareWks", new List<object> { 0, 1 }, log);
+            // The value kind is DWord, and the list holds the integers 0 and 1.
+            simpleEntry.RegistryItem = new SimpleRegistryItem(RegistryHive.LocalMachine, RegistryValueKind.DWord, @"SYSTEM\CurrentControlSet\services\LanmanServer\Parameters", "AutoShareWks", new List<object> { 0, 1 }, log);
             return simpleEntry;
         }
 
