@@ -62,11 +62,11 @@ namespace Backup.Api
 			// Drops every file whose path matches any exclusion pattern.
 			Parallel.ForEach(this.Exceptions, (re) =>
 			{
-				for (int i = (fileSystemFiles.Count - 1); i >= 0; i--)
+				lock (lockObject)
 				{
-					if (re.IsMatch(fileSystemFiles[i]))
+					for (int i = (fileSystemFiles.Count - 1); i >= 0; i--)
 					{
-						lock (lockObject)
+						if (re.IsMatch(fileSystemFiles[i]))
 						{
 							fileSystemFiles.RemoveAt(i);
 						}
@@ -90,16 +90,13 @@ namespace Backup.Api
 				// list, so only new files remain for Adds.
 				Parallel.ForEach(this.BackupFiles, (bf) =>
 				{
-					if (fileSystemFiles.IndexOf(bf.Path) == -1)
+					lock (lockObject)
 					{
-						lock (lockObject)
+						if (fileSystemFiles.IndexOf(bf.Path) == -1)
 						{
 							result.Deletes.Add(bf);
 						}
-					}
-					else
-					{
-						lock (lockObject)
+						else
 						{
 							fileSystemFiles.Remove(bf.Path);
 						}
