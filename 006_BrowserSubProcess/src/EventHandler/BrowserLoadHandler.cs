@@ -11,6 +11,7 @@ namespace BrowserSubProcess.EventHandler
 
         private bool IsBusy;
         private Stopwatch _exitStopWatch;
+        private readonly object _syncRoot = new object();
 
         public BrowserLoadHandler()
         {
@@ -30,7 +31,7 @@ namespace BrowserSubProcess.EventHandler
             {
                 InterCommunication.getInstance().sendLoadingState(false, BrowserWrapperHandling.getId(browserControl));
             }
-            else
+            else if (e.Frame.IsMain)
             {
                 Global.createErrorPage(browserControl.GetBrowser(),
                     BrowserWrapperHandling.getLastUrl(browserControl), LanguageHelper.g("noconnectionTitle"),
@@ -48,33 +49,40 @@ namespace BrowserSubProcess.EventHandler
                 {
                     if (browserControl.IsLoading)
                     {
-                        if (IsBusy)
+                        // The thread keeps its own reference, so another thread that clears the
+                        // field cannot leave it with none.
+                        Stopwatch stopWatch;
+                        lock (_syncRoot)
                         {
-                            return;
-                        }
-                        IsBusy = true;
+                            if (IsBusy)
+                            {
+                                return;
+                            }
+                            IsBusy = true;
 
-                        if (_exitStopWatch == null)
-                        {
-                            _exitStopWatch = new Stopwatch();
-                        }
-                        if (!_exitStopWatch.IsRunning)
-                        {
-                            _exitStopWatch.Start();
+                            if (_exitStopWatch == null)
+                            {
+                                _exitStopWatch = new Stopwatch();
+                            }
+                            if (!_exitStopWatch.IsRunning)
+                            {
+                                _exitStopWatch.Start();
+                            }
+                            stopWatch = _exitStopWatch;
                         }
 
-                        while (_exitStopWatch.IsRunning && _exitStopWatch.Elapsed < TimeSpan.FromSeconds(Global.connectionTimeoutInSeconds))
+                        while (stopWatch.IsRunning && stopWatch.Elapsed < TimeSpan.FromSeconds(Global.connectionTimeoutInSeconds))
                         {
                             Thread.Sleep(1);
                         }
 
-                        if (_exitStopWatch.IsRunning)
+                        if (stopWatch.IsRunning)
                         {
                             try
                             {
                                 if (browserControl != null && browserControl.IsBrowserInitialized)
                                 {
-                                    LoadErrorEventArgs e = new LoadErrorEventArgs(browserControl.GetBrowser(), browserControl.GetFocusedFrame(), CefErrorCode.ConnectionFailed, "No connection could be established", browserControl.Address);
+                                    LoadErrorEventArgs e = new LoadErrorEventArgs(browserControl.GetBrowser(), browserControl.GetBrowser().MainFrame, CefErrorCode.ConnectionFailed, "No connection could be established", browserControl.Address);
                                     OnLoadError(browserControl, e);
                                 }
                             }
@@ -84,21 +92,30 @@ namespace BrowserSubProcess.EventHandler
                             }
                             finally
                             {
-                                _exitStopWatch.Reset();
-                                _exitStopWatch = null;
+                                lock (_syncRoot)
+                                {
+                                    stopWatch.Reset();
+                                    _exitStopWatch = null;
+                                }
                             }
                         }
-                        IsBusy = false;
+                        lock (_syncRoot)
+                        {
+                            IsBusy = false;
+                        }
                     }
                     else
                     {
-                        if (_exitStopWatch != null)
+                        lock (_syncRoot)
                         {
-                            if (_exitStopWatch.IsRunning)
+                            if (_exitStopWatch != null)
                             {
-                                _exitStopWatch.Reset();
+                                if (_exitStopWatch.IsRunning)
+                                {
+                                    _exitStopWatch.Reset();
+                                }
+                                IsBusy = false;
                             }
-                            IsBusy = false;
                         }
                     }
                 });
