@@ -16,7 +16,9 @@ namespace BrowserSubProcess.EventHandler
 		public bool OnJSDialog(IWebBrowser browserControl, IBrowser browser, string originUrl, CefJsDialogType dialogType, string messageText, string defaultPromptText,
 			IJsDialogCallback callback, ref bool suppressMessage)
 		{
-			return true;
+			// Suppressed rather than handled, so the page gets its answer at once and no dialog is shown.
+			suppressMessage = true;
+			return false;
 		}
 
 		public void OnResetDialogState(IWebBrowser browserControl, IBrowser browser)
