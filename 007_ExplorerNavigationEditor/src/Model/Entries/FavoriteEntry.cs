@@ -69,7 +69,20 @@ namespace ExplorerNavigationEditor.Model.Entries
             this.RegKey = Registry.LocalMachine.OpenSubKey(RegistryPath.FAVORITE_ENTRIES + regId);
 
             if (this.RegKey == null)
-                this.RegKey = Registry.LocalMachine.CreateSubKey(RegistryPath.FAVORITE_ENTRIES + regId);
+            {
+                try
+                {
+                    this.RegKey = Registry.LocalMachine.CreateSubKey(RegistryPath.FAVORITE_ENTRIES + regId);
+                }
+                catch (System.Security.SecurityException)
+                {
+                    // Key cannot be created without elevation; RegKey stays null.
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    // Key cannot be created without elevation; RegKey stays null.
+                }
+            }
 
             return this.RegKey;
         }
