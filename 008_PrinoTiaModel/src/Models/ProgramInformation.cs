@@ -56,9 +56,11 @@ namespace PrinoTia.Model.Models
                 return false;
             }
 
-            // Equality compares hash codes only, so two different instances whose hashes collide
-            // are treated as equal.
-            return programInformation.GetHashCode() == GetHashCode();
+            // Equality compares every field, so instances whose hashes collide stay distinct.
+            return AppId == programInformation.AppId
+                && string.Equals(AppName, programInformation.AppName, StringComparison.Ordinal)
+                && Version.Equals(programInformation.Version)
+                && string.Equals(PromoTag, programInformation.PromoTag, StringComparison.Ordinal);
         }
 
         public override int GetHashCode()
