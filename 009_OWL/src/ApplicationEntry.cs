@@ -142,7 +142,7 @@ public class ApplicationEntry : IEquatable<ApplicationEntry>, IComparable<Applic
     {
         get
         {
-            var mrukey = GetRegistryKeyFromString(RegistryKey);
+            var mrukey = GetRegistryKeyFromString(RegistryKey, false);
 
             if (mrukey != null)
             {
@@ -259,6 +259,11 @@ public class ApplicationEntry : IEquatable<ApplicationEntry>, IComparable<Applic
     /// </summary>
     private RegistryKey? GetRegistryKeyFromString(string registrypath)
     {
+        return GetRegistryKeyFromString(registrypath, true);
+    }
+
+    private RegistryKey? GetRegistryKeyFromString(string registrypath, bool writable)
+    {
         if (string.IsNullOrEmpty(registrypath))
             return null;
 
@@ -281,8 +286,8 @@ public class ApplicationEntry : IEquatable<ApplicationEntry>, IComparable<Applic
 
             if (!string.IsNullOrEmpty(path))
             {
-                // Opened writable so Delete can use it; the caller closes the returned key.
-                var regkey = basekey.OpenSubKey(path, true);
+                // Opened writable when Delete needs it; the caller closes the returned key.
+                var regkey = basekey.OpenSubKey(path, writable);
 
                 return regkey;
             }
