@@ -535,8 +535,8 @@ public class FileExtensionEntry : IComparable<FileExtensionEntry>
 
                                                         // SupportedTypes, when present, limits the app to
                                                         // the listed extensions, compared here
-                                                        // case-sensitively.
-                                                        if (!fileextensions.Contains(Name))
+                                                        // ignoring case.
+                                                        if (!fileextensions.Contains(Name, StringComparer.OrdinalIgnoreCase))
                                                             visible = false;
                                                     }
                                                 }
