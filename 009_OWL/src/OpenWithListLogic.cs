@@ -63,8 +63,17 @@ namespace OWL
             // WaitOne.
             ThreadPool.QueueUserWorkItem(new WaitCallback(delegate
             {
-                additionalApplications = GetCapabilitiesFileAssociationsEntries(_backgroundWorker);
-                _autoResetEvent.Set();
+                try
+                {
+                    additionalApplications = GetCapabilitiesFileAssociationsEntries(_backgroundWorker);
+                }
+                catch (Exception)
+                {
+                }
+                finally
+                {
+                    _autoResetEvent.Set();
+                }
             }));
             
             // This assignment replaces Entries while the scan is still running, so a reader of
