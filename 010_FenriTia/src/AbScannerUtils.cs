@@ -71,7 +71,7 @@ namespace FenriTia {
 
 				for(int i = 0 ; i < pathArray.Length ; i++) 
 				{
-					String file = Path.Combine( pathArray[i], pathToCheck );
+					String file = Path.Combine( ReplaceQutationMarks(pathArray[i]), pathToCheck );
 
 					if(File.Exists(file)) 
 					{
@@ -147,7 +147,7 @@ namespace FenriTia {
 				//fix the bug if more items are equal (i.e.显 显 )
 				for(int z=0;z<portions.Length;z++){
 					portions[z]=portions[z].Trim();
-					if(string.IsNullOrEmpty(portions[z])) {
+					if(z > i && string.IsNullOrEmpty(portions[z])) {
 						empty++;
 					}
 				}
