@@ -315,6 +315,11 @@ namespace FenriTia.Scanner
                 if (Path.IsPathRooted(TestSystemPaths(gottenString)))
                 {
                     exists = File.Exists(TestSystemPaths(gottenString));
+                    // In the 32-bit view, system-directory paths resolve to the 32-bit system folder.
+                    if (!exists && _currentView == RegistryView.Registry32 && Environment.Is64BitProcess && TestSystemPaths(gottenString).StartsWith(_system32Directory, StringComparison.OrdinalIgnoreCase))
+                    {
+                        exists = File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.SystemX86), TestSystemPaths(gottenString).Substring(_system32Directory.Length)));
+                    }
                 }
 			}
 
@@ -452,8 +457,8 @@ namespace FenriTia.Scanner
             if (!string.IsNullOrWhiteSpace(message))
             {
 				// Example: the key "SOFTWARE\Classes\CLSID\{c}" with value "{a}" opens
-				// "SOFTWARE\Classes\CLSID\{c}\AppID\{a}" under ClassesRoot.
-				RegistryKey topLevelKey = Registry.ClassesRoot.OpenSubKey(currentKey + "\\" + "AppID" + "\\" + message, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey);
+				// "AppID\{a}" under ClassesRoot.
+				RegistryKey topLevelKey = Registry.ClassesRoot.OpenSubKey(AppId + "\\" + message, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey);
                 if (topLevelKey==null)
                 {
                     OnEntryFound(new RenvaToResultItem(RegistryHive.LocalMachine, currentKey + "\\AppID", message, _currentView, RenvaToTypeEnum.Classes, MelvaTroActionEnum.CleanValue, true, "Default"));
