@@ -13,7 +13,7 @@ namespace FenriTia.Scanner
 {
 	/// <summary>
 	/// Reports extension keys in ClassesRoot that have no subkeys and no values. Also reports keys
-	/// whose shell\open\command default value is not an existing file.
+	/// whose shell\open\command default value does not point to an existing file.
 	/// </summary>
 	public class FileExtensionsScanner : ScannerBase, IScanner
 	{
@@ -106,14 +106,14 @@ namespace FenriTia.Scanner
 				return;
 			}
 
-			// Opened through the process's default view. The finding still records _registryView.
-			RegistryKey shellOpen = Registry.ClassesRoot.OpenSubKey(currentKey + @"\shell\open\command");
+			// Opened through the same view that the finding records.
+			RegistryKey shellOpen = RegistryKey.OpenBaseKey(RegistryHive.ClassesRoot, _registryView).OpenSubKey(currentKey + @"\shell\open\command");
 			if (shellOpen != null)
 			{
 				string commandValue = shellOpen.GetValue("") as string;
-				// Values of four characters or fewer are skipped. Anything longer is tested whole
-				// with File.Exists, including any quotes and arguments.
-				if (!string.IsNullOrWhiteSpace(commandValue) && commandValue.Length > 4 && !File.Exists(commandValue))
+				// Values of four characters or fewer are skipped. Anything longer has its executable
+				// path taken out of the command line and tested with File.Exists.
+				if (!string.IsNullOrWhiteSpace(commandValue) && commandValue.Length > 4 && !CommandTargetExists(commandValue))
 				{
 					OnEntryFound(new RenvaToResultItem(RegistryHive.ClassesRoot, currentKey + @"\shell\open\command", commandValue, _registryView, RenvaToTypeEnum.FileExtensions, MelvaTroActionEnum.CleanValue, true, "Default"));
 				}
@@ -129,6 +129,24 @@ namespace FenriTia.Scanner
 			// A key counts as empty only when it has neither subkeys nor values.
 			return !(_registry.GetAllSubKeys(RegistryHive.ClassesRoot, currentKey, _registryView).Any() 
                 || _registry.GetAllValues(RegistryHive.ClassesRoot, currentKey, _registryView).Any());
+		}
+
+		private static bool CommandTargetExists(string command)
+		{
+			string expanded = Environment.ExpandEnvironmentVariables(command).Trim();
+			if (expanded.StartsWith("\""))
+			{
+				int end = expanded.IndexOf('"', 1);
+				return end > 1 && File.Exists(expanded.Substring(1, end - 1));
+			}
+			for (int i = expanded.IndexOf(' '); i > 0; i = expanded.IndexOf(' ', i + 1))
+			{
+				if (File.Exists(expanded.Substring(0, i)))
+				{
+					return true;
+				}
+			}
+			return File.Exists(expanded);
 		}
 
 		#endregion
