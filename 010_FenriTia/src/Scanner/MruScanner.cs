@@ -160,9 +160,13 @@ namespace FenriTia.Scanner
                     if (regPath == null)
                         return;
 
-                    // Assumes the value is binary UTF-16 data. A string or DWORD value makes the
-                    // cast throw, and the exception escapes Execute.
-                    var value = Encoding.Unicode.GetString((byte[]) regPath.GetValue(regVal));
+                    // Binary data is read as UTF-16 text; other value kinds use their text form.
+                    // A value that has vanished is skipped.
+                    var rawValue = regPath.GetValue(regVal);
+                    if (rawValue == null)
+                        continue;
+                    var rawBytes = rawValue as byte[];
+                    var value = rawBytes != null ? Encoding.Unicode.GetString(rawBytes) : rawValue.ToString();
                     OnEntryFoundEvent(new RenvaToResultItem(RegistryHive.CurrentUser, mruPath + @"\" + regKey, value, RegistryView.Default, RenvaToTypeEnum.Mru, MelvaTroActionEnum.CleanValue, true, regVal));
                 }
             }
