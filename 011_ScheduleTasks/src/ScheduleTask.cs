@@ -163,6 +163,7 @@ namespace ScheduleTasks
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }
