@@ -151,7 +151,7 @@ namespace Shredder
         }
 
         /// <summary>
-        /// With waitAre set, a fresh event is created before the run starts and the call blocks
+        /// With waitAre set, a fresh event is created before the run starts and, if it starts, the call blocks
         /// until the progress callback reports a negative value. SyncLock stays held for the whole
         /// wait, so StopShredder and Abort block until the run ends.
         /// </summary>
@@ -167,7 +167,7 @@ namespace Shredder
                 // Cleared before starting so the list only holds paths reported by this run.
                 FilesDeleted.Clear();
                 Boolean result = Environment.Is64BitProcess ? ShredderFilesApix64.StartShredder(pIDeleteCallback, pProgressCallback) : ShredderFilesApi.StartShredder(pIDeleteCallback, pProgressCallback);
-                if (waitAre)
+                if (waitAre && result)
                 {
                     _AreShredder.WaitOne();
                 }
