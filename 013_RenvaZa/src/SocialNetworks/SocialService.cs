@@ -69,10 +69,10 @@ namespace RenvaZa.SocialNetworks
             set
             {
                 // A null value is ignored and the previous value stays; any other value is stored
-                // escaped with EscapeUriString.
+                // escaped with EscapeUriString, its '&' too, so the link's own query stays one value.
                 if (value != null)
                 {
-                    _linkUrl = System.Uri.EscapeUriString(value);
+                    _linkUrl = System.Uri.EscapeUriString(value).Replace("&", "%26");
                 }
             }
         }
@@ -128,7 +128,7 @@ namespace RenvaZa.SocialNetworks
             {
                 if (value != null)
                 {
-                    _description = System.Uri.EscapeUriString(value);
+                    _description = System.Uri.EscapeDataString(value);
                 }
             }
         }
