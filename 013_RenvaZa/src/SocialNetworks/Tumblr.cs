@@ -43,9 +43,10 @@ namespace RenvaZa.SocialNetworks
                 return;
             }
 
-            // Without a description ShareUrl stays null, so PostNow then opens a null address.
+            // Without a description only the link is shared.
             if (string.IsNullOrWhiteSpace(Description))
             {
+                ShareUrl = $"https://www.tumblr.com/share/link?url={LinkUrl}";
                 return;
             }
 
@@ -64,8 +65,8 @@ namespace RenvaZa.SocialNetworks
                 throw new EmptyUrlException();
             }
 
-            // ComposeUrl can return early and leave ShareUrl unset even though LinkUrl was
-            // checked.
+            // ComposeUrl sets ShareUrl whenever LinkUrl is present, which was
+            // checked above.
             ComposeUrl();
             InternetHelper.OpenUrl(ShareUrl);
             // Always false; only the browser is opened.
