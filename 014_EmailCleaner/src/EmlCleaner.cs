@@ -161,8 +161,8 @@ namespace EmailCleaner
         }
 
         /// <summary>
-        /// Refreshes the cached counts only for Thunderbird and Outlook Express or Windows Mail.
-        /// For code 3 the cached values are never recalculated here and stay as they were.
+        /// Refreshes the cached counts for Thunderbird, Outlook Express or Windows Mail, and
+        /// Windows Live Mail.
         /// </summary>
         public void CheckStatus()
         {
@@ -175,6 +175,11 @@ namespace EmailCleaner
             {
                 SetCountsOeWinMail();
             } //Outlook Express - Windows Mail
+
+            if (_clientCode == 3)
+            {
+                SetCountsWLM();
+            } //Windows Live Mail
         }
 
 
@@ -274,12 +279,15 @@ namespace EmailCleaner
 
         /// <summary>
         /// Reads the Windows Live Mail store root from the current user's registry. If the key is
-        /// missing or reading fails, the fixed default is returned. A key with no "Store Root"
+        /// missing or reading fails, the default store folder under the local application data
+        /// folder is returned. A key with no "Store Root"
         /// value throws on ToString, is caught, and also falls back to the default.
         /// </summary>
         private static string GetStoragePathWLM()
         {
-            const string defaultPath = "D://";
+            string defaultPath = Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                @"Microsoft\Windows Live Mail");
             RegistryKey keyUserLocation = null;
 
             try
@@ -512,8 +520,7 @@ namespace EmailCleaner
 
 
         /// <summary>
-        /// Windows Live Mail counting. Nothing in this class calls it, because CheckStatus only
-        /// handles codes 0 and 2.
+        /// Windows Live Mail counting. CheckStatus calls it for code 3.
         /// </summary>
         private void SetCountsWLM()
         {
