@@ -266,7 +266,6 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels
             if (_currentStation != null)
             {
                 _radioPlayer.Stop();
-                _radioPlayer.Dispose();
                 _mediator.NotifyColleagues(MediatorToken.StationDisconnected, this._currentStation);
                 _currentStation = null;
             }
@@ -274,7 +273,6 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels
             if (_currentRecording != null)
             {
                 _taltetoPlayer.Stop();
-                _taltetoPlayer.Dispose();
                 _mediator.NotifyColleagues(MediatorToken.RecordingStopped, this._currentRecording);
                 _currentRecording = null;
             }
@@ -373,6 +371,12 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels
             if (_radioPlayer != null)
             {
                 _radioPlayer.Stop();
+                _radioPlayer.Dispose();
+            }
+
+            if (_taltetoPlayer != null)
+            {
+                _taltetoPlayer.Dispose();
             }
         }
 
@@ -492,7 +496,7 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels
                 track.Title = obj.Title;
                 track.Performer = obj.Artist;
                 // Later tracks get only an 01 index, at the recorder's elapsed time.
-                track.AddIndex(1, timespan.Minutes, timespan.Seconds, frames);
+                track.AddIndex(1, (int)timespan.TotalMinutes, timespan.Seconds, frames);
 
                 _cueSheet.AddTrack(track);
                 _trackCounter++;
