@@ -143,8 +143,11 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels
         public IEnumerable GetErrors(string propertyName)
         {
             List<string> errorsForName = new List<string>();
-            _errors.TryGetValue(propertyName, out errorsForName);
-            return errorsForName;
+            lock (_lock)
+            {
+                _errors.TryGetValue(propertyName, out errorsForName);
+                return errorsForName?.ToList();
+            }
         }
 
         public void RaiseErrorsChanged(string propertyName)
