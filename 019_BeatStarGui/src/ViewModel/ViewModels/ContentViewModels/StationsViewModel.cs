@@ -262,7 +262,7 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels
 
         private void SetConnectionState(Station station, bool isConnected)
         {
-            var svm = Stations.Where(p => p.Id.Equals(station.Id)).FirstOrDefault();
+            var svm = Stations?.Where(p => p.Id.Equals(station.Id)).FirstOrDefault();
             if (svm != null)
             {
                 svm.IsConnected = isConnected;
@@ -391,8 +391,12 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels
         {
             _dispatcher.BeginInvoke(new Action(() =>
             {
-                // Runs on the UI thread. A null result from a failed load makes this constructor
-                // throw inside the dispatcher callback, and Genres keeps its previous value.
+                // Runs on the UI thread. A null result from a failed load is skipped, and Genres
+                // keeps its previous value.
+                if (result == null || result.IsFaulted || result.Result == null)
+                {
+                    return;
+                }
                 Genres = new ObservableCollection<GenreViewModel>(result.Result);
                 // The custom-stations genre is found by the fixed Guid. It stays null if the
                 // server list has no such genre, and then CustomStations does nothing.
@@ -670,7 +674,7 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels
         {
             _dispatcher.BeginInvoke(new Action(() =>
             {
-                if (result == null || result.IsFaulted)
+                if (result == null || result.IsFaulted || result.Result == null)
                 {
                     return;
                 }
