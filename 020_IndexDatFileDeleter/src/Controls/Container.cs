@@ -79,7 +79,7 @@ namespace IndexDatFileDeleter.Controls
 
         private static void TitleCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((Container) d).TitleTextBlock.Text = e.NewValue.ToString();
+            ((Container) d).TitleTextBlock.Text = (string) e.NewValue;
         }
 
         [Browsable(true)]
