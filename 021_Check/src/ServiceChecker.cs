@@ -117,12 +117,12 @@ namespace Check
                 ServiceHelper.ChangeStartMode(schedular, ServiceStartMode.Automatic); 
                 if (schedular.Status != ServiceControllerStatus.Running)
                 {
-                    // Start only sends the request and does not wait, so a service still in
-                    // StartPending makes the check below return false.
+                    // Start only sends the request, so wait until the service reports running.
+                    // A start that takes longer than 30 seconds throws TimeoutException.
                     schedular.Start();
+                    schedular.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
                 }
-                // Status is the value cached when the controller was read and is not refreshed
-                // here, so this check can report false even after a successful start.
+                // WaitForStatus refreshes Status, so this check sees the current state.
                 if (!ServiceHelper.serviceDisabled(schedular) && schedular.Status == ServiceControllerStatus.Running)
                 {
                     return true;
@@ -147,6 +147,7 @@ namespace Check
                 if (wmi.Status != ServiceControllerStatus.Running)
                 {
                     wmi.Start();
+                    wmi.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
                 }
                 if (!ServiceHelper.serviceDisabled(wmi) && wmi.Status == ServiceControllerStatus.Running)
                 {
@@ -172,6 +173,7 @@ namespace Check
                 if (shadow.Status != ServiceControllerStatus.Running)
                 {
                     shadow.Start();
+                    shadow.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
                 }
                 if (!ServiceHelper.serviceDisabled(shadow) && shadow.Status == ServiceControllerStatus.Running)
                 {
