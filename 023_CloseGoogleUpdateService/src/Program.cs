@@ -195,8 +195,8 @@ namespace CloseGoogleUpdateService
             if (data == null) return;
 
             var bytes = (Byte[])data;
-            // Each Off pattern maps to the On pattern with the same index. A value matching none
-            // of the four, including one already On, is replaced by On3.
+            // Each Off pattern maps to the On pattern with the same index. A value already On is
+            // kept, and a value matching none of the eight patterns is replaced by On3.
             if (SettingEquals(bytes, Off1))
             {
                 SavePreference(On1);
@@ -212,6 +212,11 @@ namespace CloseGoogleUpdateService
             else if (SettingEquals(bytes, Off4))
             {
                 SavePreference(On4);
+            }
+            else if (SettingEquals(bytes, On1) || SettingEquals(bytes, On2) ||
+                     SettingEquals(bytes, On3) || SettingEquals(bytes, On4))
+            {
+                // Already on; the stored value is kept.
             }
             else
             {
@@ -232,8 +237,8 @@ namespace CloseGoogleUpdateService
             if (data == null) return;
 
             var bytes = (Byte[])data;
-            // This mirrors TurnOnReports: each On pattern maps to its Off partner, and an
-            // unrecognised value becomes Off3.
+            // This mirrors TurnOnReports: each On pattern maps to its Off partner, a value
+            // already Off is kept, and an unrecognised value becomes Off3.
             if (SettingEquals(bytes, On1))
             {
                 SavePreference(Off1);
@@ -249,6 +254,11 @@ namespace CloseGoogleUpdateService
             else if (SettingEquals(bytes, On4))
             {
                 SavePreference(Off4);
+            }
+            else if (SettingEquals(bytes, Off1) || SettingEquals(bytes, Off2) ||
+                     SettingEquals(bytes, Off3) || SettingEquals(bytes, Off4))
+            {
+                // Already off; the stored value is kept.
             }
             else
             {
