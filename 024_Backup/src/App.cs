@@ -153,12 +153,11 @@ namespace Backup
 
 
             Current.MainWindow = _mainWindow;
-            // With a single argument other than "-minimized", startup ends here. No mutex is
-            // taken, no jobs are loaded and the Worker is not started.
-            if (e.Args.Length == 1 && e.Args[0] != "-minimized")
+            // With the single argument "-minimized", the window starts minimized and startup
+            // continues as normal.
+            if (e.Args.Length == 1 && e.Args[0] == "-minimized")
             {
                 _mainWindow.WindowState = WindowState.Minimized;
-                return;
             }
             else
             {
