@@ -234,10 +234,9 @@ namespace Backup
         {
             Job.AutoDetectVolumeSerialNumber = disk.VolumeSerialNumber;
             Job.VolumeSerialNumber = disk.VolumeSerialNumber;
-            // The sub path is built from the raw job name, while GetDefaultPath escapes the name
-            // first. A name with characters that are not allowed in paths reaches this line
-            // unchanged.
-            Job.SubPath = string.Format(@"\{0}.abbackup", Job.Name);
+            // The sub path is built from the job name, escaped the same way GetDefaultPath
+            // escapes it.
+            Job.SubPath = string.Format(@"\{0}.abbackup", SaveAs.EscapeFilename(Job.Name));
             Job.Incremental = true;
 
             ready();
