@@ -9,7 +9,7 @@ namespace Backup
         private static string decodeFrom64(string encodedData)
         {
             byte[] encodedDataAsBytes = System.Convert.FromBase64String(encodedData);
-            string returnValue = System.Text.ASCIIEncoding.ASCII.GetString(encodedDataAsBytes);
+            string returnValue = System.Text.Encoding.UTF8.GetString(encodedDataAsBytes);
             return returnValue;
         }
 
