@@ -23,10 +23,10 @@ namespace Backup
 
         public void Add(string value)
         {
-            // Add stores the raw encoded bytes of the text, but Contains looks up the MD5 of the
-            // text. A string added here therefore matches in Contains only when its bytes happen
-            // to fall along a stored path.
-            byte[] hash = UTF8Encoding.Default.GetBytes(value);
+            // Add stores the MD5 of the text, and Contains looks up the MD5 of the
+            // text. A string added here therefore matches in Contains, since both
+            // follow the same stored path.
+            byte[] hash = GetMD5Hash(value);
             Add(hash);
         }
 
