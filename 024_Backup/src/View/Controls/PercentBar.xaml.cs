@@ -72,6 +72,7 @@ namespace Backup.View.Controls
         {
             InitializeComponent();
             RegisterName("Self", this);
+            SizeChanged += (sender, args) => SomeData = Geometry.Parse(Foba(360 * _percent));
             if (DesignerProperties.GetIsInDesignMode(this))
                 return;
             // Percent never goes below 0.001, so the initial value is the minimum rather than 0.
