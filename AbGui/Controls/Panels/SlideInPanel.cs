@@ -235,7 +235,13 @@ namespace AbGui.Controls.Panels
 
 		private void OnSlideOutComplete(EaseObject easeObject, double percent)
 		{
-			Hide(easeObject.Data as UIElement);
+			var element = easeObject.Data as UIElement;
+
+			// The element may have become the current slide again before this ease finished.
+			if (element != _currentSlide)
+			{
+				Hide(element);
+			}
 		}
 
 		private void SlideIn(UIElement element, Direction direction, double time)
