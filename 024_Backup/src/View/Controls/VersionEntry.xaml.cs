@@ -74,9 +74,9 @@ namespace Backup.View.Controls
 
                 // Created is shown in local time as day.month.year with a 24-hour clock, whatever
                 // the current culture.
-                LastAccessed = value.Created.ToLocalTime().ToString("dd.MM.yyyy HH:mm:ss");
+                LastAccessed = value == null ? null : value.Created.ToLocalTime().ToString("dd.MM.yyyy HH:mm:ss");
                 // Size carries the part's Id as text.
-                Size = value.Id.ToString();
+                Size = value == null ? null : value.Id.ToString();
                 OnPropertyChanged();
             }
         }
