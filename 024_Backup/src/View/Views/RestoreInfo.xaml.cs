@@ -44,10 +44,11 @@ namespace Backup.View.Views
     {
       RestoreModel restoreModel = (RestoreModel)DataContext;
       string windir = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
+      bool inPlace = CheckboxOveride.IsSelected || string.IsNullOrEmpty(ExtraFolderPath.Text);
 
       // A warning is required when overwriting originals or when any selected file lies under the
       // Windows folder; the scan runs in parallel over all files.
-      if (CheckboxOveride.IsSelected ||
+      if (inPlace ||
           restoreModel.AllFiles.AsParallel().Any(file =>file.Path.StartsWith(windir)))
       {
         var choice = Backup.View.Windows.MsgBox.Show(App.CurrentLanguage.RestoreWarning);
@@ -61,7 +62,7 @@ namespace Backup.View.Views
       var progressModel = new RestoreProgressModel(handler) {RestoreModel = restoreModel};
 
       // A null target means restore in place; otherwise files go to the chosen folder.
-      restoreModel.StartRestorationFromSelectedItems(handler, CheckboxOveride.IsSelected ? null : ExtraFolderPath.Text);
+      restoreModel.StartRestorationFromSelectedItems(handler, inPlace ? null : ExtraFolderPath.Text);
       if (Finished != null) Finished(this, new StartRestoreEventArgs(progressModel));
     }
 
