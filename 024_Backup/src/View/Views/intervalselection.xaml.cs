@@ -86,37 +86,37 @@ namespace Backup.View.Views
                 return IntervalTypes.None;
 
             }
-            // Only sets the matching button and does not clear the others; Detection and any
+            // Selects the matching button and clears the others; Detection and any
             // unknown value select the disk button.
             set
             {
                 if (value == IntervalTypes.None)
                 {
-                    m_noIntervalRadio.IsSelected = true;
+                    SetSelelectedButton(m_noIntervalRadio);
                     return;
                 }
                 if (value == IntervalTypes.Hourly)
                 {
-                    m_hourlyRadio.IsSelected = true;
+                    SetSelelectedButton(m_hourlyRadio);
                     return;
                 }
                 if (value == IntervalTypes.Daily)
                 {
-                    m_dailyRadio.IsSelected = true;
+                    SetSelelectedButton(m_dailyRadio);
                     return;
                 }
                 if (value == IntervalTypes.Weekly)
                 {
-                    m_weeklyRadio.IsSelected = true;
+                    SetSelelectedButton(m_weeklyRadio);
                     return;
                 }
                 if (value == IntervalTypes.Monthly)
                 {
-                    m_monthlyRadio.IsSelected = true;
+                    SetSelelectedButton(m_monthlyRadio);
                     return;
                 }
 
-                m_diskRadio.IsSelected = true;
+                SetSelelectedButton(m_diskRadio);
             }
         }
 
