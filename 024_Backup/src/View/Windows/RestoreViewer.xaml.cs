@@ -125,6 +125,10 @@ namespace Backup.View.Windows
             m_statusHandler.Begin += m_statusHandler_Begin;
             m_statusHandler.Update += m_statusHandler_Update;
             m_statusHandler.Finnish += m_statusHandler_Finnish;
+            if (m_canceled)
+            {
+              m_statusHandler.Canceling = true;
+            }
 
             // A null list means the window was built from a backup part rather than an explicit
             // selection.
@@ -197,8 +201,12 @@ namespace Backup.View.Windows
     {
       m_canceled = true;
       // Cancel only raises a flag on the handler; the restore stops and Finnish closes the window
-      // later. This throws if pressed before the worker has created the handler.
-      m_statusHandler.Canceling = true;
+      // later. If pressed before the worker has created the handler, the worker raises the flag.
+      var handler = m_statusHandler;
+      if (handler != null)
+      {
+        handler.Canceling = true;
+      }
       this.Cursor = System.Windows.Input.Cursors.Wait;
     }
 
