@@ -117,10 +117,10 @@ namespace Backup.ViewModel
                     // A folder's path is the current folder plus its name. With stack ["C:",
                     // "Users"] and folder "Bob", this gives "C:\Users\Bob".
                     var path = _stack.Count == 0 ? itme.FolderName : GetFullPath() + "\\" + itme.FolderName;
-                    // Any file whose Path contains the folder path anywhere, not only at the
-                    // start, is selected. This needs _allFiles, so LoadBackupPart must have
-                    // finished first.
-                    newList.AddRange(_allFiles.Where(tmp => tmp.Path != null && tmp.Path.Contains(path)));
+                    var prefix = path.TrimEnd('\\') + "\\";
+                    // Any file whose Path is the folder path or lies below it is selected. This
+                    // needs _allFiles, so LoadBackupPart must have finished first.
+                    newList.AddRange(_allFiles.Where(tmp => tmp.Path != null && (tmp.Path == path || tmp.Path.StartsWith(prefix, StringComparison.Ordinal))));
                 }
             }
             SelectedItems = newList;
@@ -161,19 +161,27 @@ namespace Backup.ViewModel
                 // A backup closed before this work item starts is not read.
                 if (_close) return;
 
-                var i = Progress++;
-                _allFiles = _restorer.Index.GetIncrementalFiles(part);
-                i = Progress++;
-                _basePaths = _restorer.Index.GetBasePaths();
-                i = Progress++;
-                // Files with no Path are listed at the root, next to the base paths.
-                _baseFiles = _allFiles.Where(file => file.Path == null).ToList();                
-                i = Progress++;
-                // Update must come after the loads above, because the base view reads _basePaths
-                // and _baseFiles.
-                Update();
-                i = Progress++;
-                Loading = false;
+                try
+                {
+                    var i = Progress++;
+                    _allFiles = _restorer.Index.GetIncrementalFiles(part);
+                    i = Progress++;
+                    _basePaths = _restorer.Index.GetBasePaths();
+                    i = Progress++;
+                    // Files with no Path are listed at the root, next to the base paths.
+                    _baseFiles = _allFiles.Where(file => file.Path == null).ToList();                
+                    i = Progress++;
+                    // Update must come after the loads above, because the base view reads _basePaths
+                    // and _baseFiles.
+                    Update();
+                    i = Progress++;
+                    Loading = false;
+                }
+                catch (Exception)
+                {
+                    // A backup closed while this work item runs ends the load quietly.
+                    if (!_close) throw;
+                }
             });
         }
 
