@@ -79,7 +79,7 @@ namespace Backup
                 }
             }));
                
-            if (diskContainingSerial != null && !JobIsRunning())
+            if (diskContainingSerial != null)
             {
                 try
                 {
