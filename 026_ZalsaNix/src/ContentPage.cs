@@ -1,4 +1,5 @@
 using PdfSharp.Drawing;
+using System;
 using System.Collections.Generic;
 using System.Windows;
 
@@ -48,15 +49,19 @@ namespace ZalsaNix
         {
             bool added = false;
             XSize size = line.GetTextSize(this.Graphics);
+            XFont xFont = new XFont(line.FontName, line.FontSize, line.Style);
+            double xOffset = this.Margin.Left + (line.Icon != null ? line.Icon.PointWidth + 3 : 0);
+            int rows = 0;
+            foreach (string s in Helper.GetMeasureString(line.Text, this.Width - xOffset - Margin.Right, xFont, this.Graphics))
+                rows++;
+            rows = Math.Max(rows, 1);
             // A line is accepted only if it ends above the bottom margin. On refusal nothing
             // changes, so the caller can retry it on a new page.
-            if (YOffset + size.Height < Height - Margin.Bottom)
+            if (YOffset + rows * (size.Height + this.LineSpace) - this.LineSpace < Height - Margin.Bottom)
             {
-                // The space reserved here is a single unwrapped row, but OnDraw wraps the text and
-                // advances once per wrapped row. Long text can therefore take up more height than
-                // was reserved.
-                YOffset += size.Height;
-                YOffset += this.LineSpace;
+                // The space reserved here covers every wrapped row, matching how OnDraw advances
+                // once per wrapped row.
+                YOffset += rows * (size.Height + this.LineSpace);
                 m_lines.Add(line);
                 added = true;
             }
