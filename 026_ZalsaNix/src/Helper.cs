@@ -17,10 +17,14 @@ namespace ZalsaNix
             {
                 bool changed;
                 string res = GetMeasureString(text, string.Empty, width, font, handle, out changed);
+                if (res.Length == 0 && text.Length > 0)
+                {
+                    res = text.Substring(0, 1);
+                }
 
                 lines.Add(res);
-                // If not even one character fits, res is empty, text never gets shorter, and this
-                // loop does not end.
+                // If not even one character fits, one character is taken anyway so that text
+                // always gets shorter and this loop ends.
                 text = text.Substring(res.Length);
             } while (text.Length > 0);
 
