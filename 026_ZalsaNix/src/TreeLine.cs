@@ -55,15 +55,15 @@ namespace ZalsaNix
             lines = LineMeasure(lines, currentPage.Width - currentPage.Margin.Right - currentPage.Margin.Left, XGraphics.CreateMeasureContext(new XSize(currentPage.Width, currentPage.Height), XGraphicsUnit.Point, XPageDirection.Downwards));
             for (int i = 0; i < lines.Count; i++)
             {
-                if (!currentPage.AddLine(new Line { Text = string.Format("{0}", lines[i].Text), Color = lines[i].Color, FontName = lines[i].FontName, FontSize = lines[i].FontSize, Style = lines[i].Style, Icon = lines[i].Icon, RightAdditions = lines[i].RightAdditions }))
+                if (!currentPage.AddLine(new Line { Text = string.Format("{0}{1}", getTabs(tab), lines[i].Text), Color = lines[i].Color, FontName = lines[i].FontName, FontSize = lines[i].FontSize, Style = lines[i].Style, Icon = lines[i].Icon, RightAdditions = lines[i].RightAdditions }))
                 {
                     // A line that does not fit on a fresh page either is still added there. The
                     // result is ignored, so it is silently dropped.
                     currentPage = newPage();
-                    currentPage.AddLine(new Line { Text = string.Format("{0}", lines[i].Text), Color = lines[i].Color, FontName = lines[i].FontName, FontSize = lines[i].FontSize, Style = lines[i].Style, Icon = lines[i].Icon, RightAdditions = lines[i].RightAdditions });
+                    currentPage.AddLine(new Line { Text = string.Format("{0}{1}", getTabs(tab), lines[i].Text), Color = lines[i].Color, FontName = lines[i].FontName, FontSize = lines[i].FontSize, Style = lines[i].Style, Icon = lines[i].Icon, RightAdditions = lines[i].RightAdditions });
                 }
-                // The tab value is passed down but never used for indentation, so every depth is
-                // drawn at the same left position.
+                // The tab value is passed down and used as a text prefix, so each depth is
+                // drawn further to the right.
                 addSubTrees(lines[i].SubLines, ref currentPage, newPage, tab + 1);
             }
         }
