@@ -39,7 +39,7 @@ namespace ZalsaNix
                 handle.DrawImage(XImage.FromFile(this.Image.LocalPath), this.Width / 2 - img.Width / 2, this.Height / 2 - height / 2);
             }
 
-            handle.DrawString(this.Text, font, this.FontColor, this.Width / 2 - size.Width / 2, this.Height / 2 + height / 2 - size.Height);
+            handle.DrawString(this.Text, font, this.FontColor, this.Width / 2 - size.Width / 2, this.Height / 2 + height / 2);
         }
     }
 }
