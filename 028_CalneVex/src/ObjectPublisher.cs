@@ -1,4 +1,5 @@
   using System;
+  using System.Collections.Generic;
   using System.Runtime.Remoting;
   using System.Runtime.Remoting.Channels.Ipc;
 
@@ -7,6 +8,8 @@
     public class ObjectPublisher : IObjectPublisher
     {
       private IpcServerChannel _channel;
+
+      private static readonly Dictionary<string, int> _publishCounts = new Dictionary<string, int>();
 
       private readonly Type _remoteType;
       private readonly string _serviceName;
@@ -30,14 +33,24 @@
 
       public void Publish()
       {
+        var wasPublished = _channel != null;
         _channel = NamedIpcChannel.Instance.GetIpcServerChannel(_applicationName);
+        if (!wasPublished)
+        {
+          lock (_publishCounts)
+          {
+            int count;
+            _publishCounts.TryGetValue(_applicationName, out count);
+            _publishCounts[_applicationName] = count + 1;
+          }
+        }
 
         NamedIpcChannel.Instance.RegisterIpcChannel(_channel);
         RemotingConfiguration.RegisterWellKnownServiceType(_remoteType, _serviceName, WellKnownObjectMode.SingleCall);
       }
 
       /// <summary>
-      /// Destructor, it unregisters the IPC channel
+      /// Destructor, it unregisters the IPC channel when no other publisher of the application uses it
       /// </summary>
       ~ObjectPublisher()
       {
@@ -45,6 +58,16 @@
         {
           try
           {
+            lock (_publishCounts)
+            {
+              var count = _publishCounts[_applicationName] - 1;
+              if (count > 0)
+              {
+                _publishCounts[_applicationName] = count;
+                return;
+              }
+              _publishCounts.Remove(_applicationName);
+            }
             NamedIpcChannel.Instance.UnregisterIpcChannel(_channel);
           }
           catch { }
