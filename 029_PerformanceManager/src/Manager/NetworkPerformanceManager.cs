@@ -91,7 +91,7 @@ namespace PerformanceManager.Manager
         }
 
         /// <summary>
-        /// The candidate values are ints although the value kind is String; how they are written
+        /// The candidate values are ints and the value kind is DWord; how they are written
         /// depends on RegistryPerformanceEntry.
         /// </summary>
         private IPerformanceEntry getNoNetCrawlingEntry()
@@ -100,7 +100,7 @@ namespace PerformanceManager.Manager
                                                                 PerformanceCategory.Network,
                                                                 RegistryHive.LocalMachine,
                                                                 RegistryView.Default,
-                                                                RegistryValueKind.String,
+                                                                RegistryValueKind.DWord,
                                                                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Advanced",
                                                                 "NoNetCrawling",
                                                                 new List<object>() { 0, 1 },
