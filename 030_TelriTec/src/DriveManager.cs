@@ -21,12 +21,14 @@ namespace TelriTec
         }
 
         /// <summary>
-        /// Two chained lookups, from volume to partition and from partition to physical drive; any
-        /// failure or empty result in the first step carries into the second.
+        /// Two chained lookups, from volume to partition and from partition to physical drive; a
+        /// volume with no partition yields null, and other failures carry into the second step.
         /// </summary>
         public DiskDrive getHarddiskByLogicalDisk(LogicalDisk ldisk)
         {
             DiskPartition partition = getPartitionByLogicalDisk(ldisk);
+            if (partition == null)
+                return null;
             return getDiskDriveByPartition(partition);
         }
 
@@ -104,9 +106,7 @@ namespace TelriTec
             ManagementObjectSearcher searcher = new ManagementObjectSearcher(
                     "ASSOCIATORS OF {Win32_LogicalDisk.DeviceID=\"" + ldisk.DeviceId + "\"} " +
                     "WHERE AssocClass = Win32_LogicalDiskToPartition");
-            // If the query returns nothing, path stays empty, so the ManagementObject below has an
-            // empty path and each property read goes through InfoHelper.getWMIObject with whatever
-            // that yields.
+            // If the query returns nothing, path stays empty and null is returned.
             string path = "";
             // When a volume maps to more than one partition, as a spanned volume can, only the
             // last associator returned is kept, so the result depends on WMI enumeration order.
@@ -114,6 +114,8 @@ namespace TelriTec
             {
                 path = queryObj.ToString();
             }
+            if (path == "")
+                return null;
             var o = new ManagementObject();
             o.Path = new ManagementPath(path);
             return new DiskPartition()
@@ -130,8 +132,8 @@ namespace TelriTec
             ManagementObjectSearcher searcher = new ManagementObjectSearcher(
                     "ASSOCIATORS OF {Win32_DiskPartition.DeviceID=\"" + partition.DeviceId + "\"} " +
                     "WHERE AssocClass = Win32_DiskDriveToDiskPartition");
-            // Same rule as above: no associated drive leaves an empty path, and several drives
-            // keep only the last one returned.
+            // No associated drive leaves an empty path, and several drives keep only the last one
+            // returned.
             string path = "";
             foreach (ManagementObject queryObj in searcher.Get())
             {
