@@ -28,10 +28,10 @@ namespace TelriTec.Helper
                 Application.Current.FindResource("TelriTec.Chemistry.ZincAir").ToString(),
                 Application.Current.FindResource("TelriTec.Chemistry.LithiumPolymer").ToString()
             };
-            // Ids 0 to 7 index the table directly, and any larger id returns an empty string.
-            if (id < chemistries.Length)
+            // Ids 1 to 8 index the table from 1, and any other id returns an empty string.
+            if (id >= 1 && id <= chemistries.Length)
             {
-                return chemistries[id];
+                return chemistries[id - 1];
             }
             else
             {
