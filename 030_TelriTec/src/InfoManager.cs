@@ -118,7 +118,7 @@ namespace TelriTec
                 foreach (ManagementObject mo in managementClass.GetInstances())
                 {
                     Processor proc = new Processor();
-                    proc.Architecture = InfoHelper.getWMIObject<string>(mo, "VideoArchitecture", log);
+                    proc.Architecture = InfoHelper.getWMIObject<UInt16>(mo, "Architecture", log).ToString();
                     proc.Caption = InfoHelper.getWMIObject<string>(mo, "Caption", log);
                     proc.L2CacheSize = InfoHelper.getWMIObject<UInt32>(mo, "L2CacheSize", log);
                     proc.L3CacheSize = InfoHelper.getWMIObject<UInt32>(mo, "L3CacheSize", log);
@@ -667,12 +667,12 @@ namespace TelriTec
         public VirtualMemory getVirtualMemory()
         {
             VirtualMemory vMemory = new VirtualMemory();
+            // Remembers whether automatic management was on when the method started, so it is
+            // only restored when this method turned it off.
+            bool turnBackOn = false;
 
             try
             {
-                // Remembers whether automatic management was on when the method started, so it is
-                // only restored when this method turned it off.
-                bool turnBackOn = false;
                 ManagementClass managementClass = new ManagementClass("Win32_ComputerSystem");
                 foreach (ManagementObject mo in managementClass.GetInstances())
                 {
@@ -685,9 +685,9 @@ namespace TelriTec
                         // back with current values and not a partly filled copy.
                         mo.Get();
                         mo["AutomaticManagedPagefile"] = false;
-                        // Put with an observer is the asynchronous overload: it returns without
-                        // waiting for the write to finish.
-                        mo.Put(new ManagementOperationObserver());
+                        // Put without an observer is the synchronous overload: it waits for the
+                        // write to finish before the page file classes are read.
+                        mo.Put();
                     }
                 }
 
@@ -718,13 +718,29 @@ namespace TelriTec
                     {
                         mo.Get();
                         mo["AutomaticManagedPagefile"] = true;
-                        mo.Put(new ManagementOperationObserver());
+                        mo.Put();
                     }
                 }
             }
             catch (ManagementException mex)
             {
                 log.Info("virtual memory - " + mex.ErrorInformation);
+                if (turnBackOn)
+                {
+                    try
+                    {
+                        foreach (ManagementObject mo in new ManagementClass("Win32_ComputerSystem").GetInstances())
+                        {
+                            mo.Get();
+                            mo["AutomaticManagedPagefile"] = true;
+                            mo.Put();
+                        }
+                    }
+                    catch (ManagementException rex)
+                    {
+                        log.Info("virtual memory - " + rex.ErrorInformation);
+                    }
+                }
                 return vMemory;
             }        
             
