@@ -73,7 +73,7 @@ namespace TelriTec.Models.Hardware
             {
                 // The raw value is a numeric type code as text. It is parsed and used as a
                 // zero-based index into the table below, so the entry order must match the codes:
-                // "0" gives Unknown, "23" gives DDR3 and "24" gives FBD2.
+                // "0" gives Unknown, "24" gives DDR3 and "25" gives FBD2.
                 if (value != null)
                 {
                     // The texts are looked up in the application resources on every set, so they
@@ -102,6 +102,7 @@ namespace TelriTec.Models.Hardware
                     System.Windows.Application.Current.FindResource("TelriTec.Memory.Types.DDR").ToString(),
                     System.Windows.Application.Current.FindResource("TelriTec.Memory.Types.DDR2").ToString(),
                     System.Windows.Application.Current.FindResource("TelriTec.Memory.Types.DDR2FBDIMM").ToString(),
+                    System.Windows.Application.Current.FindResource("TelriTec.Memory.Types.Unknown").ToString(),
                     System.Windows.Application.Current.FindResource("TelriTec.Memory.Types.DDR3").ToString(),
                     System.Windows.Application.Current.FindResource("TelriTec.Memory.Types.FBD2").ToString() };
                     _memoryType = memoryTypes[UInt16.Parse(value)];
