@@ -62,7 +62,7 @@ namespace TelriTec.Models.Hardware
                 // The device code is one-based, so the index is the code minus one: "1" gives
                 // Other, "2" gives Unknown and "7" gives Sound. The table order must keep this
                 // mapping.
-                _type = (ushort.Parse(value) <= onboardTypes.Length) ? onboardTypes[ushort.Parse(value) - 1] : onboardTypes[2];
+                _type = (ushort.Parse(value) >= 1 && ushort.Parse(value) <= onboardTypes.Length) ? onboardTypes[ushort.Parse(value) - 1] : onboardTypes[1];
             }
         }
 
