@@ -60,15 +60,15 @@ namespace ChuckCore.Collections {
 		}
 
 		/// <summary>
-		/// Only the creation of the enumerator is locked; iterating it while another thread
-		/// modifies the set throws InvalidOperationException.
+		/// The enumerator runs over a copy taken under the lock, so other threads may
+		/// modify the set while it is iterated.
 		/// </summary>
 		public IEnumerator GetEnumerator() {
-			lock (SyncRoot) return _collection.GetEnumerator();
+			lock (SyncRoot) return new List<T>(_collection).GetEnumerator();
 		}
 
 		IEnumerator<T> IEnumerable<T>.GetEnumerator() {
-			lock (SyncRoot) return _collection.GetEnumerator();
+			lock (SyncRoot) return new List<T>(_collection).GetEnumerator();
 		}
 	}
 }
