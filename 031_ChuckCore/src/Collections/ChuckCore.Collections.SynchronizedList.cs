@@ -76,7 +76,7 @@ namespace ChuckCore.Collections {
 		bool ICollection<T>.Remove(T item) {
 			lock (_syncLock) {
 				// Removes the hash entry even when the list still holds another item with the same
-				// hash code, so Contains can then report false for an item still present.
+				// hash code.
 				var key = item.GetHashCode();
 				if (_dict.ContainsKey(key)) _dict.Remove(key);
 				return _lst.Remove(item);
@@ -129,9 +129,8 @@ namespace ChuckCore.Collections {
 		/// <returns>True if item found, false otherwise</returns>
 		public bool Contains(T obj) {
 			lock (_syncLock) {
-				// Membership is decided by hash code alone, not by Equals, so an unequal item with
-				// a matching hash code reports true. A null item throws here.
-				return _dict.ContainsKey(obj.GetHashCode());
+				// Membership is decided by Equals against the items in the list.
+				return _lst.Contains(obj);
 			}
 		}
 
@@ -290,8 +289,8 @@ namespace ChuckCore.Collections {
 			}
 			set {
 				lock (_syncLock) {
-					// The replaced item's hash entry stays in the dictionary, so Contains may
-					// still report it as present.
+					// The replaced item's hash entry is dropped before the new one is added.
+					_dict.Remove(_lst[index].GetHashCode());
 					_lst[index] = value;
 					var key = value.GetHashCode();
 					if (_dict.ContainsKey(key)) _dict.Remove(key);
