@@ -270,9 +270,7 @@ namespace ChuckCore.Helpers
 			{
 				try
 				{
-					var fi = new FileInfo(path);
-					var directoryPath = fi.DirectoryName;
-					if (!result.Any(e => e.Path.Equals(directoryPath)))
+					if (!result.Any(e => e.Path.Equals(path)))
 					{
 						result.Add(new Info() { EntryType = EntryType.Directory, Path = path });
 					}
@@ -307,7 +305,7 @@ namespace ChuckCore.Helpers
 				// An absolute path is used only when its drive matches. Relative paths and paths
 				// starting with "\" get the drive prefixed. An absolute path on another drive
 				// returns empty.
-				if (pathOfDir.Length > 1 && pathOfDir[1] == ':' && pathOfDir.StartsWith(driveLetter.ToString()))
+				if (pathOfDir.Length > 1 && pathOfDir[1] == ':' && pathOfDir.StartsWith(driveLetter.ToString().ToLowerInvariant()))
 				{
 					dir = pathOfDir;
 				}
