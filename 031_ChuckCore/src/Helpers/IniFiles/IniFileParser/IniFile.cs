@@ -82,7 +82,7 @@ namespace ChuckCore.Helpers.IniFiles.IniFileParser
 				if (backupMatch.Success)
 				{
 					var key = backupMatch.Groups["Key"].Value;
-					var value = backupMatch.Groups["Value"].Value;
+					var value = Unescape(backupMatch.Groups["Value"].Value);
 
 					if (currentParameters.ContainsKey(key))
 					{
@@ -263,7 +263,7 @@ namespace ChuckCore.Helpers.IniFiles.IniFileParser
 			var builder = new StringBuilder();
 			builder.Append(iniParameter.ParameterKey);
 			builder.Append("=");
-			builder.Append(iniParameter.ParameterValue);
+			builder.Append(Escape(iniParameter.ParameterValue ?? ""));
 
 			builder.Append("\r\n");
 			return builder;
