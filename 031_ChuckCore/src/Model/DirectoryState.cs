@@ -328,14 +328,13 @@ namespace ChuckCore.Model
 
         public override bool CheckDataExists()
         {
-            // Checks the stored path as it is, without adding the drive letter the way Delete
-            // does.
-            return _path != null && Directory.Exists(_path);
+            // Checks the full drive path, built the same way Delete does.
+            return _path != null && Directory.Exists(this.GetName());
         }
 
         public override bool IsBlacklisted(System.Collections.Generic.IDictionary<long, bool> ignoredPatternIds)
         {
-            return this.DirectoryPattern.IsBlacklisted(ignoredPatternIds);
+            return this.DirectoryPattern != null && this.DirectoryPattern.IsBlacklisted(ignoredPatternIds);
         }
 
         private String GetImageName()
