@@ -199,8 +199,8 @@ namespace ChuckCore.Model.Patterns
 
         /// <summary>
         /// Empty check string means no requirement. Entries are ';'-separated and lowercased; any
-        /// existing path in any entry suffices, but an entry whose placeholders expand to nothing
-        /// fails the whole check at once.
+        /// existing path in any entry suffices; an entry whose placeholders expand to nothing
+        /// is skipped.
         /// </summary>
         public bool IsNeededKeyOrFileStringExisting()
         {
@@ -211,7 +211,7 @@ namespace ChuckCore.Model.Patterns
             {
                 if (String.IsNullOrEmpty(fileOrKeyPath)) continue;
                 var allPaths = FilePathHelper.ReplacePathPlaceholders(fileOrKeyPath);
-                if (allPaths.Count == 0) return false;
+                if (allPaths.Count == 0) continue;
                 if (allPaths.Any(CheckFileOrRegistryKeyOk)) return true;
             }
             return false;
