@@ -111,7 +111,7 @@ namespace ChuckCore.Model.Patterns
                 return false;
             if (ignoredPatternIds.Keys.Contains(this.Id)) //diese Kategorie ist angegeben!
                 return ignoredPatternIds[this.Id];
-            if (ParentFilePattern.IsBlacklisted(ignoredPatternIds)) //parent ist angegeben!
+            if (ParentFilePattern != null && ParentFilePattern.IsBlacklisted(ignoredPatternIds)) //parent ist angegeben!
                 return true;
             return false;
         }
