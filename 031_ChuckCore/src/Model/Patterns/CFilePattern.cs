@@ -121,7 +121,7 @@ namespace ChuckCore.Model.Patterns
         public bool IsBlacklisted(IDictionary<long, bool> ignoredPatternIds)
         {
             if (ignoredPatternIds == null) return false;
-            if ((ignoredPatternIds.Keys.Contains(Id)) && (ignoredPatternIds[Id])) return true;
+            if (ignoredPatternIds.Keys.Contains(Id)) return ignoredPatternIds[Id];
             if (ignoredPatternIds.Count == 0) return false;
             return ParentDirectories.Any((cDirectoryPattern => cDirectoryPattern.IsBlacklisted(ignoredPatternIds)));
         }
