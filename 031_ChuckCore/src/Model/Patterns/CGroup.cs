@@ -227,8 +227,8 @@ namespace ChuckCore.Model.Patterns
                     case ChuckCore.Model.Enums.PatternType.GROUP:
                         var gPatter1 = pattern1 as CGroup;
                         var gPatter2 = pattern2 as CGroup;
-                        parentId1 = gPatter1.ParentGroup.Id;
-                        parentId2 = gPatter2.ParentGroup.Id;
+                        parentId1 = gPatter1.ParentGroup != null ? gPatter1.ParentGroup.Id : Int64.MinValue;
+                        parentId2 = gPatter2.ParentGroup != null ? gPatter2.ParentGroup.Id : Int64.MinValue;
                         break;
                     case ChuckCore.Model.Enums.PatternType.REGISTRY_DATA:
                         CRegistryDataPattern registryPattern1 = pattern1 as CRegistryDataPattern;
@@ -305,7 +305,7 @@ namespace ChuckCore.Model.Patterns
                         throw new NotImplementedException("ParentCategory zu ändern, könnte zu Fehlern führen");
                     }
                     c1p1.ImageName = c1p2.ImageName;
-                    c1p2.ChildCategories = MergeCPatterns(c1p2.ChildCategories, c1p1.ChildCategories, (p, o) => o.Name.Equals(p.Name));
+                    c1p1.ChildCategories = MergeCPatterns(c1p2.ChildCategories, c1p1.ChildCategories, (p, o) => o.Name.Equals(p.Name));
                     c1p1.CheckForKeyOrFileString = c1p2.CheckForKeyOrFileString;
                     break;
                 case ChuckCore.Model.Enums.PatternType.DIRECTORY:
@@ -491,10 +491,12 @@ namespace ChuckCore.Model.Patterns
                 return;
 
             // Both lists are locked so the state is never in both groups or in neither while it
-            // moves. Two threads moving between the same two groups in opposite directions take
-            // the locks in opposite order.
-            lock (oldGroup.States) {
-                lock (newGroup.States) {
+            // moves. The locks are always taken in order of group Id, so two threads moving
+            // between the same two groups take them in the same order.
+            CGroup firstGroup = oldGroup.Id <= newGroup.Id ? oldGroup : newGroup;
+            CGroup secondGroup = firstGroup == oldGroup ? newGroup : oldGroup;
+            lock (firstGroup.States) {
+                lock (secondGroup.States) {
                     oldGroup.States.Remove(state);
                     if (!newGroup.States.Contains(state))
                         newGroup.States.Add(state);
