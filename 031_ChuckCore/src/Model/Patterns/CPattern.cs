@@ -17,14 +17,13 @@ namespace ChuckCore.Model.Patterns
         protected CPattern(string patternName, PatternType type)
         {
             Name = patternName;
-            // Ids come from clock ticks. The lock and the wait until the clock passes the last
-            // issued id keep ids strictly increasing within the process, and so unique.
+            // Ids come from clock ticks. The lock and stepping past the last issued id when the
+            // clock has not moved beyond it keep ids strictly increasing within the process, and so unique.
             Id = System.DateTime.Now.Ticks;
             PatternType = type;
             lock (SyncLock) {
-                while (Id <= _minId) {
-                    System.Threading.Thread.Sleep(10);
-                    Id = System.DateTime.Now.Ticks;
+                if (Id <= _minId) {
+                    Id = _minId + 1;
                 }
                 _minId = Id;
             }
