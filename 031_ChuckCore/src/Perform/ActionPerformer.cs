@@ -125,11 +125,15 @@ namespace ChuckCore.Perform
 
             try
             {
+                // _abort is cleared before the scan, so an earlier Abort does not cut this scan
+                // short.
+                this._abort = false;
                 // The scan may raise and rethrow; the finally block still sends COMPLETE_PROCESS
                 // finished.
                 PatternsScanResult result = ScanSystemForPatterns(ignoredPatternIds);
-                // _abort is cleared only after the scan, so an Abort raised during scanning stops
-                // the scan loops but does not block the group actions that follow.
+                // An Abort raised during scanning stops the scan loops and the automatic group
+                // actions below, but not the group actions that are started later.
+                bool scanAborted = this._abort;
                 this._abort = false;
                 this._diskStates = result.DiskStates;
                 this._directoryStates = result.DirectoryStates;
@@ -166,7 +170,7 @@ namespace ChuckCore.Perform
                 // comparer decides the order of backup, delete and replace.
                 cGroups.Sort(groupComparer);
 
-                if (_automaticallyExecuteGroups)
+                if (_automaticallyExecuteGroups && !scanAborted)
                 {
                     foreach (CGroup cGroup in cGroups)
                         ExecuteGroup(new object(), cGroup, global::Shredder.Shredder.DeleteMethods.FAST, null, true);
@@ -1022,7 +1026,7 @@ namespace ChuckCore.Perform
             // listed once even when it is already a file state of the group.
             var filesFileContentToBeSaved = cGroup.States.GetListOfType<FileContentState>()
                 .Where(fileContentStateItem => !filesToBeSaved.Contains(fileContentStateItem.FileState))
-                .Select(fileContentStateItem => fileContentStateItem.FileState).ToList();
+                .Select(fileContentStateItem => fileContentStateItem.FileState).Distinct().ToList();
 
             filesToBeSaved.AddRange(filesFileContentToBeSaved);
 
