@@ -21,7 +21,7 @@ namespace ChuckCore.Perform.RegexInterpreter
         /// </summary>
         public string GetReplacedText(string cleanerRequested)
         {
-            PostBoxTypes type = GetPostBoxTypeFromString(cleanerRequested);
+            PostBoxTypes type = GetPostBoxTypeFromString(cleanerRequested.ToUpper());
             switch (type)
             {
                 case PostBoxTypes.NONE:
@@ -48,8 +48,8 @@ namespace ChuckCore.Perform.RegexInterpreter
             {
                 if (string.IsNullOrEmpty(cleanerRequested)) return 0;
 
-                // Upper casing makes the box names match case insensitively; GetReplacedText skips
-                // this, so only upper case names match there.
+                // Upper casing makes the box names match case insensitively; GetReplacedText does
+                // the same, so names match there in any case.
                 cleanerRequested = cleanerRequested.ToUpper();
                 Thread.Sleep(2000);
 
