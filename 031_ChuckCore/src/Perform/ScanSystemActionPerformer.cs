@@ -260,7 +260,7 @@ namespace ChuckCore.Perform
 
         private List<RegistryKeyState> ScanForRegistryEntries(IDictionary<long, bool> ignoredPatternIds, List<CPattern> allGroupedPatterns)
         {
-            List<RegistryKeyState> registryStates;
+            List<RegistryKeyState> registryStates = null;
             try
             {
                 _cleanerNotificationMediator.InvokeActionStarted(ActionStep.SCANNING_FOR_REGISTRY_KEYS);
@@ -271,6 +271,11 @@ namespace ChuckCore.Perform
                 List<CRegistryPattern> registryPatternsWithAllIgnores = (ignoredPatternIds != null || _onlySearchThesePatterns != null) ? registryPatterns.Where(element => !element.IsBlacklisted(ignoredPatternIds) && element.IsWhitelisted(_onlySearchThesePatterns)).ToList() : registryPatterns;
 
                 registryStates = ScanForRegistryPatterns(registryPatternsWithAllIgnores);
+            }
+            catch (Exception ex)
+            {
+                _cleanerNotificationMediator.Log.LogException("Error while scanning for registry keys: ", ex);
+                _cleanerNotificationMediator.InvokeThreadException(new ThreadExceptionEventArgs(ex));
             }
             finally
             {
