@@ -56,7 +56,7 @@ namespace ChuckCore.Perform.Sqlite
 
         public void ExecuteNonQuery(SQLiteCommand command)
         {
-            // Up to five attempts 300 ms apart; a Busy error or the fifth failure is logged and
+            // Up to five attempts 300 ms apart; a non-Busy error or the fifth failure is logged and
             // stops retrying without throwing.
             for(int e = 0; e < 5; e++)
             {
@@ -66,7 +66,7 @@ namespace ChuckCore.Perform.Sqlite
                 }
                 catch (SQLiteException err)
                 {
-                    if (e > 3 || err.ErrorCode == SQLiteErrorCode.Busy)
+                    if (e > 3 || err.ErrorCode != SQLiteErrorCode.Busy)
                     {
                         ActionPerformer.Log.LogException("Error executing sqlite command", err);
                         break;
