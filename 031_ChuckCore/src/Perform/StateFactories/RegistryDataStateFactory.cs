@@ -142,7 +142,7 @@ namespace ChuckCore.Perform.StateFactories
                         // Comparison is ordinal and case sensitive after trimming; a DWord of 1
                         // compares as the text "1".
                         string stringValue = registryValue.ToString().Trim();
-                        return dataToBeCheckedFor.Trim().Equals(stringValue);
+                        return dataToBeCheckedFor != null && dataToBeCheckedFor.Trim().Equals(stringValue);
                     }
                     return false;
 
