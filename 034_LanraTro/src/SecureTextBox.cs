@@ -931,12 +931,12 @@ namespace LanraTro.Clipboard
             uint size = GlobalSize(handle);
             byte[] sdata = new byte[size];
             Marshal.Copy(hLocal, sdata, 0, (int)size);
-            GlobalFree(handle);
-
-            strLength = Encoding.Unicode.GetCharCount(sdata) - 1;
-            clipboardChars = Encoding.Unicode.GetChars(sdata);
-            Array.Clear(sdata, 0, size > 0 ? (int)size : 0);
             GlobalUnlock(handle);
+
+            clipboardChars = Encoding.Unicode.GetChars(sdata);
+            int terminator = Array.IndexOf(clipboardChars, '\0');
+            strLength = terminator >= 0 ? terminator : clipboardChars.Length;
+            Array.Clear(sdata, 0, size > 0 ? (int)size : 0);
         }
 
         public override void EraseSnapshot()
