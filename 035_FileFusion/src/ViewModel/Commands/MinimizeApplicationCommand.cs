@@ -8,7 +8,10 @@ namespace FileFusion.ViewModel.Commands {
     /// </summary>
     public class MinimizeApplicationCommand : ICommand {
         public void Execute(object parameter) {
-            Application.Current.MainWindow.WindowState = WindowState.Minimized;
+            Window mainWindow = Application.Current.MainWindow;
+            mainWindow.StateChanged -= OnMainWindowStateChanged;
+            mainWindow.StateChanged += OnMainWindowStateChanged;
+            mainWindow.WindowState = WindowState.Minimized;
             // Raised after the state change so bound controls re-query CanExecute and disable.
             if (CanExecuteChanged != null) {
                 CanExecuteChanged(this, EventArgs.Empty);
@@ -20,5 +23,11 @@ namespace FileFusion.ViewModel.Commands {
         }
 
         public event EventHandler CanExecuteChanged;
+
+        private void OnMainWindowStateChanged(object sender, EventArgs e) {
+            if (CanExecuteChanged != null) {
+                CanExecuteChanged(this, EventArgs.Empty);
+            }
+        }
     }
 }
