@@ -106,7 +106,7 @@ namespace FileFusion.ViewModel.ViewModels
       this.SavingsHighlight = analytics.ActualSavings;
 
       // Must run after analytics is assigned, because CreateAndStoreProtocol dereferences it. The
-      // parameterless constructor reaches it with a null analytics.
+      // parameterless constructor leaves analytics null, so no protocol is written there.
       init();
     }
 
@@ -320,8 +320,8 @@ namespace FileFusion.ViewModel.ViewModels
     private string _upgradeNow;
 
     /// <summary>
-    /// Unlocks navigation, wires the commands and writes the protocol file, so every constructed
-    /// report creates a new file on disk.
+    /// Unlocks navigation, wires the commands and writes the protocol file when analytics is set,
+    /// so every report built from a run creates a new file on disk.
     /// </summary>
     private void init()
     {
@@ -332,7 +332,10 @@ namespace FileFusion.ViewModel.ViewModels
       this.ShareCommand = new RelayCommand(this.ShareResult);
       this.GotoStartScreenCommand = new RelayCommand(this.GotoStartScreen);
       this.ShowProtocolCommand = new RelayCommand(this.ShowProtocol);
-      this.CreateAndStoreProtocol();
+      if (this.analytics != null)
+      {
+        this.CreateAndStoreProtocol();
+      }
     }
 
     private void ShowProtocol(object obj)
