@@ -61,13 +61,19 @@ namespace FusionLogic.AsyncWorker
         }
 
         /// <summary>
-        /// Every reference of every entry is processed. The result of ReplaceFile is not checked,
-        /// so a failed restore is only logged.
+        /// Every reference of every entry is processed unless cancellation is requested. The result
+        /// of ReplaceFile is not checked, so a failed restore is only logged.
         /// </summary>
         private void ReverseChanges(object sender, DoWorkEventArgs e)
         {
             for (int i = 0; i < ReversionEntries.Count; i++)
             {
+                if (worker.CancellationPending)
+                {
+                    e.Cancel = true;
+                    return;
+                }
+
                 for (int j = 0; j < ReversionEntries[i].References.Count; j++)
                 {
                     ReplaceFile(ReversionEntries[i].SourceFile, ReversionEntries[i].References[j]);
@@ -92,7 +98,11 @@ namespace FusionLogic.AsyncWorker
 
         private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Cancelled)
+            if (e.Error != null)
+            {
+                log.Error("Reversion Operation failed - " + e.Error.Message);
+            }
+            else if (e.Cancelled)
             {
                 IsCanceled = true;
                 log.Info("Reversion Operation Canceled");
