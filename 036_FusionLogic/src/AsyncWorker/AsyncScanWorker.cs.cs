@@ -112,7 +112,14 @@ namespace FusionLogic.AsyncWorker
             // When the work was cancelled, reading e.Result makes BackgroundWorker throw
             // InvalidOperationException. For that reason the cancel path never touches the partial
             // result.
-            if (e.Cancelled)
+            if (e.Error != null)
+            {
+                log.Error("Scan failed: " + e.Error.Message);
+                IsCanceled = true;
+                Analytics.ScanCanceled = true;
+                this.ProcessCancelEvent(Analytics);
+            }
+            else if (e.Cancelled)
             {
 
                 IsCanceled = true;
@@ -262,17 +269,17 @@ namespace FusionLogic.AsyncWorker
                         try
                         {
                             fi = new FileInfo(item.FullPath);
+
+                            if (!((fi.Attributes).HasFlag(FileAttributes.ReparsePoint))
+                                                              && !((fi.Attributes).HasFlag(FileAttributes.System))
+                                                             )
+                            {
+                                tmpResult.Add(item);
+                            }
                         }
                         catch (Exception)
                         {
                             continue;
-                        }
-
-                        if (!((fi.Attributes).HasFlag(FileAttributes.ReparsePoint))
-                                                          && !((fi.Attributes).HasFlag(FileAttributes.System))
-                                                         )
-                        {
-                            tmpResult.Add(item);
                         }
                     }
                     result = tmpResult;
