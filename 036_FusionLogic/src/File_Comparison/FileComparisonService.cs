@@ -142,20 +142,20 @@ namespace FusionLogic.File_Comparison
                 switch (algorithm)
                 {
                     case ComparisonAlgorithm.MD5:
-                        fHash = MD5.Create().ComputeHash(firstFile.OpenRead());
-                        sHash = MD5.Create().ComputeHash(secondFile.OpenRead());
+                        using (FileStream fs = firstFile.OpenRead()) fHash = MD5.Create().ComputeHash(fs);
+                        using (FileStream ss = secondFile.OpenRead()) sHash = MD5.Create().ComputeHash(ss);
                         break;
                     case ComparisonAlgorithm.SHA1:
-                        fHash = SHA1.Create().ComputeHash(firstFile.OpenRead());
-                        sHash = SHA1.Create().ComputeHash(secondFile.OpenRead());
+                        using (FileStream fs = firstFile.OpenRead()) fHash = SHA1.Create().ComputeHash(fs);
+                        using (FileStream ss = secondFile.OpenRead()) sHash = SHA1.Create().ComputeHash(ss);
                         break;
                     case ComparisonAlgorithm.SHA256:
-                        fHash = SHA256.Create().ComputeHash(firstFile.OpenRead());
-                        sHash = SHA256.Create().ComputeHash(secondFile.OpenRead());
+                        using (FileStream fs = firstFile.OpenRead()) fHash = SHA256.Create().ComputeHash(fs);
+                        using (FileStream ss = secondFile.OpenRead()) sHash = SHA256.Create().ComputeHash(ss);
                         break;
                     case ComparisonAlgorithm.SHA512:
-                        fHash = SHA512.Create().ComputeHash(firstFile.OpenRead());
-                        sHash = SHA512.Create().ComputeHash(secondFile.OpenRead());
+                        using (FileStream fs = firstFile.OpenRead()) fHash = SHA512.Create().ComputeHash(fs);
+                        using (FileStream ss = secondFile.OpenRead()) sHash = SHA512.Create().ComputeHash(ss);
                         break;
                 }
 
@@ -195,10 +195,9 @@ namespace FusionLogic.File_Comparison
             List<FileEntry> bulks = new List<FileEntry>();
             Dictionary<FileEntry, List<FileEntry>> dups = new Dictionary<FileEntry, List<FileEntry>>();
             Dictionary<FileEntry, List<FileEntry>> EntryWithArrayWithSameSec = new Dictionary<FileEntry, List<FileEntry>>();
-            Dictionary<FileEntry, int> entryHashTable = new Dictionary<FileEntry, int>();
+            Dictionary<FileEntry, string> entryHashTable = new Dictionary<FileEntry, string>();
             try
             {
-                HashCompareHelper<byte> hashHelper = new HashCompareHelper<byte>();
                 // Progress is reported only for heavy bulks. That means more than 100 entries
                 // whose first entry is over 20971520 bytes (20 MiB), or a first entry over
                 // 104857600 bytes (100 MiB). The size of the first entry stands for the whole
@@ -221,7 +220,7 @@ namespace FusionLogic.File_Comparison
                         }
 
                         byte[] hashValue = CalculateHash(entry, algorithm);
-                        int hash = 0;
+                        string hash = null;
 
                         if (hashValue == null)
                         {
@@ -231,9 +230,9 @@ namespace FusionLogic.File_Comparison
                             continue;
                         }
 
-                        // Groups are keyed by an int hash code taken from the hash bytes, not by
-                        // the full digest. Every entry whose code matches lands in the same group.
-                        hash = hashHelper.GetHashCode(hashValue);
+                        // Groups are keyed by the full digest written as a string. Every entry
+                        // whose digest matches lands in the same group.
+                        hash = BitConverter.ToString(hashValue);
                         entryHashTable.Add(entry, hash);
                     }
                     catch (Exception e)
@@ -260,8 +259,8 @@ namespace FusionLogic.File_Comparison
                         bulks.Clear();
                     }
 
-                    // Rebuilds the member list of one duplicate hash code from the table. bulks is
-                    // reused across codes, which is why it is cleared above.
+                    // Rebuilds the member list of one duplicate digest from the table. bulks is
+                    // reused across digests, which is why it is cleared above.
                     foreach (var entry in entryHashTable.Where(x => x.Value == dupHash.entry))
                     {
                         bulks.Add(entry.Key);
@@ -288,7 +287,7 @@ namespace FusionLogic.File_Comparison
                             {
                                 // The chosen original is taken out of the list so the value holds
                                 // only the copies to merge into it. The list is copied because
-                                // bulks is cleared for the next hash code.
+                                // bulks is cleared for the next digest.
                                 FileEntry original = getEntryWithMostAccessRights(bulks);
                                 bulks.Remove(original);
                                 try
@@ -585,10 +584,9 @@ namespace FusionLogic.File_Comparison
                         byte[] f = new byte[byteSize];
                         byte[] s = new byte[byteSize];
                         // Seeks to the last eight bytes. For example, a 100-byte file is read from
-                        // offset 92. The Seek call is given a negative offset for files shorter
-                        // than eight bytes.
-                        oneStream.Seek(oneStream.Length - (byteSize), SeekOrigin.Begin);
-                        twoStream.Seek(twoStream.Length - (byteSize), SeekOrigin.Begin);
+                        // offset 92. Files shorter than eight bytes are read from offset 0.
+                        oneStream.Seek(Math.Max(0, oneStream.Length - (byteSize)), SeekOrigin.Begin);
+                        twoStream.Seek(Math.Max(0, twoStream.Length - (byteSize)), SeekOrigin.Begin);
                         oneStream.Read(f, 0, byteSize);
                         twoStream.Read(s, 0, byteSize);
                         if (BitConverter.ToInt64(f, 0) != BitConverter.ToInt64(s, 0))
