@@ -59,7 +59,8 @@ namespace FusionLogic.Helper
             catch (Exception)
             {
                 //Could not access ntfs filesystem directly
-                return ScanDriveFileEntries(currentDrive).Where(s => s.FullPath.StartsWith(folderPath, StringComparison.OrdinalIgnoreCase)).ToList(); ;
+                string folderPrefix = folderPath.TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
+                return ScanDriveFileEntries(currentDrive).Where(s => s.FullPath.StartsWith(folderPrefix, StringComparison.OrdinalIgnoreCase)).ToList(); ;
             }
         }
 
