@@ -187,7 +187,7 @@ namespace FusionLogic.Models
         /// </summary>
         private void SetPriority(FileSystemAccessRule rule, FileAccessRole role)
         {
-            if (rule.AccessControlType.HasFlag(AccessControlType.Allow))
+            if (rule.AccessControlType == AccessControlType.Allow)
             {
                 // Checked from the strongest rights to the weakest; FullControl includes every
                 // later flag, so the order decides the level.
