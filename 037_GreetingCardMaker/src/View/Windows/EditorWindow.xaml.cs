@@ -1740,7 +1740,7 @@ namespace GreetingCardMaker.View.Windows
         /// </summary>
         private void RemoveSelectedItem()
         {
-            if (_SelectedControl != null)
+            if (_SelectedControl != null && TemplateDockPanel.GetChildOfType<Canvas>()?.Children.Contains(_SelectedControl) == true)
             {
                 HideControls();
                 if (SelectedText != null && SelectedText.Name.Equals("MassExportText"))
@@ -2319,7 +2319,7 @@ namespace GreetingCardMaker.View.Windows
                     BGtemplate.BackgroundName = type;
                     BGtemplate.Width = Bgcontrol.Width;
                     BGtemplate.Height = Bgcontrol.Height;
-                    if (C.HasWhiteBackground(SelectedTemplate.GetType().ToString()))
+                    if (SelectedTemplate != null ? C.HasWhiteBackground(SelectedTemplate.GetType().ToString()) : IsWhiteBackground)
                     {
                         _CC.BackgroundColor = "Light";
                     }
@@ -2340,7 +2340,17 @@ namespace GreetingCardMaker.View.Windows
             // fail to load.
             JavaScriptSerializer serializer = new JavaScriptSerializer() { MaxJsonLength = 500000000 };
             var json_string = serializer.Serialize(_CC);
-            System.IO.File.WriteAllText(_filename, json_string);
+            try
+            {
+                System.IO.File.WriteAllText(_filename, json_string);
+            }
+            catch (Exception ex)
+            {
+                AbstractApplication.Log.Error("Error writing Project file " + ex);
+                _vm.IsLoaderOverlayVisible = false;
+                _vm.IsLoaderControlVisible = false;
+                return;
+            }
             // After the first save, the project counts as loaded. LoadDir then points at this
             // file, so later saves overwrite it through UpdateSavedProject without a dialog.
             _isLoaded = true;
@@ -2472,7 +2482,7 @@ namespace GreetingCardMaker.View.Windows
                     BGtemplate.BackgroundName = type;
                     BGtemplate.Width = Bgcontrol.Width;
                     BGtemplate.Height = Bgcontrol.Height;
-                    if (C.HasWhiteBackground(SelectedTemplate.GetType().ToString()))
+                    if (SelectedTemplate != null ? C.HasWhiteBackground(SelectedTemplate.GetType().ToString()) : IsWhiteBackground)
                     {
                         _CC.BackgroundColor = "Light";
                     }
@@ -2489,7 +2499,17 @@ namespace GreetingCardMaker.View.Windows
             _CC.Background = BGtemplate;
             JavaScriptSerializer serializer = new JavaScriptSerializer() { MaxJsonLength = 500000000 };
             var json_string = serializer.Serialize(_CC);
-            System.IO.File.WriteAllText(LoadDir, json_string);
+            try
+            {
+                System.IO.File.WriteAllText(LoadDir, json_string);
+            }
+            catch (Exception ex)
+            {
+                AbstractApplication.Log.Error("Error writing Project file " + ex);
+                _vm.IsLoaderOverlayVisible = false;
+                _vm.IsLoaderControlVisible = false;
+                return;
+            }
             _isLoaded = true;
             IsChanged = false;
             SaveCompleted();
@@ -2589,6 +2609,7 @@ namespace GreetingCardMaker.View.Windows
                                  RunWorkerCompletedEventArgs e)
         {
             UserControl Current_Uc = new UserControl();
+            bool opened = false;
             try
             {
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
@@ -2689,6 +2710,7 @@ namespace GreetingCardMaker.View.Windows
                             TemplateManager.AddText(tf.Text, tf.ForegroundColor, tf.FontFamily, tf.FontSize, tf.CanvasLeft, tf.CanvasTop, tf.Zindex, tf.FontWeight, tf.TextAlignment, tf.FontStyle, tf.TextDecoration, _templateCanvas);
                         }
                     }
+                    opened = true;
                 }
                 catch (Exception)
                 {
@@ -2701,14 +2723,15 @@ namespace GreetingCardMaker.View.Windows
             }
 
             // This tail runs whether or not the file was read. It hides the loader, points LoadDir
-            // at the chosen file, marks the document changed, and clears both undo stacks because
-            // their entries refer to controls that are no longer on the canvas.
+            // at the chosen file only when it was read, marks the document changed, and clears both
+            // undo stacks because their entries refer to controls that are no longer on the canvas.
             _vm.IsLoaderOverlayVisible = false;
             _vm.IsLoaderControlVisible = false;
             IsChanged = true;
-            LoadDir = filename;
+            if (opened)
+                LoadDir = filename;
             _TemplateRendered = true;
-            _isLoaded = true;
+            _isLoaded = opened;
             C.OperatingProcessesStack.Clear();
             C.UndoneProcessesStack.Clear();
             UpdateUndoRedoButtonsState();
