@@ -181,12 +181,12 @@ namespace CalnoLia.DefragCore
                     string path = ScriptFileCreator.CreateDefragScript(driveObject.driveLetter.Replace(":", string.Empty), defragmentationAlogrithm, priority);
                     if (!string.IsNullOrEmpty(path))
                     {
-                        if (!File.Exists(path))
-                        {
-                            return;
-                        }
                         try
                         {
+                            if (!File.Exists(path))
+                            {
+                                return;
+                            }
                             if (defragAction != null)
                             {
                                 defragAction(DefragActionCode.CreatingFileList);
@@ -235,6 +235,15 @@ namespace CalnoLia.DefragCore
                             }
                             Monitor.Exit(SyncLock);
                         }
+                    }
+                    else
+                    {
+                        defragIsRunning = false;
+                        if (defragAction != null)
+                        {
+                            defragAction(DefragActionCode.DefraggingFinished);
+                        }
+                        Monitor.Exit(SyncLock);
                     }
                 }
                 else
