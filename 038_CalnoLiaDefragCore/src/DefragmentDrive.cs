@@ -97,6 +97,8 @@ namespace CalnoLia.DefragCore
                 numPtr = (IntPtr)((long)numPtr + 8);
                 if (rETRIEVAL_POINTERS_BUFFER.ExtentCount >= 500)
                 {
+                    Marshal.FreeHGlobal((IntPtr)outputPointer);
+                    Win32.CloseHandle(hFile);
                     return default(FileClusters);
                 }
                 rETRIEVAL_POINTERS_BUFFER.Extents = new Extent[rETRIEVAL_POINTERS_BUFFER.ExtentCount];
