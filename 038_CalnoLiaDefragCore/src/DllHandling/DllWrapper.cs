@@ -234,6 +234,7 @@ namespace CalnoLia.DefragCore.DllHandling
     [SecurityCritical]
     private static void GetClustermapData()
     {
+      var handle = default(GCHandle);
       //divide calls into plwz n smaller steps to avoid handle corrupted exceptions
       try
       {
@@ -251,6 +252,7 @@ namespace CalnoLia.DefragCore.DllHandling
         }
         // UnsafeAddrOfPinnedArrayElement only computes an address, so the pointer stays usable
         // only while the array is not moved by the garbage collector.
+        handle = GCHandle.Alloc(dmaps, GCHandleType.Pinned);
         var ptr = Marshal.UnsafeAddrOfPinnedArrayElement(dmaps, 0);
         var step = (ulong)dmaps.Length;
         ulong offset = 0;
@@ -287,6 +289,10 @@ namespace CalnoLia.DefragCore.DllHandling
       catch (Exception e)
       {
         Log.Instance.Error("GetClusterMapData: " + e);
+      }
+      finally
+      {
+        if (handle.IsAllocated) handle.Free();
       }
     }
     private static bool eventsRegistered = false;
@@ -689,12 +695,14 @@ namespace CalnoLia.DefragCore.DllHandling
         Debug.Assert(_ptr != null);
         MydPause(_ptr, 0);
       }
+      TimerStatistics.Start();
+      timerMap.Start();
     }
 
     internal static void Pause()
     {
-      // Pause works as a toggle: odd calls pause and even calls resume. Only the statistics timer
-      // is restarted on resume; the map timer stays stopped.
+      // Pause works as a toggle: odd calls pause and even calls resume. Both timers are
+      // restarted on resume.
       _pausedSwitch = !_pausedSwitch;
       if (_pausedSwitch)
       {
@@ -724,6 +732,7 @@ namespace CalnoLia.DefragCore.DllHandling
         if (defragResumed != null)
           defragResumed();
         TimerStatistics.Start();
+        timerMap.Start();
       }
     }
 
