@@ -72,14 +72,14 @@ namespace CalnoLia.DefragCore
 
         private void HandleMessage(Message m, int messageType)
         {
-            // Type 1 expects a WParam code of 0–10 and ignores an LParam that is not positive as a
-            // 32-bit value. Type 2 reads LParam as a string without checks.
+            // Type 1 expects a WParam code of 0–10 and ignores an LParam that is not positive.
+            // Type 2 reads LParam as a string without checks.
             if (messageType == 1)
             {
                 int num = m.WParam.ToInt32();
                 if ((num >= 0) && (num <= 10))
                 {
-                    int num2 = m.LParam.ToInt32();
+                    long num2 = m.LParam.ToInt64();
                     if (num2 > 0)
                     {
                         string message = Marshal.PtrToStringAuto(m.LParam);
