@@ -16,9 +16,8 @@ namespace CalnoLia.DefragCore
 
         public static long Int64FromLargeInteger(LARGE_INTEGER l)
         {
-            // The halves are added rather than shifted, so this gives back the original only when
-            // the high half is 0.
-            return l.HighWORD + l.LowWORD;
+            // The high half is shifted into the upper 32 bits and combined with the low half.
+            return ((long)l.HighWORD << 32) | (uint)l.LowWORD;
         }
 
         public static int LoWord(long dwValue)
