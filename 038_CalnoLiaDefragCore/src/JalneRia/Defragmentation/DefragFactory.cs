@@ -131,6 +131,10 @@ namespace JalneRia.Defragmentation
                                 }
                                 if (!flag)
                                 {
+                                    while (driveObjects.ContainsKey(num))
+                                    {
+                                        num++;
+                                    }
                                     DriveObject obj2 = new DriveObject(num, driveLetter, info.DriveFormat, info.TotalSize, info.AvailableFreeSpace, info.VolumeLabel, false)
                                     {
                                         di = info
