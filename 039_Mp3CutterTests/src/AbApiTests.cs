@@ -78,10 +78,16 @@ namespace Mp3CutterTests
 				// ReSharper restore RedundantAssignment
 				ThreadPool.QueueUserWorkItem((param0 =>
 				{
-					// Runs on a pool thread, so an exception here is not caught by the surrounding
-					// try and the event is simply never set.
-					var res = webclient.DownloadString("https://vendor.example/api/test.php");
-					manualResetEvent.Set();
+					// Runs on a pool thread, so an exception here is caught locally and the event is
+					// simply never set.
+					try
+					{
+						var res = webclient.DownloadString("https://vendor.example/api/test.php");
+						manualResetEvent.Set();
+					}
+					catch (Exception)
+					{
+					}
 						
 						
 				}));
