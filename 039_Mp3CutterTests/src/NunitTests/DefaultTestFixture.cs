@@ -20,7 +20,7 @@ namespace Mp3CutterTests.NunitTests
         public static Dictionary<string, string> Problems = new Dictionary<string, string>();
       
         /// <summary>
-        /// These fields read G.S when the fixture is constructed, after the base static constructor
+        /// These fields read G.S when the fixture is constructed, before the base static constructor
         /// has filled the settings.
         /// </summary>
         readonly string myAppName = G.S.AppName;
@@ -152,9 +152,9 @@ namespace Mp3CutterTests.NunitTests
         [TestFixtureTearDown]
         public void TearDown()
         {
-            // Reports the PAD problems collected in the shared dictionary using the version and
-            // year read at construction.
-            UnitTestHelperBase.ReportPadProblems(version, year, Problems);
+            // Reports the PAD problems collected in the shared dictionary using the current version
+            // and year from the settings.
+            UnitTestHelperBase.ReportPadProblems(G.S.AppVersion, G.S.Year, Problems);
         }
    
     }
