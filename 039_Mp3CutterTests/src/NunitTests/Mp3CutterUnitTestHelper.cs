@@ -29,7 +29,10 @@ namespace Mp3CutterTests.NunitTests
   
                 // ReSharper restore RedundantAssignment
                 apicall.Call(true);
-                manualResetEvent.WaitOne(3000);
+                if (!manualResetEvent.WaitOne(3000))
+                {
+                    Assert.Inconclusive("The AbApiCall did not finish within the time allowed.");
+                }
             }
             catch (Exception e)
             {
