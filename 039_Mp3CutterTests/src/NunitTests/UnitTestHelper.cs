@@ -102,9 +102,9 @@ namespace Mp3CutterTests.NunitTests
                 XmlNode languageNode = doc.GetElementsByTagName("Program_Language")[0];
                 if (!string.IsNullOrEmpty(languageNode.InnerText))
                 {
-                    // Language names are lowercased and split on commas without trimming, so
-                    // "English, German" gives " german" with a leading space.
-                    var padLanguages = new List<string>(languageNode.InnerText.ToLower().Split(','));
+                    // Language names are lowercased, split on commas and trimmed, so
+                    // "English, German" gives "german" without a leading space.
+                    var padLanguages = new List<string>(Array.ConvertAll(languageNode.InnerText.ToLower().Split(','), s => s.Trim()));
 
                     foreach (LanguageInfo language in abflextrans.AllLanguages)
                     {
