@@ -70,8 +70,8 @@ namespace PCFresh.View.Controls.Menu
             CloseMenuButtonVisibleProperty = DependencyProperty.Register("CloseMenuButtonVisible", typeof(bool), typeof(CustomSideMenu));
             ButtomItemsVisibleProperty = DependencyProperty.Register("ButtomItemsVisible", typeof(bool), typeof(CustomSideMenu));
             IsOpenProperty = DependencyProperty.Register("IsOpen", typeof(bool), typeof(CustomSideMenu));
-            // Only IsForceOpen has a change callback. Setting it true or false always runs
-            // ApplyForceOpen, which hides the bottom items and shows the close button either way.
+            // Only IsForceOpen has a change callback. Setting it true runs ApplyForceOpen, which
+            // hides the bottom items and shows the close button; setting it false restores them to match IsOpen.
             IsForceOpenProperty = DependencyProperty.Register("IsForceOpen", typeof(bool), typeof(CustomSideMenu), new PropertyMetadata(IsForceOpenCallback));
             OpenCloseMenuCommandProperty = DependencyProperty.Register("OpenCloseMenuCommand", typeof(ICommand), typeof(CustomSideMenu));
             ClosedMenuSizeProperty = DependencyProperty.Register("ClosedMenuSize", typeof(int), typeof(CustomSideMenu));
@@ -345,7 +345,15 @@ namespace PCFresh.View.Controls.Menu
 
             if (b != null)
             {
-                b.ApplyForceOpen();
+                if ((bool)e.NewValue)
+                {
+                    b.ApplyForceOpen();
+                }
+                else
+                {
+                    b.CloseMenuButtonVisible = b.IsOpen;
+                    b.ButtomItemsVisible = !b.IsOpen;
+                }
             }
         }
 
