@@ -12,7 +12,7 @@ namespace PCFresh.View.Controls.Menu
         /// <summary>
         /// Die Fixe Größe.
         /// </summary>
-        public static DependencyProperty ImageSizeProperty = DependencyProperty.Register("ImageSize", typeof(int), typeof(CustomSideMenu));
+        public static DependencyProperty ImageSizeProperty = DependencyProperty.Register("ImageSize", typeof(int), typeof(ImageSizeItemsControl));
         #endregion
 
         #region Methods
