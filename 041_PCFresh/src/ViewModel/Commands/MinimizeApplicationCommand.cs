@@ -13,6 +13,8 @@ namespace PCFresh.ViewModel.Commands
     {
         public  void Execute(object parameter)
         {
+            App.Current.MainWindow.StateChanged -= OnMainWindowStateChanged;
+            App.Current.MainWindow.StateChanged += OnMainWindowStateChanged;
             App.Current.MainWindow.WindowState = WindowState.Minimized;
             MemoryHelper.UseMemoryTrick(AbstractApplication.Log);
             // Raised after minimizing because CanExecute depends on the window state and now
@@ -26,5 +28,10 @@ namespace PCFresh.ViewModel.Commands
         }
 
         public event EventHandler CanExecuteChanged;
+
+        private void OnMainWindowStateChanged(object sender, EventArgs e)
+        {
+            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        }
     }
 }
