@@ -79,17 +79,19 @@ namespace PCFresh.ViewModel.Converter.AutorunConverter
                     // The first and last segments keep 0 in this array, so only inner segments add
                     // length to the sort.
                     int[] varLengths = new int[pathElements.Length];
+                    int[] varIndices = new int[pathElements.Length];
                     for (int i = 1; i < pathElements.Length - 1; i++)
                     {
                         varLengths[i] = (pathElements[i]).Length;
+                        varIndices[i] = i;
                     }
-                    Array.Sort(varLengths);
+                    Array.Sort(varLengths, varIndices);
                     List<int> shortenedList = new List<int>();
                     // Takes the largest lengths first until the excess is used up.
                     for (int i = varLengths.Length - 1; i >= 0; i--)
                     {
                         diffLength = diffLength - varLengths[i];
-                        shortenedList.Add(i);
+                        shortenedList.Add(varIndices[i]);
                         if (diffLength <= 0)
                         {
                             break;
