@@ -56,21 +56,22 @@ namespace PCFresh.ViewModel.Converter
                         pathLengths[i] = paths[i].Length;
                     }
 
-                    Array.Sort(pathLengths);
+                    int[] order = Enumerable.Range(0, paths.Length).ToArray();
+                    Array.Sort(pathLengths, order);
 
                     var list = new List<int>();
 
-                    // After sorting, indices in list refer to sorted positions, not to path
-                    // segments.
+                    // After sorting, order maps sorted positions back to path segment indices,
+                    // which are what list holds.
                     for (int a = pathLengths.Length - 1; a >= 0; a--)
                     {
                         diff -= pathLengths[a];
-                        list.Add(a);
+                        list.Add(order[a]);
                         if (diff <= 0)
                             break;
                     }
 
-                    sb.Append(paths[0]);
+                    sb.Append(paths[0]).Append("\\");
 
                     for (int i = 1; i < paths.Length - 1; i++)
                     {
