@@ -454,10 +454,7 @@ namespace PCFresh.ViewModel.ViewModels
             get => _passwordValidationValue;
             set {
                 SetProperty(ref _passwordValidationValue, value);
-                if (value.Equals(PasswordValue))
-                {
-                    IsPasswordValid = true;
-                }
+                IsPasswordValid = value.Equals(PasswordValue);
             } 
         }
         public string DomainValue
@@ -890,14 +887,14 @@ namespace PCFresh.ViewModel.ViewModels
             if (parameter != null)
             {
                 MultiRegistryItem item = parameter as MultiRegistryItem;
-                if (item.Entries != null)
+                if (item.Entries != null && Int32.TryParse(CheckdiskTimelimitValue, out int limit))
                 {
                     foreach (SimpleRegistryItem entry in item.Entries)
                     {
-                        if (Int32.Parse(CheckdiskTimelimitValue) < 0)
+                        if (limit < 0)
                         {
                             entry.CurrentValue = 0;
-                        } else if (Int32.Parse(CheckdiskTimelimitValue) > 259200)
+                        } else if (limit > 259200)
                         {
                             entry.CurrentValue = 259200;
                         }
