@@ -57,9 +57,20 @@ namespace PCFresh.ViewModel.ViewModels
         {
 
             // The loop below reads CrawlerEntries right after this assignment, so a null result
-            // from loadConfiguration ends the thread with an exception and leaves all flags at
-            // their defaults.
-            CrawlerEntries = crawlerController.loadConfiguration();
+            // or a failed load from loadConfiguration ends the thread early and leaves all flags
+            // at their defaults.
+            try
+            {
+                CrawlerEntries = crawlerController.loadConfiguration();
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            if (CrawlerEntries == null)
+            {
+                return;
+            }
             foreach (DiscoveryEntry entry in CrawlerEntries)
             {
                 // Entries are matched by exact name; unknown names are skipped, and if a name
