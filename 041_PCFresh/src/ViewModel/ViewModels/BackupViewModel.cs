@@ -117,6 +117,11 @@ namespace PCFresh.ViewModel.ViewModels
         {
             IsLoading = false;
             ProgressVisibility = Visibility.Collapsed;
+            if (e.Error != null)
+            {
+                AbstractApplication.Log.Info("BackupViewModel (RestoreComplete): " + e.Error.Message);
+                MessageBox.Show("Restore failed: " + e.Error.Message);
+            }
         }
 
         private void RestoreItems(object sender, DoWorkEventArgs e)
