@@ -65,6 +65,11 @@ namespace PCFresh.ViewModel.ViewModels.Controls.LiveTiles
 
         public void acceptRecommendations(object parameter)
         {
+            if (this.Recommendations == null || this.PerformanceEntries == null)
+            {
+                return;
+            }
+
             // Null entries and ignored suggestions are skipped.
             IEnumerable<Recommendation> recommendations = this.Recommendations.Where(r => r != null && r.Ignore == false);
             this.Backups = new List<BackupEntry>();
