@@ -67,6 +67,9 @@ namespace PCFresh.ViewModel.ViewModels.Controls.LiveTiles
 
         public void acceptRecommendations(object parameter)
         {
+            // Nothing to apply until the first scan has produced suggestions.
+            if (Recommendations == null)
+                return;
             // Suggestions the user marked as ignored are skipped.
             IEnumerable<Recommendation> recommendations = Recommendations.Where(r => r.Ignore == false);
             // A new list per run, so only the changes from this run are backed up.
