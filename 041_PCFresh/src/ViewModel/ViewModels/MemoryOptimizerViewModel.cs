@@ -345,8 +345,8 @@ namespace PCFresh.ViewModel.ViewModels
         /// <param name="e">event parameter for the timer</param>
         private void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            // Called on the timer's thread, so UpdateModel runs off the UI thread.
-            UpdateModel();
+            // Called on the timer's thread, so UpdateModel is handed to the UI thread's dispatcher.
+            Application.Current?.Dispatcher.BeginInvoke(new Action(UpdateModel));
         }
     }
 }
