@@ -401,7 +401,7 @@ namespace PCFresh.ViewModel.ViewModels
                         CheckRecommendation(parameter);
                     }
                 }
-                else if (performanceEntry.GetType() == typeof(WindowsServiceEntry))
+                else if (performanceEntry.GetType() == typeof(WindowsServiceEntry) && !recommendation.Ignore)
                 {
                     ((WindowsServiceEntry)performanceEntry).WindowsService.changeStartMode((AbServiceManager.Model.Enums.ServiceStartType)((PerformanceRecommendation)recommendation).RecommendedValue);
                     ((WindowsServiceEntry)performanceEntry).WindowsService.SelectedStartMode = (AbServiceManager.Model.Enums.ServiceStartType)((PerformanceRecommendation)recommendation).RecommendedValue;
