@@ -332,9 +332,9 @@ namespace PCFresh.ViewModel.ViewModels
             if (Configuration.IsActive)
             {
                 string executablePath = (string)win32Process["ExecutablePath"];
-                // This comparison uses the path exactly as the process reports it, without
-                // upper-casing, and does not look at IsIgnored.
-                if(ApplicationEntries.Where(x=> x.ApplicationPath.Equals(executablePath)).Count() >0)
+                // This comparison ignores letter case, as the launch check does, and does not
+                // look at IsIgnored.
+                if(ApplicationEntries.Where(x=> x.ApplicationPath.Equals(executablePath, StringComparison.OrdinalIgnoreCase)).Count() >0)
                 {
                     ExecutePowerNowModus(true);
                 }
