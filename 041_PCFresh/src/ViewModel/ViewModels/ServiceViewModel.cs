@@ -445,7 +445,15 @@ namespace PCFresh.ViewModel.ViewModels
                 entry.Type = BackupTargetType.Service;
                 // The start mode is changed before the entry is added. If the change throws, this
                 // service and the ones after it are neither added nor backed up.
-                service.WinService.changeStartMode(service.ServiceRecommendation.StartTypeSuggestion);
+                try
+                {
+                    service.WinService.changeStartMode(service.ServiceRecommendation.StartTypeSuggestion);
+                }
+                catch
+                {
+                    BackupSettings();
+                    throw;
+                }
                 Backups.Add(entry);
             }
             ServiceCollectionView.Refresh();
