@@ -36,8 +36,10 @@ namespace PowerNow
             else
             {
                 // Switching from automatic to manual keeps the mode on rather than turning it off.
+                // The stored services are restored first, since stopping the watcher overwrites them.
                 if(currentConfig.IsAuto && fromAuto == false)
                 {
+                    this.DisablePowerNowModus(true);
                     this.DeactivateWatcher();
                     this.EnablePowerNowModus(fromAuto);
                 }
