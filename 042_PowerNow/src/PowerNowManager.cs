@@ -12,9 +12,11 @@ namespace PowerNow
     {
         private PowerNowServiceManager powerNowServiceManager;
         /// <summary>
-        /// One watcher instance per manager; StopWatcher disposes it.
+        /// StopWatcher disposes the watcher and replaces it with a fresh, unstarted one without
+        /// listeners; the controller adds them again before each Start.
         /// </summary>
         private ApplicationWatcher appWatcher;
+        private AppInformation appInfo;
         private MemoryOptimizerController memoryController;
 
         private const string filename = "\\PowerNowConfiguration.json";
@@ -25,6 +27,7 @@ namespace PowerNow
         public PowerNowManager(AppInformation appInfo, IAbLog log)
         {
             this.log = log;
+            this.appInfo = appInfo;
             this.powerNowServiceManager = new PowerNowServiceManager(log);
             this.appWatcher = new ApplicationWatcher(appInfo, log);
             this.folderPath = ApplicationPathHelper.GetApplicationLocalAppDataPath(appInfo);
@@ -52,11 +55,12 @@ namespace PowerNow
 
 
         /// <summary>
-        /// Disposes the watcher; a later Start reuses this disposed instance.
+        /// Disposes the watcher and prepares a new instance for a later Start.
         /// </summary>
         internal void StopWatcher()
         {
             this.appWatcher.Dispose();
+            this.appWatcher = new ApplicationWatcher(this.appInfo, this.log);
             this.log.Info("PowerNow AppWatcher deactivated.");
             this.SaveConfiguration(false, false);
         }
