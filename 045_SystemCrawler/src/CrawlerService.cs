@@ -431,7 +431,7 @@ namespace SystemCrawler
                     }
 
                 }
-                else if (parameters.GetValue("Type").Equals("NoSync"))
+                else if (parameters.GetValue("Type") != null && parameters.GetValue("Type").Equals("NoSync"))
                 {
                     entry.value = false;
                 }
@@ -570,11 +570,11 @@ namespace SystemCrawler
 
                 if (lockScreen != null)
                 {
-                    // A missing NoLockScreen counts as 0. A value of 1 sets true here, although
-                    // the policy name reads as lock screen disabled.
+                    // A missing NoLockScreen counts as 0. A value of 1 sets false, since the
+                    // policy disables the lock screen.
                     int lockScreenEnabled = lockScreen.GetValue("NoLockScreen") != null ? (int)lockScreen.GetValue("NoLockScreen") : 0;
 
-                    if (lockScreenEnabled == 1)
+                    if (lockScreenEnabled != 1)
                     {
                         entry.value = true;
                     }
