@@ -114,10 +114,11 @@ namespace TTBackgroundGuard
 
             if (CommandLineParameters.ContainsKey("/uninstall"))
             {
-                // On uninstall the task is removed and shutdown is requested, but Shutdown does
-                // not return early, so the startup steps below still run.
+                // On uninstall the task is removed and shutdown is requested, and the startup
+                // steps below are skipped.
                 TaskHelper.DeleteTaskStartingWith(_taskName);
                 Application.Current.Shutdown();
+                return;
             }
             
             // A second instance is expected to be stopped here, before any watcher is started.
