@@ -35,9 +35,11 @@ namespace TTBackgroundGuard.Watcher
             // The wildcard also matches files such as "Secure Preferences" and temporary copies.
             fileSystemWatcher.Filter = "*Preferences*";
             fileSystemWatcher.IncludeSubdirectories = false;
-            // Only file creation is handled, so in-place edits of the preferences file are not
-            // reported.
+            // Creation, in-place edits and replacement by rename of the preferences file are all
+            // handled.
             fileSystemWatcher.Created += FileSystemWatcherOnChanged;
+            fileSystemWatcher.Changed += FileSystemWatcherOnChanged;
+            fileSystemWatcher.Renamed += FileSystemWatcherOnChanged;
             fileSystemWatcher.EnableRaisingEvents = true;
             G.log(WatcherName + " started!");
         }
