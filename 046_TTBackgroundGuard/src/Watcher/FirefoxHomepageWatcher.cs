@@ -26,9 +26,9 @@ namespace TTBackgroundGuard.Watcher
                 string mozillaProfilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Mozilla", "Firefox", "Profiles");
                 DirectoryInfo taskDirectory = new DirectoryInfo(mozillaProfilePath);
 
-                // GetDirectories throws if the Profiles folder does not exist; only the browser
-                // install check guards this.
-                foreach (DirectoryInfo directoryInfo in taskDirectory.GetDirectories())
+                // GetDirectories throws if the Profiles folder does not exist, so it is only
+                // called when the folder is present.
+                foreach (DirectoryInfo directoryInfo in taskDirectory.Exists ? taskDirectory.GetDirectories() : new DirectoryInfo[0])
                 {
                     FileSystemWatcher watcher = new FileSystemWatcher(directoryInfo.FullName);
                     // Only last-write changes raise events, so creating or renaming prefs.js is
