@@ -25,6 +25,7 @@ namespace TTBackgroundGuard.Watcher
             string mozillaProfilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Mozilla", "Firefox", "Profiles");
 
             DirectoryInfo taskDirectory = new DirectoryInfo(mozillaProfilePath);
+            if (!taskDirectory.Exists) return;
 
             foreach (DirectoryInfo directoryInfo in taskDirectory.GetDirectories())
             {
