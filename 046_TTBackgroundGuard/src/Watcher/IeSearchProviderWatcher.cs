@@ -72,9 +72,9 @@ namespace TTBackgroundGuard.Watcher
             // throws.
             List<string> currentSearchProvider = readSearchProvider(RegistryHelper.OpenRegKey(eventArgs.KeyName, false));
             string regEventArgsRegKey = eventArgs.KeyName;
-            // The snapshot is never updated here, so a provider kept by the user is reported again
-            // on every later subkey change.
+            // The snapshot is updated here, so a provider kept by the user is reported only once.
             var newSearchProviders = currentSearchProvider.Except(_searchProvider[regEventArgsRegKey]).ToList();
+            _searchProvider[regEventArgsRegKey] = currentSearchProvider;
 
             foreach (string newSearchProvider in newSearchProviders)
             {
