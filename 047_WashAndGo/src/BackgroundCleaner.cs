@@ -143,14 +143,15 @@ namespace WashAndGo
 
                             };
 
-                        // Without forced cleaning the user is asked first. The result of Ask is
-                        // not read here, so the search below starts whatever the answer is. Invoke
+                        // Without forced cleaning the user is asked first, and the search below
+                        // only starts when the user agrees. Invoke
                         // blocks this worker until the dialog closes, because dialogs must run on
                         // the UI thread.
+                        bool proceed = true;
                         if(!App.Settings.AutoCleaningForce) {
                             System.Windows.Application.Current.Dispatcher.Invoke(() =>
                                                                                   {
-                                                                                      WashAndGo.Dialog.ForceClean.Ask(
+                                                                                      proceed = WashAndGo.Dialog.ForceClean.Ask(
                                                                                           string.Format(
                                                                                               App.Settings.GetTranslatedString
                                                                                                   ("msg.want.to.clean.programs"),
@@ -159,6 +160,8 @@ namespace WashAndGo
                                                                                   });    
                         }
                         
+
+                        if(!proceed) return;
 
                         search.Start();
 
@@ -214,9 +217,11 @@ namespace WashAndGo
             // Main.Clean is a delegate that may still be null before the main cleaner form is set
             // up. The tick is skipped until it is assigned.
             if(App.Settings.LastClean.AddHours(8) < DateTime.Now && WashAndGo.Forms.Cleaner.Main.Clean != null) {
-                // The clean stays false when AutoCleaningForce is set, so only the prompted path
-                // can start a clean here.
-                bool clean = false;
+                // With AutoCleaningForce set the clean runs without asking; otherwise the user
+                // is asked first.
+                bool clean = true;
+                m_longTimer.Stop();
+                try {
                 if(!App.Settings.AutoCleaningForce) {
                     clean = true;
                     System.Windows.Application.Current.Dispatcher.Invoke(() =>
@@ -224,6 +229,10 @@ namespace WashAndGo
                                                                               if(!WashAndGo.Dialog.ForceClean.Ask(App.Settings.GetTranslatedString("msg.want.to.clean")))
                                                                                   clean = false;
                                                                           });     
+                }
+
+                } finally {
+                    if(IsRunning) m_longTimer.Start();
                 }
 
                 if(clean) {
