@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
@@ -35,7 +36,7 @@ namespace WashAndGo.Controls
                 }
                 catch 
                 {
-                    return long.Parse(m_checkedCount.Text);
+                    return long.Parse(m_checkedCount.Text, NumberStyles.Number);
                 }
             }
             set 
@@ -117,7 +118,7 @@ namespace WashAndGo.Controls
         void UpdateCount(object sender, ElapsedEventArgs e)
         {
             // Holds the animated count while the running indicator is visible.
-            if (IsRunning)
+            if ((bool)Dispatcher.Invoke((Func<bool>)(() => IsRunning)))
                 return;
             if (_checkedCount == _displayedCount)
             {
