@@ -242,7 +242,7 @@ namespace WashAndGo.Controls
                     {
                         // Runs about every 15 ms at Background priority, adding 1 each time, so
                         // one lap takes roughly 1.5 seconds.
-                        Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => Progress += 1));
+                        Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { if (spinerRunning) Progress += 1; }));
                     }
                     catch (Exception)
                     {
@@ -253,12 +253,13 @@ namespace WashAndGo.Controls
                 }
                 spinerRunning = false;
             });
+            spinnerThread.IsBackground = true;
             spinnerThread.Start();
         }
 
         /// <summary>
         /// Blocks the calling thread, usually the UI thread, until the loop sees the flag. Work
-        /// queued earlier can still raise Progress afterwards.
+        /// queued earlier no longer raises Progress once the flag is cleared.
         /// </summary>
         void StopSpinner()
         {
