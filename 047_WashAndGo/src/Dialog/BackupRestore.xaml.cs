@@ -173,8 +173,8 @@ namespace WashAndGo.Dialog
             if (m_useNewEndPoint.IsChecked == true)
                 if (MessageBox.Show(App.Settings.GetTranslatedString("msg.restore.backup"), App.Settings.GetTranslatedString("msgtitle.restore.backup"), MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
                     return;
+            m_restoreButton.IsEnabled = false;
             m_restore.Start();
-            m_restoreButton.IsEnabled = true;
         }
 
         private void m_cancelButton_Click(object sender, RoutedEventArgs e)
