@@ -142,6 +142,7 @@ namespace WashAndGo.Dialog
             // on a background thread that counts the nodes before assigning Node, because the
             // setter needs maxNodes for its progress.
             resetButton.IsEnabled = false;
+            m_search.IsEnabled = false;
             Dispatcher.Invoke(delegate
             {
                 m_treeView.Visibility = Visibility.Hidden;
