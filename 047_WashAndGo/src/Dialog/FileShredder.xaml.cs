@@ -162,11 +162,11 @@ namespace WashAndGo.Dialog
             {
                 ThreadPool.QueueUserWorkItem(o =>
                     {
-                        System.Windows.Controls.ItemCollection itemsCopy = null;
-                        // This copy refers to the same live ItemCollection, not a snapshot. It is
+                        List<object> itemsCopy = null;
+                        // This copy is a snapshot of the items, taken on the UI thread. It is
                         // enumerated off the UI thread while the list stays on screen under the
                         // overlay.
-                        Dispatcher.Invoke(new ThreadStart(() => { m_info.Visibility = Visibility.Visible; itemsCopy = m_listBox.Items; m_progressBar.Value = 0; }));
+                        Dispatcher.Invoke(new ThreadStart(() => { m_info.Visibility = Visibility.Visible; itemsCopy = m_listBox.Items.Cast<object>().ToList(); m_progressBar.Value = 0; }));
 
 
                         try
