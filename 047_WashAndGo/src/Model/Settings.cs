@@ -244,12 +244,12 @@ namespace WashAndGo.Model
         [IgnoreDataMember]
         public AutoClean AutoCleaning {
             get { return _autoCleaning; }
-            // The value is stored before configuring. The removal chain therefore sees the new
-            // mode and clears that mode's existing job before recreating it.
+            // The value is stored after configuring. The removal chain therefore sees the old
+            // mode and clears that mode's existing job before the new one is created.
             set
             {
+                ConfigureAutoCleaningTask(value);
                 _autoCleaning = value;
-                ConfigureAutoCleaningTask(_autoCleaning);
             }
         }
 
