@@ -66,8 +66,9 @@ namespace WashAndGo.View.UserControls
                     automatisationListbox.Items.Cast<AutomatisationValueObject>().
                     FirstOrDefault(p => p.AutoCleanId == AutoClean.WeeklySchedule);
                 App.SettingsVM.WeeklyAutomatisation = weekly == null ? null : weekly.Schedule;
-               // Throws if nothing is selected in the list, since SelectedItem is then null.
-               App.SettingsVM.AutoCleaning =  ((AutomatisationValueObject)automatisationListbox.SelectedItem).AutoCleanId;
+               // Keeps the current setting if nothing is selected in the list, since SelectedItem is then null.
+               if (automatisationListbox.SelectedItem != null)
+                   App.SettingsVM.AutoCleaning =  ((AutomatisationValueObject)automatisationListbox.SelectedItem).AutoCleanId;
                
            
                      App.SettingsVM.Save();
