@@ -6,6 +6,7 @@ using VelneRa;
 using VelneRa.Enums;
 using VelneRa.Interfaces;
 using VelneRa.Models;
+using VelneRa.Rating;
 using Xunit;
 
 namespace VelneRa.Tests
@@ -89,6 +90,12 @@ namespace VelneRa.Tests
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
                 if (Directory.Exists(home)) Directory.Delete(home, true);
             }
+        }
+
+        [Fact]
+        public void ARatingLinkKeepsTheWholeEntryName()
+        {
+            Assert.Equal(RatingHelper.UrlForAutostartRate + "Tom%20%26%20Jerry?lang=en", RatingHelper.GetUrlForAutostartRate("en", "Tom & Jerry"));
         }
     }
 }
