@@ -122,4 +122,10 @@ public class UpdateAgentTests : IDisposable
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", before);
         }
     }
+
+    [Fact]
+    public void AnUpdateShowsItsMajorAndItsVersionOnce()
+    {
+        Assert.Equal("6 (v6.10)", new VersionInfo(6.1, 6).DisplayVersion);
+    }
 }
