@@ -220,4 +220,24 @@ public class BrowserJobsTests : IClassFixture<TabProcess>
     {
         Assert.False(Browser.ShowJsDialog(CefJsDialogType.Alert, "Hello"));
     }
+
+    [Fact]
+    public void AFrameThatFailsToLoadLeavesThePageShown()
+    {
+        Cef.Network = r => new Response { Body = "page" };
+        Browser.Load("http://site.test/");
+        Browser.LoadHandler.OnLoadError(Browser, new LoadErrorEventArgs(Browser.GetBrowser(), new SubFrame(), CefErrorCode.ConnectionFailed, "failed", "http://frame.test/"));
+        Assert.Equal("page", Browser.Html);
+    }
+
+    private class SubFrame : IFrame
+    {
+        public bool IsValid => true;
+        public bool IsMain => false;
+        public string Url => "http://frame.test/";
+        public void LoadUrl(string url) { }
+        public void LoadStringForUrl(string html, string url) { }
+        public void Copy() { }
+        public void Paste() { }
+    }
 }
