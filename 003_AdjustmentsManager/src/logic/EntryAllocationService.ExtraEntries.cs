@@ -9,7 +9,7 @@ using System.Windows;
 namespace AdjustmentsManager.logic
 {
     /// <summary>
-    /// The entries the lists above name that were missing, built like the others.
+    /// Further entries that the lists in EntryAllocationService name, built like the others.
     /// </summary>
     internal partial class EntryAllocationService
     {
