@@ -44,7 +44,7 @@ namespace Backup.Api
 		private bool m_stopped = false;
 		private bool m_isWriting;
 
-		private ByteShiftCipher m_aesCompression;
+		private ByteShiftCipher m_cipher;
 
 		private Exception m_writeException;
 		private bool m_writeExceptionBreak;
@@ -438,18 +438,18 @@ namespace Backup.Api
 				if (Index.IsProtected)
 				{
 					// Double-checked creation so that parallel readers share one cipher instance.
-					if (m_aesCompression == null)
+					if (m_cipher == null)
 					{
 						lock (m_waitingLock)
 						{
-							if (m_aesCompression == null)
+							if (m_cipher == null)
 							{
-								m_aesCompression = new ByteShiftCipher((byte)Index.Password.Length);
+								m_cipher = new ByteShiftCipher((byte)Index.Password.Length);
 							}
 						}
 					}
 					if (outputData.Length != 0)
-						outputData = m_aesCompression.Encrypt(outputData);
+						outputData = m_cipher.Encrypt(outputData);
 				}
 
 				if (changed)

@@ -52,7 +52,7 @@ namespace Backup.Api
 
 		#region Crypting
 
-		ICrypt _aes = null;
+		ICrypt _cipher = null;
 		object cryptLock = new object();
 
 		#endregion Crypting
@@ -124,15 +124,15 @@ namespace Backup.Api
 						}
 						if (Index.IsProtected)
 						{
-							if (_aes == null)
+							if (_cipher == null)
 							{
 								lock (cryptLock)
 								{
-									if (_aes == null)
-										_aes = new ByteShiftCipher((byte)Index.Password.Length);
+									if (_cipher == null)
+										_cipher = new ByteShiftCipher((byte)Index.Password.Length);
 								}
 							}
-							bytes = _aes.Decrypt(bytes);
+							bytes = _cipher.Decrypt(bytes);
 						}
 						if (part.Compression == CompressionMode.QuickLZ)
 						{
