@@ -7,7 +7,8 @@ namespace VelneRa.Interfaces
         #region Methods        
 
         /// <summary>
-        /// Deactivated entries are left out unless asked for.
+        /// The startup folder leaves deactivated entries out unless asked for; the registry and the
+        /// task scheduler always list them, so that a deactivated entry can be activated again.
         /// </summary>
         Result<IAutostartEntry> GetAutostartEntries(bool includeDeactivated = false);
 
