@@ -2,7 +2,7 @@ namespace VelroRix.Model.GarmeTo {
     using global::AbApi.Models;
 
     /// <summary>
-    /// Runs when connectivity is lost and refreshes the online status.
+    /// Runs after the update server has answered and refreshes an online status still marked offline.
     /// </summary>
     public class NoConnectivityHandler : AbApiEventHandler {
 
