@@ -762,9 +762,8 @@ namespace OWL
             if (rkApps != null)
             {
                 List<string> values = new List<string>(rkApps.GetValueNames());
-                // Matching uses List.Contains, so it is case-sensitive: ".TXT" does not match a
-                // declared ".txt".
-                if (values.Contains(fileExtension))
+                // Matching ignores case: ".TXT" matches a declared ".txt".
+                if (values.Contains(fileExtension, StringComparer.OrdinalIgnoreCase))
                 {
                     return true;
                 }
