@@ -83,7 +83,7 @@ namespace RenvaZa.SocialNetworks
             {
                 if (value != null)
                 {
-                    _imageUrl = System.Uri.EscapeUriString(value);
+                    _imageUrl = System.Uri.EscapeUriString(value).Replace("&", "%26");
                 }
             }
         }
@@ -116,7 +116,7 @@ namespace RenvaZa.SocialNetworks
             {
                 if (value != null)
                 {
-                    _message = System.Uri.EscapeUriString(value);
+                    _message = System.Uri.EscapeDataString(value);
                 }
             }
         }
