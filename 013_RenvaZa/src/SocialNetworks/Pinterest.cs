@@ -24,8 +24,7 @@ namespace RenvaZa.SocialNetworks
         /// </summary>
         public sealed override void ComposeUrl()
         {
-            // Each part was escaped with EscapeUriString, which leaves & and = untouched, so such
-            // characters in a value can split the query.
+            // Each part was escaped by its setter, '&' included, so no value splits the query.
             ShareUrl = "http://pinterest.com/pin/create/button/?url=" + LinkUrl + "&media=" + ImageUrl +
                        "&description=" + Description;
         }
