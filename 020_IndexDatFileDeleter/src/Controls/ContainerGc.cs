@@ -128,7 +128,7 @@ namespace IndexDatFileDeleter.Controls
 
         private static void TitleCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((ContainerGc) d).TitleTextBlock.Text = e.NewValue.ToString();
+            ((ContainerGc) d).TitleTextBlock.Text = (string) e.NewValue;
         }
 
         [Browsable(true)]
