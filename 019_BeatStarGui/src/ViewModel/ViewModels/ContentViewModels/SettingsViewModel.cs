@@ -85,7 +85,7 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels
 		/// <summary>
 		/// True when any property has at least one error message.
 		/// </summary>
-		public bool HasErrors => _errors.Values.FirstOrDefault(l => l.Count > 0) != null;
+		public bool HasErrors { get { lock (_lock) return _errors.Values.FirstOrDefault(l => l.Count > 0) != null; } }
 
 		private object _lock = new object();
         private Dictionary<string, List<string>> _errors = new Dictionary<string, List<string>>();
