@@ -133,6 +133,28 @@ public class OpenWithListTests : IDisposable
         Assert.Equal(new[] { "doc", Good }, Apps(entry, true));
     }
 
+    [Fact]
+    public void AnAppThatListsTheExtensionInCapitalsKeepsThePerceivedType()
+    {
+        var type = "owltype" + _id;
+        using (var ext = Registry.ClassesRoot.OpenSubKey(Ext, true))
+            ext.SetValue("PerceivedType", type);
+        Registry.ClassesRoot.CreateSubKey(@"SystemFileAssociations\" + type + @"\OpenWithList\" + Good).Close();
+        using (var types = Registry.ClassesRoot.CreateSubKey(@"Applications\" + Good + @"\SupportedTypes"))
+            types.SetValue(Ext.ToUpperInvariant(), "");
+        try
+        {
+            new FileExtensionEntry(Ext).CleanInvisible(false);
+
+            using (var ext = Registry.ClassesRoot.OpenSubKey(Ext))
+                Assert.Equal(type, ext.GetValue("PerceivedType"));
+        }
+        finally
+        {
+            Registry.ClassesRoot.DeleteSubKeyTree(@"SystemFileAssociations\" + type, false);
+        }
+    }
+
     [Theory]
     [InlineData("\"C:\\Apps\\edit.exe\" /p %1", "C:\\Apps\\edit.exe", "/p %1")]
     [InlineData("C:\\Apps\\edit.exe", "C:\\Apps\\edit.exe", "")]
