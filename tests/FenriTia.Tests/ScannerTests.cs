@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using FenriTia.Interfaces;
@@ -92,6 +93,19 @@ namespace FenriTia.Tests
 
             var software = Run(new SoftwarePathScanner()).Where(r => r.Key.Contains(_id)).Select(r => r.Key.ToLowerInvariant()).Distinct();
             Assert.Equal(new[] { (uninstallKey + _id).ToLowerInvariant() }, software);
+        }
+
+        [Fact]
+        public void CheckPathSplitsAProgramWhosePathHasTwoSpacesFromItsArgument()
+        {
+            Environment.SetEnvironmentVariable("PATHEXT", ".EXE");
+            var dir = Path.Combine(Path.GetTempPath(), _id + "  x");
+            Directory.CreateDirectory(dir);
+            _cleanup.Add(() => Directory.Delete(dir, true));
+            var program = Path.Combine(dir, "app.exe");
+            File.WriteAllText(program, "");
+
+            Assert.Equal(new[] { program, "/x" }, AbScannerUtils.CheckPath(program + " /x"));
         }
     }
 }
