@@ -33,6 +33,24 @@ public class RenvaZaTests
     }
 
     [Fact]
+    public void ALinkWithItsOwnQueryAndACommentWithAnAmpersandStayWhole()
+    {
+        var pinterest = new Pinterest("http://x.org/b?id=1&lang=en", "http://x.org/i.png", "Tom & Jerry");
+        pinterest.ComposeUrl();
+
+        Assert.Equal("http://pinterest.com/pin/create/button/?url=http://x.org/b?id=1%26lang=en&media=http://x.org/i.png&description=Tom%20%26%20Jerry", pinterest.ShareUrl);
+    }
+
+    [Fact]
+    public void TumblrSharesTheLinkWithoutAComment()
+    {
+        var tumblr = new Tumblr("https://x.org/b", null, null, null);
+        tumblr.ComposeUrl();
+
+        Assert.Equal("https://www.tumblr.com/share/link?url=x.org/b", tumblr.ShareUrl);
+    }
+
+    [Fact]
     public void UploadImageReportsTheLinkTheServerAnswers()
     {
         string file = Path.GetTempFileName();
