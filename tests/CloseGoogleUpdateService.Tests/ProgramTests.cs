@@ -70,6 +70,8 @@ public class ProgramTests : IDisposable
     [InlineData("turnoffreports", On1, "08 00 10 00 18 01 20 00 28 01 5c 55 00 fa", 0)]
     [InlineData("turnonreports", "08 00 10 00 18 00 20 01 28 01 1f ef c6 87", "08 00 10 01 18 00 20 01 28 01 b7 96 a6 ec", 1)]
     [InlineData("turnonreports", "01 02", "08 00 10 01 18 01 20 01 28 01 46 63 bd 72", 1)]
+    [InlineData("turnonreports", "08 00 10 01 18 00 20 00 28 01 05 d9 7b 0f", "08 00 10 01 18 00 20 00 28 01 05 d9 7b 0f", 1)]
+    [InlineData("turnoffreports", "08 00 10 00 18 00 20 00 28 01 ad a0 1b 64", "08 00 10 00 18 00 20 00 28 01 ad a0 1b 64", 0)]
     [InlineData("turnonautoupdate", On1, "08 00 10 00 18 01 20 01 28 01 ee 1a dd 19", null)]
     [InlineData("turnoffautoupdate", On1, "08 00 10 00 18 00 20 00 28 01 ad a0 1b 64", null)]
     public void PreferenceJobsRewriteMachinePrefs(string argument, string before, string after, int? sendAnonymousData)
