@@ -14,7 +14,7 @@ namespace ScheduleTasks
         private TaskScheduler.ScheduledTasks st;
         private String applicationPath;
         private String taskName;
-        private String comment;
+        private String parameters;
 
         // ----------------------------------------------------------------------------
         public void RemoveScheduleJob()
@@ -59,11 +59,11 @@ namespace ScheduleTasks
         }
 
         // ----------------------------------------------------------------------------
-        public ScheduleTask(String applicationPath, String taskName, String comment)
+        public ScheduleTask(String applicationPath, String taskName, String parameters)
         {
             this.applicationPath = applicationPath;
             this.taskName = taskName;
-            this.comment = comment;
+            this.parameters = parameters;
             try
             {
                 st = new ScheduledTasks();
@@ -148,10 +148,10 @@ namespace ScheduleTasks
                 t.IdleWaitMinutes = 0;
                 t.Priority = System.Diagnostics.ProcessPriorityClass.Normal;
 
-                // A null comment leaves Parameters untouched, so a reopened job keeps its old
+                // Null parameters leave Parameters untouched, so a reopened job keeps its old
                 // value.
-                if (comment != null)
-                    t.Parameters = comment;
+                if (parameters != null)
+                    t.Parameters = parameters;
 
                 // Clearing first means calling this again on an existing job replaces its triggers
                 // instead of adding to them.
