@@ -140,17 +140,17 @@ namespace EmailCleaner
         {
             try
             {
-                if (_clientCode == 0)
+                if (_clientCode == (int)EmailClient.ThunderBird)
                 {
                     DeleteThunderBirdMails(sentMails, deteledObjects, spamFolder);
                 }
 
-                if (_clientCode == 2)
+                if (_clientCode == (int)EmailClient.OE_WinMail)
                 {
                     DeleteOeWinMails(sentMails, deteledObjects, spamFolder);
                 }
 
-                if (_clientCode == 3)
+                if (_clientCode == (int)EmailClient.Windows_Live_Mail)
                 {
                     DeleteWLM(sentMails, deteledObjects, spamFolder);
                 }
@@ -166,17 +166,17 @@ namespace EmailCleaner
         /// </summary>
         public void CheckStatus()
         {
-            if (_clientCode == 0)
+            if (_clientCode == (int)EmailClient.ThunderBird)
             {
                 SetCountsThunderBird();
             } //Thunderbird
 
-            if (_clientCode == 2)
+            if (_clientCode == (int)EmailClient.OE_WinMail)
             {
                 SetCountsOeWinMail();
             } //Outlook Express - Windows Mail
 
-            if (_clientCode == 3)
+            if (_clientCode == (int)EmailClient.Windows_Live_Mail)
             {
                 SetCountsWLM();
             } //Windows Live Mail
