@@ -142,7 +142,7 @@ namespace BeatStar.Gui.ViewModel.ViewModels.ContentViewModels
         /// </summary>
         public IEnumerable GetErrors(string propertyName)
         {
-            List<string> errorsForName = new List<string>();
+            List<string> errorsForName;
             lock (_lock)
             {
                 _errors.TryGetValue(propertyName, out errorsForName);
