@@ -287,9 +287,7 @@ public class ApplicationEntry : IEquatable<ApplicationEntry>, IComparable<Applic
             if (!string.IsNullOrEmpty(path))
             {
                 // Opened writable when Delete needs it; the caller closes the returned key.
-                var regkey = basekey.OpenSubKey(path, writable);
-
-                return regkey;
+                return basekey.OpenSubKey(path, writable);
             }
         }
 
