@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Threading.Tasks;
 using PdfSharp.Drawing;
 using PdfSharp.Fonts;
 using Xunit;
@@ -33,5 +35,21 @@ public class HelperTests
         Assert.Equal(text, string.Concat(rows));
         Assert.All(rows, r => Assert.True(measure.MeasureString(r, font).Width <= 150));
         Assert.True(measure.MeasureString(rows[0] + rows[1][0], font).Width > 150);
+    }
+
+    [Fact]
+    public void TextOnARowNarrowerThanOneCharacterIsSplitIntoSingleCharacters()
+    {
+        if (GlobalFontSettings.FontResolver == null)
+        {
+            GlobalFontSettings.FontResolver = new DejaVuResolver();
+        }
+        XGraphics measure = XGraphics.CreateMeasureContext(new XSize(595, 842), XGraphicsUnit.Point, XPageDirection.Downwards);
+        var font = new XFont("Arial", 12);
+
+        var rows = Task.Run(() => Helper.GetMeasureString("Wide", 1, font, measure));
+
+        Assert.True(rows.Wait(TimeSpan.FromSeconds(10)));
+        Assert.Equal(new[] { "W", "i", "d", "e" }, rows.Result);
     }
 }
