@@ -72,7 +72,7 @@ namespace Backup.View.Controls
         {
             InitializeComponent();
             RegisterName("Self", this);
-            SizeChanged += (sender, args) => SomeData = Geometry.Parse(Foba(360 * _percent));
+            SizeChanged += (sender, args) => SomeData = Geometry.Parse(GetPiePath(360 * _percent));
             if (DesignerProperties.GetIsInDesignMode(this))
                 return;
             // Percent never goes below 0.001, so the initial value is the minimum rather than 0.
@@ -88,7 +88,7 @@ namespace Backup.View.Controls
         /// Bringt den String für den Pie dar
         /// </summary>
         /// <param name="degree">dies sind die Grad</param>
-        private string Foba(double degree)
+        private string GetPiePath(double degree)
         {
             // The pie column's width is bound to ActualHeight, so the drawing area is a square of
             // side 2r. Before layout ActualHeight is 0 and all points collapse to the origin.
@@ -213,7 +213,7 @@ namespace Backup.View.Controls
                 OnPropertyChanged();
                 // The angle comes from the incoming value, not the clamped one, so 1 or more takes
                 // the full-circle branch.
-                SomeData = Geometry.Parse(Foba(360 * value));
+                SomeData = Geometry.Parse(GetPiePath(360 * value));
             }
         }
 
