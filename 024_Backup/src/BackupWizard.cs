@@ -23,7 +23,7 @@ namespace Backup
         public event BackupWizardReadyEventHandler Ready;
         private FormSwitcher m_formSwitscher;
         private CreateBackup m_createBackup;
-        private IntervalSelection m_oti;
+        private IntervalSelection m_intervalSelection;
         private SaveAs m_saveAs;
         private DetectUSB m_detectUSB;
         private PasswordSetter m_password;
@@ -72,7 +72,7 @@ namespace Backup
             // All pages share one model, so a name or selection changed on one page is seen by the
             // others.
             m_createBackup = new CreateBackup { DataContext = _model };
-            m_oti = new IntervalSelection { DataContext = _model };
+            m_intervalSelection = new IntervalSelection { DataContext = _model };
             m_saveAs = new SaveAs { DataContext = _model };
             m_detectUSB = new DetectUSB { DataContext = _model };
             this.m_password =  new PasswordSetter { DataContext = _model };
@@ -82,14 +82,14 @@ namespace Backup
                 _model.Name = GetDefaultBackupPlanName();
                 m_newJob = true;
                 m_job = new BackupJob();
-                m_oti.Result = IntervalTypes.None;
+                m_intervalSelection.Result = IntervalTypes.None;
             }
             else
             {
                 _model.Name = job.Name;
                 m_job = job;
                 m_createBackup.Set(Job.Disks, Job.StaticFiles);
-                m_oti.Result = Job.Interval;
+                m_intervalSelection.Result = Job.Interval;
             }
 
             m_createBackup.NaviBack += delegate(object c, EventArgs d)
@@ -100,7 +100,7 @@ namespace Backup
 
             // The password page is shown only for new jobs, so going back from the interval page
             // has to skip it when editing.
-            m_oti.NaviBack += delegate(object c, EventArgs d)
+            m_intervalSelection.NaviBack += delegate(object c, EventArgs d)
             {
                 if (m_newJob)
                     m_formSwitscher.ShowForm(m_password, FormSwitcher.MoveingTypes.Back);
@@ -110,14 +110,14 @@ namespace Backup
 
             m_saveAs.NaviBack += delegate(object c, EventArgs d)
             {
-                m_formSwitscher.ShowForm(m_oti, FormSwitcher.MoveingTypes.Back);
+                m_formSwitscher.ShowForm(m_intervalSelection, FormSwitcher.MoveingTypes.Back);
             };
 
             // Both target pages go back to the interval page, because the interval choice decides
             // which of them is shown.
             m_detectUSB.NaviBack += delegate(object c, EventArgs d)
             {
-                m_formSwitscher.ShowForm(m_oti, FormSwitcher.MoveingTypes.Back);
+                m_formSwitscher.ShowForm(m_intervalSelection, FormSwitcher.MoveingTypes.Back);
             };
 
             m_password.NaviBack += delegate(object c, EventArgs d)
@@ -126,7 +126,7 @@ namespace Backup
             };
 
             m_createBackup.Ready += new CreateBackup.CreateBackupEventHandler(m_createBackup_Ready);
-            m_oti.Ready += new EventHandler(m_oti_Ready);
+            m_intervalSelection.Ready += new EventHandler(m_intervalSelection_Ready);
             m_detectUSB.Ready += new DetectUSB.DetectUSBReady(m_detectUSB_Ready);
             m_saveAs.Ready += new SaveAs.SaveAsEventHandler(m_saveAs_Ready);
             m_password.Ready += new PasswordSetter.PasswordEventHandler(m_password_Ready);
@@ -185,7 +185,7 @@ namespace Backup
             if (m_newJob)
                 m_formSwitscher.ShowForm(m_password);
             else
-                m_formSwitscher.ShowForm(m_oti);
+                m_formSwitscher.ShowForm(m_intervalSelection);
         }
 
         void m_password_Ready(object sender, string password)
@@ -194,16 +194,16 @@ namespace Backup
             // editing, the name the job already has is kept.
             Job.Name = _model.Name;
             Job.Password = password;
-            m_formSwitscher.ShowForm(m_oti);
+            m_formSwitscher.ShowForm(m_intervalSelection);
         }
 
-        void m_oti_Ready(object sender, EventArgs e)
+        void m_intervalSelection_Ready(object sender, EventArgs e)
         {
-            Job.Interval = m_oti.Result;
+            Job.Interval = m_intervalSelection.Result;
 
             // Detection means the backup goes to a USB drive that is recognised later, so the USB
             // page replaces the path page.
-            if (m_oti.Result == IntervalTypes.Detection)
+            if (m_intervalSelection.Result == IntervalTypes.Detection)
             {
                 m_formSwitscher.ShowForm(m_detectUSB);
             }
