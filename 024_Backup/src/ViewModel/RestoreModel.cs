@@ -163,18 +163,18 @@ namespace Backup.ViewModel
 
                 try
                 {
-                    var i = Progress++;
+                    Progress++;
                     _allFiles = _restorer.Index.GetIncrementalFiles(part);
-                    i = Progress++;
+                    Progress++;
                     _basePaths = _restorer.Index.GetBasePaths();
-                    i = Progress++;
+                    Progress++;
                     // Files with no Path are listed at the root, next to the base paths.
                     _baseFiles = _allFiles.Where(file => file.Path == null).ToList();                
-                    i = Progress++;
+                    Progress++;
                     // Update must come after the loads above, because the base view reads _basePaths
                     // and _baseFiles.
                     Update();
-                    i = Progress++;
+                    Progress++;
                     Loading = false;
                 }
                 catch (Exception)
