@@ -76,7 +76,7 @@ namespace PerformanceManager.Manager
             var vals = System.Enum.GetNames(typeof(MemoryPerformanceEnum));
             foreach (var name in vals)
             {
-                MemoryPerformanceEnum val = (MemoryPerformanceEnum)System.Enum.Parse(typeof(MemoryPerformanceEnum), name.ToString());
+                MemoryPerformanceEnum val = (MemoryPerformanceEnum)System.Enum.Parse(typeof(MemoryPerformanceEnum), name);
 
                 var entry = this.getPerformanceEntry(val);
                 if (entry != null)

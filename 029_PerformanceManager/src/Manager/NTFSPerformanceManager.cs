@@ -82,7 +82,7 @@ namespace PerformanceManager.Manager
             var vals = System.Enum.GetNames(typeof(NTFSPerformanceEnum));
             foreach (var name in vals)
             {
-                NTFSPerformanceEnum val = (NTFSPerformanceEnum)System.Enum.Parse(typeof(NTFSPerformanceEnum), name.ToString());
+                NTFSPerformanceEnum val = (NTFSPerformanceEnum)System.Enum.Parse(typeof(NTFSPerformanceEnum), name);
 
                 var entry = this.getPerformanceEntry(val);
                 if (entry != null)

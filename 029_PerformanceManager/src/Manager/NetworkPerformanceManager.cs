@@ -71,7 +71,7 @@ namespace PerformanceManager.Manager
 
             foreach (var t in Enum.GetNames(typeof(NetworkPerformanceEnum)))
             {
-                NetworkPerformanceEnum enumValue = (NetworkPerformanceEnum)Enum.Parse(typeof(NetworkPerformanceEnum), t.ToString());
+                NetworkPerformanceEnum enumValue = (NetworkPerformanceEnum)Enum.Parse(typeof(NetworkPerformanceEnum), t);
                 IPerformanceEntry ent = this.getPerformanceEntry<NetworkPerformanceEnum>(enumValue);
 
                 if (ent != null)

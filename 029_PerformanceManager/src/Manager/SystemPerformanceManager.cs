@@ -64,7 +64,7 @@ namespace PerformanceManager.Manager
 
             foreach (var t in Enum.GetNames(typeof(SystemPerformanceEnum)))
             {
-                SystemPerformanceEnum enumValue = (SystemPerformanceEnum)Enum.Parse(typeof(SystemPerformanceEnum), t.ToString());
+                SystemPerformanceEnum enumValue = (SystemPerformanceEnum)Enum.Parse(typeof(SystemPerformanceEnum), t);
                 IPerformanceEntry ent = this.getPerformanceEntry<SystemPerformanceEnum>(enumValue);
 
                 if (ent != null)

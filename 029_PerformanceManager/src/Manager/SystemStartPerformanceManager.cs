@@ -66,7 +66,7 @@ namespace PerformanceManager.Manager
 
             foreach (var t in Enum.GetNames(typeof(SystemStartPerformanceEnum)))
             {
-                SystemStartPerformanceEnum enumValue = (SystemStartPerformanceEnum)Enum.Parse(typeof(SystemStartPerformanceEnum), t.ToString());
+                SystemStartPerformanceEnum enumValue = (SystemStartPerformanceEnum)Enum.Parse(typeof(SystemStartPerformanceEnum), t);
                 IPerformanceEntry ent = this.getPerformanceEntry<SystemStartPerformanceEnum>(enumValue);
 
                 if (ent != null)

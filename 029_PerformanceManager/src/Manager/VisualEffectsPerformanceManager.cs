@@ -172,7 +172,7 @@ namespace PerformanceManager.Manager
 
             foreach (var t in Enum.GetNames(typeof(VisualEffectsPerformanceEnum)))
             {
-                VisualEffectsPerformanceEnum enumValue = (VisualEffectsPerformanceEnum)Enum.Parse(typeof(VisualEffectsPerformanceEnum), t.ToString());
+                VisualEffectsPerformanceEnum enumValue = (VisualEffectsPerformanceEnum)Enum.Parse(typeof(VisualEffectsPerformanceEnum), t);
                 IPerformanceEntry ent = this.getPerformanceEntry<VisualEffectsPerformanceEnum>(enumValue);
 
                 if (ent != null)
