@@ -19,7 +19,6 @@
       {
         _serviceName = serviceName;
         _remoteType = remoteType;
-        _serviceName = serviceName;
         _applicationName = applicationName;
 
         try
