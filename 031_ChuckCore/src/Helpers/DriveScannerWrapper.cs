@@ -215,7 +215,7 @@ namespace ChuckCore.Helpers
 			// Special Case that should not occur
 			if (pathContainsSpecifiedDriveLetter)
 			{
-				if (pathOfDir[0] != driveLetter)
+				if (pathOfDir[0] != char.ToLowerInvariant(driveLetter))
 				{
 					return new List<string>();
 				}
