@@ -162,7 +162,7 @@ namespace ChuckCore.Perform.StateFactories
                     if (registryValue != null)
                     {
                         string stringValue = registryValue.ToString().Trim();
-                        return dataToBeCheckedFor.Trim().Equals(stringValue);
+                        return dataToBeCheckedFor != null && dataToBeCheckedFor.Trim().Equals(stringValue);
                     }
                     return false;
 
