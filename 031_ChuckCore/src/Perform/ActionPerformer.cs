@@ -539,7 +539,7 @@ namespace ChuckCore.Perform
 
         private List<RegistryKeyState> ScanForRegistryEntries(IDictionary<long, bool> ignoredPatternIds, List<CPattern> allGroupedPatterns)
         {
-            List<RegistryKeyState> returnList;
+            List<RegistryKeyState> returnList = new List<RegistryKeyState>();
             try
             {
                 this._cleanerNotificationMediator.InvokeActionStarted(ActionStep.SCANNING_FOR_REGISTRY_KEYS);
@@ -552,6 +552,12 @@ namespace ChuckCore.Perform
                         element => !element.IsBlacklisted(ignoredPatternIds) && element.IsWhitelisted(this._onlySearchThesePatterns)).ToList();
 
                 returnList = ScanForRegistryPatterns(filteredRegistryPatterns);
+            }
+            catch (Exception ex)
+            {
+                Log.LogException("Error while scanning for registry keys: ", ex);
+                var e = new ThreadExceptionEventArgs(ex);
+                this._cleanerNotificationMediator.InvokeThreadException(e);
             }
             finally
             {
