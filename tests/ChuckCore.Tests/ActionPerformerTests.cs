@@ -241,7 +241,7 @@ namespace ChuckCore.Tests
             {
                 p.NotificationMediator.ActionStarted += step => steps.Add("+" + step);
                 p.NotificationMediator.ActionFinished += step => steps.Add("-" + step);
-                p.Abort();
+                p.NotificationMediator.ActionStarted += step => { if (step == ActionStep.SCANNING_FOR_SYSTEM_INFOS) p.Abort(); };
             });
             Assert.Empty(_results.GetRegistryStates("Delete"));
             Assert.Equal(new[] { "+COMPLETE_PROCESS", "+SCANNING_FOR_SYSTEM_INFOS" }, steps.Take(2));
