@@ -231,6 +231,27 @@ namespace ChuckCore.Tests
         }
 
         [Fact]
+        public void AbortDuringTheScan_StopsTheAutomaticGroupActions()
+        {
+            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(_key))
+                key.SetValue("setme", 0, RegistryValueKind.DWord);
+            string data = "<RegistryData><Id>2</Id><Name>set</Name><ParentRegistryPatternId>1</ParentRegistryPatternId><DataType>DWord</DataType>"
+                          + "<DataToBeCheckedFor>1</DataToBeCheckedFor><DataToBeSet>1</DataToBeSet><InvertSearch>true</InvertSearch>"
+                          + "<ActionWhenToPeroform>CHANGE_REGISTRY_VALUES</ActionWhenToPeroform></RegistryData>";
+            string path = Path.Combine(_dir, "rules.xml");
+            File.WriteAllText(path, "<Rules>" + Registry(1, _key, "setme") + data + Group(10, "Change", "CHANGE_REGISTRY_VALUES", "<long>2</long>", 11, 12)
+                                    + Group(11, "Done", "DO_NOTHING") + Group(12, "Failed", "DO_NOTHING") + "</Rules>");
+            var performer = new ActionPerformer(new ErrorHandler(), path, "ChuckCoreTests", true);
+            performer.NotificationMediator.InvokeEventsSynchronus = true;
+            performer.NotificationMediator.ActionFinished += step => { if (step == ActionStep.SCANNING_FOR_REGISTRY_DATA) performer.Abort(); };
+
+            performer.Execute(_sync);
+
+            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(_key))
+                Assert.Equal(0, key.GetValue("setme"));
+        }
+
+        [Fact]
         public void ProgressIsReported_AndAbortStopsScanAndDelete()
         {
             using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(_key))
