@@ -195,6 +195,18 @@ namespace ChuckCore.Tests
         }
 
         [Fact]
+        public void DeleteWithRulesLeftOut_TakesAChosenDirectoryWithoutARule()
+        {
+            ActionPerformer performer = Scan(TraceFilePattern + Group(10, "Delete", "DELETE", "", 11) + Group(11, "Deleted", "DO_NOTHING"));
+            var chosen = new DirectoryState(_disk, Directory.CreateDirectory(Path.Combine(_dir, "chosen")).FullName, null);
+            GroupNamed(performer, "Delete").States.Add(chosen);
+
+            performer.ExecuteGroupWithName(_sync, "Delete", DeleteMethods.NORMAL, new Dictionary<long, bool> { { 1, true } });
+
+            Assert.Contains(chosen, GroupNamed(performer, "Deleted").States);
+        }
+
+        [Fact]
         public void DeletingAProtectedFile_IsReportedThroughThePerformersErrorHandler()
         {
             ILoggerRepository repository = LogManager.CreateRepository("ChuckCoreTests" + Guid.NewGuid().ToString("N"));
