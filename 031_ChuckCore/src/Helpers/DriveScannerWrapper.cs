@@ -317,11 +317,11 @@ namespace ChuckCore.Helpers
 				{
 					return new List<string>();
 				}
-				var smallprobDir = dir.ToLowerInvariant();
+				var lowerCaseDir = dir.ToLowerInvariant();
 
 				// A "$", a trailing "*", or a special folder fragment marks the directory as
 				// special, which rules out the shortcuts below.
-				var specialDir = dir.Contains("$") || dir.EndsWith("*") || dir.EndsWith("*\\") || dir.EndsWith("*\\\\") || specialFolders.Any(smallprobDir.Contains);
+				var specialDir = dir.Contains("$") || dir.EndsWith("*") || dir.EndsWith("*\\") || dir.EndsWith("*\\\\") || specialFolders.Any(lowerCaseDir.Contains);
 				var useDatabase = _driveScanner != null;
 
 				// With no placeholders on either side, the pattern is a literal file name, so one
