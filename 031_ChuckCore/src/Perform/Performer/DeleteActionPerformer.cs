@@ -330,7 +330,7 @@ namespace ChuckCore.Perform.Performer
                         // Zero done reports 0 percent; the division truncates, so 1 of 3 gives 33.
                         percentage = statesLeftToProcess == 0
                                  ? 0
-                                 : (int)((statesLeftToProcess * 100) / statesToBeDeletedCount);
+                                 : (statesLeftToProcess * 100) / statesToBeDeletedCount;
                     }
                     else
                     {
