@@ -93,7 +93,7 @@ namespace TelriTec.Helper
             // example, 1536 with unit 0 gives 1.5 KB, and the same value with unit 2 gives 1.5 TB.
             UInt32 pos = unit;
             ulong inputValue = input;
-            float result = (float)input;
+            float result = input;
             while ((inputValue / 1024) > 0)
             {
                 pos++;
