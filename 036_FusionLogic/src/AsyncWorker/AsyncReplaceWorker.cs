@@ -207,6 +207,11 @@ namespace FusionLogic.AsyncWorker
 
         private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                log.Error("Replacement Operation failed - " + e.Error.Message);
+            }
+
             // Cancelled is true both for a user cancel and for the automatic trial stop.
             if (e.Cancelled)
             {
