@@ -147,8 +147,9 @@ namespace CalnoLia.DefragCore
                         }
                     }
                     Log.Instance.Debug("Analysing Phase 14");
-                    li.LowWORD = rETRIEVAL_POINTERS_BUFFER.Extents[rETRIEVAL_POINTERS_BUFFER.Extents.Length - 1].NextVcn.LowWORD;
-                    li.HighWORD = rETRIEVAL_POINTERS_BUFFER.Extents[rETRIEVAL_POINTERS_BUFFER.Extents.Length - 1].NextVcn.HighWORD;
+                    // NextVcn holds its halves interchanged, so they are put back in place here.
+                    li.LowWORD = rETRIEVAL_POINTERS_BUFFER.Extents[rETRIEVAL_POINTERS_BUFFER.Extents.Length - 1].NextVcn.HighWORD;
+                    li.HighWORD = rETRIEVAL_POINTERS_BUFFER.Extents[rETRIEVAL_POINTERS_BUFFER.Extents.Length - 1].NextVcn.LowWORD;
                 }
                 // Restores the AllocHGlobal base before freeing.
                 numPtr = (IntPtr)outputPointer;
