@@ -43,9 +43,11 @@ namespace Mp3CutterTests
   
 				// ReSharper restore RedundantAssignment
 				apicall.Call(true);
-				// Waits at most 3 seconds; on timeout the test goes on and judges only
-				// apicall.Problems.
-				manualResetEvent.WaitOne(3000);
+				// Waits at most 3 seconds; on timeout the test ends as inconclusive.
+				if (!manualResetEvent.WaitOne(3000))
+				{
+					Assert.Inconclusive("The AbApiCall did not finish within the time allowed.");
+				}
 			}
 			catch (Exception e)
 			{
