@@ -86,6 +86,19 @@ namespace FusionLogic.Tests
         }
 
         [Fact]
+        public void LastEightBytesComparesFilesShorterThanEightBytes()
+        {
+            Write("one/short.bin", new byte[] { 1, 2, 3 });
+            Write("two/short.bin", new byte[] { 1, 2, 3 });
+            Write("two/other.bin", new byte[] { 1, 2, 4 });
+            Dictionary<string, FileEntry> entries = Entries();
+            FileComparisonService service = new FileComparisonService(new FusionConfiguration(ScanLocation.Folder, new[] { dir }), Log.Instance);
+
+            Assert.True(service.CompareFiles(entries["one/short.bin"], entries["two/short.bin"], ComparisonAlgorithm.Last_Eight_Bytes));
+            Assert.False(service.CompareFiles(entries["one/short.bin"], entries["two/other.bin"], ComparisonAlgorithm.Last_Eight_Bytes));
+        }
+
+        [Fact]
         public void MergeTurnsDuplicatesIntoHardlinksAndKeepsABackup()
         {
             byte[] data = Bytes(Size, 5);
