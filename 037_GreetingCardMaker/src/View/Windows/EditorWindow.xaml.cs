@@ -3434,7 +3434,7 @@ namespace GreetingCardMaker.View.Windows
                 textbox.BorderBrush = Brushes.Transparent;
                 textbox.BorderThickness = new Thickness(0);
                 textbox.AcceptsReturn = true;
-                textbox.Foreground = (Brush)(new BrushConverter().ConvertFromString("#000000") as SolidColorBrush);
+                textbox.Foreground = new BrushConverter().ConvertFromString("#000000") as SolidColorBrush;
                 textbox.FontSize = 16;
 
                 var cc = new ContentControl();
