@@ -97,7 +97,7 @@ namespace PCFresh.ViewModel.Converter.AutorunConverter
                             break;
                         }
                     }
-                    sb.Append(pathElements[0]);
+                    sb.Append(pathElements[0]).Append(@"\");
                     for (int i = 1; i < pathElements.Length - 1; i++)
                     {
 
