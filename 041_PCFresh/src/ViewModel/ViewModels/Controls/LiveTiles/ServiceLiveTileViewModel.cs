@@ -88,7 +88,15 @@ namespace PCFresh.ViewModel.ViewModels.Controls.LiveTiles
                 entry.OldValue = new object[] { service.StartMode.ToString() };
                 entry.NewValue = new object[] { ((ServiceRecommendation)rec).StartTypeSuggestion.ToString() };
                 entry.Type = BackupTargetType.Service;
-                service.changeStartMode(((ServiceRecommendation)rec).StartTypeSuggestion);
+                try
+                {
+                    service.changeStartMode(((ServiceRecommendation)rec).StartTypeSuggestion);
+                }
+                catch
+                {
+                    BackupSettings();
+                    throw;
+                }
                 Backups.Add(entry);
             }
 
