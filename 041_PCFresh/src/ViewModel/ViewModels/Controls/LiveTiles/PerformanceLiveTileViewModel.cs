@@ -116,7 +116,15 @@ namespace PCFresh.ViewModel.ViewModels.Controls.LiveTiles
                 }
                 else if (recomEntry.GetType() == typeof(WindowsServiceEntry))
                 {
-                    ((WindowsServiceEntry)recomEntry).WindowsService.changeStartMode((ServiceStartType)((PerformanceRecommendation)rec).RecommendedValue);
+                    try
+                    {
+                        ((WindowsServiceEntry)recomEntry).WindowsService.changeStartMode((ServiceStartType)((PerformanceRecommendation)rec).RecommendedValue);
+                    }
+                    catch
+                    {
+                        BackupSettings();
+                        throw;
+                    }
                     ((WindowsServiceEntry)recomEntry).WindowsService.SelectedStartMode = (ServiceStartType)((PerformanceRecommendation)rec).RecommendedValue;
                 }
             }
