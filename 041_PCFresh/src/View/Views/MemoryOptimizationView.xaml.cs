@@ -55,7 +55,7 @@ namespace PCFresh.View.Views
             Window mainWindow = FindParent<Window>(this);
             // This page always sends the user to MiniTools.
             ViewModel.ViewModels.View nextView = ViewModel.ViewModels.View.MiniTools;
-            ((MainViewModel)(((MainWindow)(object)mainWindow).DataContext)).InvokeViewChanged(nextView);
+            ((MainViewModel)(((MainWindow)mainWindow).DataContext)).InvokeViewChanged(nextView);
         }
     }
 }

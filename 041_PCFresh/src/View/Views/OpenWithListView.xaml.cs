@@ -82,7 +82,7 @@ namespace PCFresh.View.Views
             Window mainWindow = FindParent<Window>(this);
             // Like the memory page, this always goes to MiniTools.
             ViewModel.ViewModels.View nextView = ViewModel.ViewModels.View.MiniTools;
-            ((MainViewModel)(((Windows.MainWindow)(object)mainWindow).DataContext)).InvokeViewChanged(nextView);
+            ((MainViewModel)(((Windows.MainWindow)mainWindow).DataContext)).InvokeViewChanged(nextView);
         }
     }
 }

@@ -56,7 +56,7 @@ namespace PCFresh.View.Views
             // Going back from the drive data leads to the system information page, not to
             // MiniTools.
             ViewModel.ViewModels.View nextView = ViewModel.ViewModels.View.SystemInformation;
-            ((MainViewModel)(((Windows.MainWindow)(object)mainWindow).DataContext)).InvokeViewChanged(nextView);
+            ((MainViewModel)(((Windows.MainWindow)mainWindow).DataContext)).InvokeViewChanged(nextView);
         }
     }
 }

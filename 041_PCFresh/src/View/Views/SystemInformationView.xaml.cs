@@ -52,7 +52,7 @@ namespace PCFresh.View.Views
             Window mainWindow = FindParent<Window>(this);
             // This page also navigates to MiniTools.
             ViewModel.ViewModels.View nextView = ViewModel.ViewModels.View.MiniTools;
-            ((MainViewModel)(((MainWindow)(object)mainWindow).DataContext)).InvokeViewChanged(nextView);
+            ((MainViewModel)(((MainWindow)mainWindow).DataContext)).InvokeViewChanged(nextView);
         }
     }
 }

@@ -771,7 +771,7 @@ namespace PCFresh.ViewModel.ViewModels
             }
             if (values[1] != null)
             {
-                object item = (object)values[1];
+                object item = values[1];
                 if (item.GetType() == typeof(SimpleRegistryItem))
                 {
                     if (((SimpleRegistryItem)item).KeyName.Equals("SearchboxTaskbarMode"))

@@ -127,7 +127,7 @@ namespace PCFresh.ViewModel.ViewModels
         private void RestoreItems(object sender, DoWorkEventArgs e)
         {
             BackupContainer container = (e.Argument as object[])[0] as BackupContainer;
-            if ((object)container != null)
+            if (container != null)
             {
                 controller.Restore(container);
             }
