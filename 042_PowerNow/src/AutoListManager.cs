@@ -65,8 +65,7 @@ namespace PowerNow
 
             if (Directory.Exists(folderPath) && System.IO.File.Exists(folderPath + filename))
             {
-                var config = AbCommons.Helper.SerializationHelper.JsonDeserializeFromFile<List<ApplicationEntry>>(folderPath + filename);
-                return config;
+                return AbCommons.Helper.SerializationHelper.JsonDeserializeFromFile<List<ApplicationEntry>>(folderPath + filename);
             }
             else
             {

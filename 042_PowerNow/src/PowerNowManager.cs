@@ -178,8 +178,7 @@ namespace PowerNow
 
             if (Directory.Exists(folderPath) && System.IO.File.Exists(folderPath + filename))
             {
-                var config = SerializationHelper.JsonDeserializeFromFile<PowerNowConfiguration>(folderPath + filename);
-                return config;
+                return SerializationHelper.JsonDeserializeFromFile<PowerNowConfiguration>(folderPath + filename);
             }
             else
             {
