@@ -20,8 +20,7 @@ namespace SystemCrawler
 
             // Only the currently active profile is read, so the result can differ from other
             // profiles' settings.
-            Boolean fwEnabled = fwManager.LocalPolicy.CurrentProfile.FirewallEnabled;
-            _isWinFWEnabled = fwEnabled;
+            _isWinFWEnabled = fwManager.LocalPolicy.CurrentProfile.FirewallEnabled;
         }
 
         public Boolean? IsWinFWEnabled
