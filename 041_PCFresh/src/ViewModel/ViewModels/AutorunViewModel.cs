@@ -480,9 +480,8 @@ namespace PCFresh.ViewModel.ViewModels
                         // brings the toggle shown in the UI back to the real state.
                         AutostartCollectionView.Refresh();
                     }
-                    catch (SecurityException e)
+                    catch (SecurityException)
                     {
-                        string breakHere = e.ToString();
                     }
                 } 
             }
