@@ -82,8 +82,8 @@ namespace PowerNow
                 this.DisablePowerNowModus(true);
             }
            
-            this.manager.AddServiceCreationListener(CreationHandler);
-            this.manager.AddServiceDeletionListener(DeletionHandler);
+            this.manager.AddProcessCreationListener(CreationHandler);
+            this.manager.AddProcessDeletionListener(DeletionHandler);
 
             this.manager.StartWatcher();
         }

@@ -66,13 +66,13 @@ namespace PowerNow
         }
 
 
-        internal void AddServiceCreationListener(ProcessEventHandler handler)
+        internal void AddProcessCreationListener(ProcessEventHandler handler)
         {
             this.appWatcher.ProcessCreated += handler;
             this.log.Info("PowerNow ServiceCreation listener registered.");
         }
 
-        internal void AddServiceDeletionListener(ProcessEventHandler handler)
+        internal void AddProcessDeletionListener(ProcessEventHandler handler)
         {
             this.appWatcher.ProcessDeleted += handler;
             this.log.Info("PowerNow ServiceDeletion listener registered.");
