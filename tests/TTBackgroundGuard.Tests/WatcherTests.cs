@@ -149,6 +149,41 @@ namespace TTBackgroundGuard.Tests
         }
 
         [Fact]
+        public void ChromeHomepageEditedInPlaceIsReported()
+        {
+            string profile = Directory.CreateDirectory(Path.Combine(_root, "LocalAppData", "Google", "Chrome", "User Data", "Default")).FullName;
+            File.WriteAllText(Path.Combine(profile, "Preferences"), "{\"homepage\":\"https://start.example\"}");
+            RegisterBrowser("chrome.exe");
+            var watcher = new ChromeHomepageWatcher();
+            watcher.Start();
+            try
+            {
+                File.WriteAllText(Path.Combine(profile, "Preferences"), "{\"homepage\":\"https://hijack.example\"}");
+
+                Assert.Contains("https://hijack.example", NextBalloon().Message);
+            }
+            finally
+            {
+                watcher.Stop();
+            }
+        }
+
+        [Fact]
+        public void FirefoxWatchersStartBeforeFirefoxHasMadeAProfile()
+        {
+            Directory.CreateDirectory(Path.Combine(AppData, "Mozilla", "Firefox"));
+            RegisterBrowser("firefox.exe");
+            var homepageWatcher = new FirefoxHomepageWatcher();
+            var searchProviderWatcher = new FirefoxSearchProviderWatcher();
+
+            homepageWatcher.Start();
+            searchProviderWatcher.Start();
+
+            homepageWatcher.Stop();
+            searchProviderWatcher.Stop();
+        }
+
+        [Fact]
         public void NewFirefoxSearchProviderIsDeletedAndItsNoticeCanBeIgnored()
         {
             string profile = Directory.CreateDirectory(Path.Combine(AppData, "Mozilla", "Firefox", "Profiles", "abc.default")).FullName;
