@@ -102,7 +102,8 @@ namespace TTBackgroundGuard
                                                                                              });
             Instance = this;
 
-            var _lang = (ToolbarTerminator.Language)App.Current.FindResource("static_language");
+            // Creating the language resource makes its texts known to G.Language.
+            App.Current.FindResource("static_language");
             G.log("TTBG Logging initialized!");
             Log.ChangeLogFileName("RollingFileAppender", Path.Combine(G.GetAppDataPath(), "TTBackgroundGuard_logfile.log"));
             Log.Logger.Info("Logging initialized!");
