@@ -118,7 +118,7 @@ namespace WashAndGo.Controls
         void UpdateCount(object sender, ElapsedEventArgs e)
         {
             // Holds the animated count while the running indicator is visible.
-            if ((bool)Dispatcher.Invoke((Func<bool>)(() => IsRunning)))
+            if (Dispatcher.Invoke(() => IsRunning))
                 return;
             if (_checkedCount == _displayedCount)
             {

@@ -53,7 +53,7 @@ namespace WashAndGo.Controls
                 {
                     // Setting Value raises this handler again, so display and ValueChanged run
                     // once for each nested call.
-                    m_scrollBar.Value = (int) Math.Ceiling(e.NewValue) - 1;
+                    m_scrollBar.Value = Math.Ceiling(e.NewValue) - 1;
                 }
                 else if (e.NewValue > e.OldValue)
                 {
