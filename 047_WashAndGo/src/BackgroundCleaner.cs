@@ -223,7 +223,6 @@ namespace WashAndGo
                 m_longTimer.Stop();
                 try {
                 if(!App.Settings.AutoCleaningForce) {
-                    clean = true;
                     System.Windows.Application.Current.Dispatcher.Invoke(() =>
                                                                           {
                                                                               if(!WashAndGo.Dialog.ForceClean.Ask(App.Settings.GetTranslatedString("msg.want.to.clean")))
