@@ -31,12 +31,14 @@ namespace TTBackgroundGuard.Watcher
                 foreach (DirectoryInfo directoryInfo in taskDirectory.Exists ? taskDirectory.GetDirectories() : new DirectoryInfo[0])
                 {
                     FileSystemWatcher watcher = new FileSystemWatcher(directoryInfo.FullName);
-                    // Only last-write changes raise events, so creating or renaming prefs.js is
-                    // not reported.
-                    watcher.NotifyFilter = NotifyFilters.LastWrite;
+                    // Creation, in-place edits and replacement by rename of prefs.js are all
+                    // reported.
+                    watcher.NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.FileName;
                     watcher.Filter = "prefs.js";
                     watcher.IncludeSubdirectories = false;
+                    watcher.Created += FileSystemWatcherOnChanged;
                     watcher.Changed += FileSystemWatcherOnChanged;
+                    watcher.Renamed += FileSystemWatcherOnChanged;
                     watcher.EnableRaisingEvents = true;
                     _watcherList.Add(watcher);
                 }
