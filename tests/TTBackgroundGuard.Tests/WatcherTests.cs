@@ -98,6 +98,29 @@ namespace TTBackgroundGuard.Tests
         }
 
         [Fact]
+        public void FirefoxHomepageChangeWrittenBesideAndRenamedIsReported()
+        {
+            string profile = Directory.CreateDirectory(Path.Combine(AppData, "Mozilla", "Firefox", "Profiles", "abc.default")).FullName;
+            File.WriteAllText(Path.Combine(profile, "prefs.js"), Homepage("https://start.example"));
+            RegisterBrowser("firefox.exe");
+            var watcher = new FirefoxHomepageWatcher();
+            watcher.Start();
+            try
+            {
+                // As Firefox saves its preferences: into prefs-1.js, then renamed to prefs.js.
+                File.WriteAllText(Path.Combine(profile, "prefs-1.js"), Homepage("https://hijack.example"));
+                File.Delete(Path.Combine(profile, "prefs.js"));
+                File.Move(Path.Combine(profile, "prefs-1.js"), Path.Combine(profile, "prefs.js"));
+
+                Assert.Contains("https://hijack.example", NextBalloon().Message);
+            }
+            finally
+            {
+                watcher.Stop();
+            }
+        }
+
+        [Fact]
         public void HomepageOfTheInstalledFirefoxsProfileIsRevertedToTheDefault()
         {
             string firefox = Path.Combine(AppData, "Mozilla", "Firefox");
