@@ -20,11 +20,11 @@ namespace BrowserMask.Controls
         }
 
         /// <summary>
-        /// Copies the value into the text block; a null value would throw on ToString.
+        /// Copies the value into the text block; a null value clears it.
         /// </summary>
         private static void ToolTipStringCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((TrayToolTip)d).Tooltip.Text = e.NewValue.ToString();
+            ((TrayToolTip)d).Tooltip.Text = (string)e.NewValue;
         }
 
         [Browsable(true)]
