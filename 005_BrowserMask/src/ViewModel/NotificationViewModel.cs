@@ -8,6 +8,7 @@ using AntiBrowserSpyLibrary.Entities;
 using AntiBrowserSpyLibrary.Setting;
 using AntiBrowserSpyLibrary.Utils;
 using AbSettings;
+using BrowserMask.Helper;
 
 namespace BrowserMask.ViewModel
 {
@@ -76,7 +77,7 @@ namespace BrowserMask.ViewModel
         public ICommand CloseNotificationCommand { get; set; }
         public event EventHandler ClosingRequest;
         
-        public NotificationViewModel(int duration = 5)
+        public NotificationViewModel(int duration = NotificationManager.DefaultDuration)
         {
             Duration = duration;
             InitCommands();
@@ -124,7 +125,7 @@ namespace BrowserMask.ViewModel
                                                             (new TimeSpan(0,
                                                                             0,
                                                                             0,
-                                                                            duration + 2)));
+                                                                            duration + NotificationManager.HideDuration)));
             stayAndFadeAnimation.KeyFrames.Add(stayFrame);
             stayAndFadeAnimation.KeyFrames.Add(fadeFrame);
 

@@ -10,6 +10,7 @@ using AntiBrowserSpyLibrary.Setting;
 using AntiBrowserSpyLibrary.Utils;
 using AntiBrowserSpy.Properties;
 using AntiBrowserSpyLibrary.Browser;
+using BrowserMask.Helper;
 
 namespace BrowserMask.ViewModel
 {
@@ -49,7 +50,7 @@ namespace BrowserMask.ViewModel
 
         public System.Windows.Input.ICommand OptimizeCommand { get; set; }
 
-        public SettingsChangedNotificationViewModel(List<BrowserEntity> browserEntities) : base(5)
+        public SettingsChangedNotificationViewModel(List<BrowserEntity> browserEntities) : base(NotificationManager.DefaultDuration)
         {
             BrowserEntities = browserEntities;
             BrowserSettings = new List<BrowserSetting>();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using AntiBrowserSpyLibrary.Setting;
 using AbSettings;
+using BrowserMask.Helper;
 
 namespace BrowserMask.ViewModel
 {
@@ -24,7 +25,7 @@ namespace BrowserMask.ViewModel
         /// Copies the input, so later changes to the caller's sequence do not show here. A null
         /// argument throws ArgumentNullException. Duration 10 overrides the base value of 5.
         /// </summary>
-        public SettingsOptimizedNotificationViewModel(IEnumerable<BrowserSetting> browserSettings) : base(5)
+        public SettingsOptimizedNotificationViewModel(IEnumerable<BrowserSetting> browserSettings) : base(NotificationManager.DefaultDuration)
         {
             BrowserSettings = new List<BrowserSetting>(browserSettings);
             Duration = 10;
