@@ -31,7 +31,7 @@ namespace RecommendationProvider.Services
                 if (recommendation != null)
                     for (var i = 0; i < recommendation.Length; i++)
                     {
-                        if (recommendation[i] != null && recommendation[i] is ServiceRecommendation && recommendation[i] is ServiceRecommendation)
+                        if (recommendation[i] != null && recommendation[i] is ServiceRecommendation)
                         {
                             // Services are matched by exact name; if several share a name, only
                             // the first is compared.
