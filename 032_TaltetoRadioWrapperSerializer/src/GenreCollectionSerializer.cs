@@ -9,9 +9,9 @@ namespace Talteto.Radio.Wrapper.Serializer
     {
         // Serializer
 
-        public static void SerializeToFile(GenreCollection stationCollectionList, string serializedFile)
+        public static void SerializeToFile(GenreCollection genreCollection, string serializedFile)
         {
-            var result = JsonConvert.SerializeObject(stationCollectionList);
+            var result = JsonConvert.SerializeObject(genreCollection);
 
             // A null or empty path skips the write with no error, so the JSON is built but
             // silently discarded.
