@@ -20,7 +20,7 @@ namespace RecommendationProvider.Services
             this.WindowsRecommendations.Add(this.getApplicationCompatibilityRecommendation(appInfo));
             this.WindowsRecommendations.Add(this.getFaxRecommendation(appInfo));
             this.WindowsRecommendations.Add(this.getEnumeratorRecommendation(appInfo));
-            this.WindowsRecommendations.Add(this.getMediaPlayerFreigabeRecommendation(appInfo));
+            this.WindowsRecommendations.Add(this.getDpsRecommendation(appInfo));
         }
 
         /// <summary>
@@ -54,10 +54,7 @@ namespace RecommendationProvider.Services
             };
         }
 
-        /// <summary>
-        /// Despite the method name, this targets the service named "DPS".
-        /// </summary>
-        private Recommendation getMediaPlayerFreigabeRecommendation(AppInformation appInfo)
+        private Recommendation getDpsRecommendation(AppInformation appInfo)
         {
             return new ServiceRecommendation(appInfo)
             {
