@@ -730,8 +730,7 @@ namespace JalneLin
                     // Default cache level allows cached image responses to be reused.
                     wc.CachePolicy = new RequestCachePolicy(RequestCacheLevel.Default);
 
-                    byte[] imageData = null;
-                    imageData = wc.DownloadData(uri);
+                    byte[] imageData = wc.DownloadData(uri);
                     if (imageData == null) return null;
                     var ms = new MemoryStream(imageData);
 

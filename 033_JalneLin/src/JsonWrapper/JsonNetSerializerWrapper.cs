@@ -44,8 +44,7 @@ namespace JalneLin.JsonWrapper
                     _serializer.Serialize(jsonTextWriter, obj);
                     // The writer writes straight through here, so the text is complete after
                     // Serialize returns.
-                    var result = stringWriter.ToString();
-                    return result;
+                    return stringWriter.ToString();
                 }
             }
         }
