@@ -34,9 +34,7 @@ namespace MyKeyFinder2.Api
         public override bool Validate()
         {
             Uri uriResult;
-            var result = Uri.TryCreate(_url, UriKind.Absolute, out uriResult) && (uriResult.Scheme == Uri.UriSchemeHttp || uriResult.Scheme == Uri.UriSchemeHttps);
-
-            return result;
+            return Uri.TryCreate(_url, UriKind.Absolute, out uriResult) && (uriResult.Scheme == Uri.UriSchemeHttp || uriResult.Scheme == Uri.UriSchemeHttps);
         }
 
         public override void ExecuteInternal()
