@@ -2340,17 +2340,8 @@ namespace GreetingCardMaker.View.Windows
             // fail to load.
             JavaScriptSerializer serializer = new JavaScriptSerializer() { MaxJsonLength = 500000000 };
             var json_string = serializer.Serialize(_CC);
-            try
-            {
-                System.IO.File.WriteAllText(_filename, json_string);
-            }
-            catch (Exception ex)
-            {
-                AbstractApplication.Log.Error("Error writing Project file " + ex);
-                _vm.IsLoaderOverlayVisible = false;
-                _vm.IsLoaderControlVisible = false;
+            if (!TryWriteProjectFile(_filename, json_string))
                 return;
-            }
             // After the first save, the project counts as loaded. LoadDir then points at this
             // file, so later saves overwrite it through UpdateSavedProject without a dialog.
             _isLoaded = true;
@@ -2499,20 +2490,30 @@ namespace GreetingCardMaker.View.Windows
             _CC.Background = BGtemplate;
             JavaScriptSerializer serializer = new JavaScriptSerializer() { MaxJsonLength = 500000000 };
             var json_string = serializer.Serialize(_CC);
+            if (!TryWriteProjectFile(LoadDir, json_string))
+                return;
+            _isLoaded = true;
+            IsChanged = false;
+            SaveCompleted();
+        }
+
+        /// <summary>
+        /// Writes the project file. A failure is logged, the loader is hidden and false returned.
+        /// </summary>
+        private bool TryWriteProjectFile(string path, string json)
+        {
             try
             {
-                System.IO.File.WriteAllText(LoadDir, json_string);
+                System.IO.File.WriteAllText(path, json);
+                return true;
             }
             catch (Exception ex)
             {
                 AbstractApplication.Log.Error("Error writing Project file " + ex);
                 _vm.IsLoaderOverlayVisible = false;
                 _vm.IsLoaderControlVisible = false;
-                return;
+                return false;
             }
-            _isLoaded = true;
-            IsChanged = false;
-            SaveCompleted();
         }
 
         private bool ImageExist(string source, string dir)
