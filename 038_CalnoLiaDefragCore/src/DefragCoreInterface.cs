@@ -179,65 +179,53 @@ namespace CalnoLia.DefragCore
                 {
                     // The script receives the letter without its colon, e.g. "C:" becomes "C".
                     string path = ScriptFileCreator.CreateDefragScript(driveObject.driveLetter.Replace(":", string.Empty), defragmentationAlogrithm, priority);
-                    if (!string.IsNullOrEmpty(path))
+                    try
                     {
-                        try
+                        if (string.IsNullOrEmpty(path) || !File.Exists(path))
                         {
-                            if (!File.Exists(path))
-                            {
-                                return;
-                            }
-                            if (defragAction != null)
-                            {
-                                defragAction(DefragActionCode.CreatingFileList);
-                            }
-                            // The handler is attached only for the file-list and cluster phases
-                            // and is detached before the engine runs.
-                            driveObject.fileAddedAction += new DriveObject.FileAddedAction(addedFile);
-                            driveObject.CreateListOfFilenamesOnDrive();
-                            if (fileAddedAction != null)
-                            {
-                                // An empty path with -1 counts tells subscribers that the current
-                                // phase is over.
-                                fileAddedAction("", -1, -1);
-                            }
-                            if (defragAction != null)
-                            {
-                                defragAction(DefragActionCode.FileListCreated);
-                            }
-                            driveObject.GetVolumeFreeAndFileClusters();
-                            if (fileAddedAction != null)
-                            {
-                                fileAddedAction("", -1, -1);
-                            }
-                            driveObject.fileAddedAction -= new DriveObject.FileAddedAction(addedFile);
-                            if (defragAction != null)
-                            {
-                                defragAction(DefragActionCode.Defragging);
-                            }
-                            DllWrapper.Defragment(path, defragmentationAlogrithm);
-                            // Reached only when Defragment returns normally. An exception skips
-                            // the deletion.
-                            ScriptFileCreator.DeleteDefragScript();
+                            return;
                         }
-                        catch (System.Exception ae)
+                        if (defragAction != null)
                         {
-                            Log.Instance.Fatal(ae);
+                            defragAction(DefragActionCode.CreatingFileList);
                         }
-                        finally
+                        // The handler is attached only for the file-list and cluster phases
+                        // and is detached before the engine runs.
+                        driveObject.fileAddedAction += new DriveObject.FileAddedAction(addedFile);
+                        driveObject.CreateListOfFilenamesOnDrive();
+                        if (fileAddedAction != null)
                         {
-                            // Runs on success and on exception alike: clears the flag, reports
-                            // DefraggingFinished, then releases the lock.
-                            defragIsRunning = false;
-                            if (defragAction != null)
-                            {
-                                defragAction(DefragActionCode.DefraggingFinished);
-                            }
-                            Monitor.Exit(SyncLock);
+                            // An empty path with -1 counts tells subscribers that the current
+                            // phase is over.
+                            fileAddedAction("", -1, -1);
                         }
+                        if (defragAction != null)
+                        {
+                            defragAction(DefragActionCode.FileListCreated);
+                        }
+                        driveObject.GetVolumeFreeAndFileClusters();
+                        if (fileAddedAction != null)
+                        {
+                            fileAddedAction("", -1, -1);
+                        }
+                        driveObject.fileAddedAction -= new DriveObject.FileAddedAction(addedFile);
+                        if (defragAction != null)
+                        {
+                            defragAction(DefragActionCode.Defragging);
+                        }
+                        DllWrapper.Defragment(path, defragmentationAlogrithm);
+                        // Reached only when Defragment returns normally. An exception skips
+                        // the deletion.
+                        ScriptFileCreator.DeleteDefragScript();
                     }
-                    else
+                    catch (System.Exception ae)
                     {
+                        Log.Instance.Fatal(ae);
+                    }
+                    finally
+                    {
+                        // Runs on success, on exception and without a script alike: clears the flag,
+                        // reports DefraggingFinished, then releases the lock.
                         defragIsRunning = false;
                         if (defragAction != null)
                         {
