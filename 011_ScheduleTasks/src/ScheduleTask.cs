@@ -133,38 +133,31 @@ namespace ScheduleTasks
                 // so the existing job is opened and its settings overwritten.
                 t = st.OpenTask(taskName);
             }
-            try
-            {
-                t.ApplicationName = applicationPath;
+            t.ApplicationName = applicationPath;
 
-                // Flags are assigned, not combined, so flags on an existing job are replaced;
-                // RunOnlyIfLoggedOn is always set and the caller's flags are added to it.
-                t.Flags = TaskFlags.RunOnlyIfLoggedOn;
-                if (taskFlags != null)
-                    t.Flags |= taskFlags.Value;
+            // Flags are assigned, not combined, so flags on an existing job are replaced;
+            // RunOnlyIfLoggedOn is always set and the caller's flags are added to it.
+            t.Flags = TaskFlags.RunOnlyIfLoggedOn;
+            if (taskFlags != null)
+                t.Flags |= taskFlags.Value;
 
-                t.SetAccountInformation(Environment.UserName, null);
+            t.SetAccountInformation(Environment.UserName, null);
 
-                t.IdleWaitMinutes = 0;
-                t.Priority = System.Diagnostics.ProcessPriorityClass.Normal;
+            t.IdleWaitMinutes = 0;
+            t.Priority = System.Diagnostics.ProcessPriorityClass.Normal;
 
-                // Null parameters leave Parameters untouched, so a reopened job keeps its old
-                // value.
-                if (parameters != null)
-                    t.Parameters = parameters;
+            // Null parameters leave Parameters untouched, so a reopened job keeps its old
+            // value.
+            if (parameters != null)
+                t.Parameters = parameters;
 
-                // Clearing first means calling this again on an existing job replaces its triggers
-                // instead of adding to them.
-                t.Triggers.Clear();
-                foreach(var trigger in triggers)
-                    t.Triggers.Add(trigger);
-                t.Save();
-                t.Close();
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            // Clearing first means calling this again on an existing job replaces its triggers
+            // instead of adding to them.
+            t.Triggers.Clear();
+            foreach(var trigger in triggers)
+                t.Triggers.Add(trigger);
+            t.Save();
+            t.Close();
         }
     }
 }
