@@ -50,10 +50,27 @@ namespace System.Data.SQLite
         }
     }
 
-    /// <summary>Errors of ExecuteNonQuery and ExecuteReader come out as SQLiteException.</summary>
+    /// <summary>
+    /// Errors of ExecuteNonQuery and ExecuteReader come out as SQLiteException.
+    /// As System.Data.SQLite allows, commands may run on one connection from several threads (SQLite serializes them):
+    /// the connection's list of its commands, which Microsoft.Data.Sqlite keeps unlocked, changes under a lock.
+    /// </summary>
     public class SQLiteCommand : SqliteCommand
     {
+        private static readonly object commandListLock = new object();
+
         public SQLiteCommand(string commandText) : base(commandText) { }
+
+        public override SqliteConnection Connection
+        {
+            get => base.Connection;
+            set { lock (commandListLock) base.Connection = value; }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            lock (commandListLock) base.Dispose(disposing);
+        }
 
         public override int ExecuteNonQuery()
         {
