@@ -709,41 +709,31 @@ namespace TelriTec
                     vMemory.MaximumSize = InfoHelper.getWMIObject<UInt32>(mo, "MaximumSize", log);
                 }
 
-                // Restores the setting with the same refresh and put sequence used to turn it off.
-                // It runs only after both page file classes have been read.
-                if (turnBackOn)
+            }
+            catch (ManagementException mex)
+            {
+                log.Info("virtual memory - " + mex.ErrorInformation);
+            }
+
+            // Restores the setting with the same refresh and put sequence used to turn it off.
+            // It runs after both page file classes have been read, or after a read has failed.
+            if (turnBackOn)
+            {
+                try
                 {
-                    managementClass = new ManagementClass("Win32_ComputerSystem");
-                    foreach (ManagementObject mo in managementClass.GetInstances())
+                    foreach (ManagementObject mo in new ManagementClass("Win32_ComputerSystem").GetInstances())
                     {
                         mo.Get();
                         mo["AutomaticManagedPagefile"] = true;
                         mo.Put();
                     }
                 }
-            }
-            catch (ManagementException mex)
-            {
-                log.Info("virtual memory - " + mex.ErrorInformation);
-                if (turnBackOn)
+                catch (ManagementException rex)
                 {
-                    try
-                    {
-                        foreach (ManagementObject mo in new ManagementClass("Win32_ComputerSystem").GetInstances())
-                        {
-                            mo.Get();
-                            mo["AutomaticManagedPagefile"] = true;
-                            mo.Put();
-                        }
-                    }
-                    catch (ManagementException rex)
-                    {
-                        log.Info("virtual memory - " + rex.ErrorInformation);
-                    }
+                    log.Info("virtual memory - " + rex.ErrorInformation);
                 }
-                return vMemory;
-            }        
-            
+            }
+
             return vMemory;
         }
     }
