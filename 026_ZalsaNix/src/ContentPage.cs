@@ -51,10 +51,7 @@ namespace ZalsaNix
             XSize size = line.GetTextSize(this.Graphics);
             XFont xFont = new XFont(line.FontName, line.FontSize, line.Style);
             double xOffset = this.Margin.Left + (line.Icon != null ? line.Icon.PointWidth + 3 : 0);
-            int rows = 0;
-            foreach (string s in Helper.GetMeasureString(line.Text, this.Width - xOffset - Margin.Right, xFont, this.Graphics))
-                rows++;
-            rows = Math.Max(rows, 1);
+            int rows = Math.Max(Helper.GetMeasureString(line.Text, this.Width - xOffset - Margin.Right, xFont, this.Graphics).Length, 1);
             // A line is accepted only if it ends above the bottom margin. On refusal nothing
             // changes, so the caller can retry it on a new page.
             if (YOffset + rows * (size.Height + this.LineSpace) - this.LineSpace < Height - Margin.Bottom)
