@@ -1,6 +1,7 @@
 using System.Linq;
 using AbLog;
 using ExplorerNavigationEditor;
+using ExplorerNavigationEditor.Model.Entries;
 using ExplorerNavigationEditor.Model.Enums;
 using Microsoft.Win32;
 using Xunit;
@@ -27,6 +28,20 @@ public class NavigationEditorControllerTests
         finally
         {
             Registry.CurrentUser.DeleteSubKeyTree(oneDrive);
+        }
+    }
+
+    [Fact]
+    public void AnEntryWithAnUnknownIdGetsThePlaceholderName()
+    {
+        const string unknown = "{00000000-0000-0000-0000-000000000001}";
+        try
+        {
+            Assert.Equal("Folder not found", new CloudProviderEntry(unknown, Log.Instance).Name);
+        }
+        finally
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\Classes\CLSID\" + unknown, false);
         }
     }
 }

@@ -25,9 +25,9 @@ namespace ExplorerNavigationEditor.Helper
         /// </summary>
         internal IdAllocationHelper()
         {
-            // Keys use the default ordinal comparer, so a lookup must match the casing stored here
-            // exactly. Add throws on a repeated key, so each ID may appear only once.
-            this.idAllocationDic = new Dictionary<string, ExplorerItemType>();
+            // Registry IDs are matched without regard to case, as the registry names them. Add
+            // throws on a repeated key, so each ID may appear only once.
+            this.idAllocationDic = new Dictionary<string, ExplorerItemType>(StringComparer.OrdinalIgnoreCase);
             this.idAllocationDic.Add("{24ad3ad4-a569-4530-98e1-ab02f9417aa8}", ExplorerItemType.Images);
             this.idAllocationDic.Add("{B4BFCC3A-DB2C-424C-B029-7FE99A87C641}", ExplorerItemType.Desktop);
             this.idAllocationDic.Add("{d3162b92-9365-467a-956b-92703aca08af}", ExplorerItemType.Documents);
@@ -54,9 +54,10 @@ namespace ExplorerNavigationEditor.Helper
         internal string GetName(string id)
         {
             ExplorerItemType type;
-            // An ID that is not in the table leaves type at its default, Images, so an unknown ID
-            // yields the Images name rather than an empty string.
-            this.idAllocationDic.TryGetValue(id, out type);
+            // An ID that is not in the table yields an empty string, not the name of Images, the
+            // enum's zero value.
+            if (!this.idAllocationDic.TryGetValue(id, out type))
+                return string.Empty;
 
             return this.GetLocalizedName(type);
         }
