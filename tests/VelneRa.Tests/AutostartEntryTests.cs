@@ -60,6 +60,31 @@ namespace VelneRa.Tests
         }
 
         [Fact]
+        public void SpecialRegistryEntryIsCreatedInTheLoadList()
+        {
+            const string WindowsKey = @"Software\Microsoft\Windows NT\CurrentVersion\Windows";
+            string path = @"C:\Tools\velnera" + Guid.NewGuid().ToString("N") + ".exe";
+            RegistryKey key = Registry.CurrentUser.CreateSubKey(WindowsKey);
+            object oldLoad = key.GetValue("Load");
+            try
+            {
+                var entry = new RegistryEntry(AutorunType.UserSpecialLoad, true, path, path);
+                entry.Create();
+                Assert.Null(key.GetValue(path));
+                Assert.Contains(path, ((string)key.GetValue("Load")).Split(' '));
+                Assert.True(entry.Exists);
+
+                entry.Delete();
+                Assert.False(entry.Exists);
+            }
+            finally
+            {
+                key.DeleteValue(path, false);
+                if (oldLoad == null) key.DeleteValue("Load", false); else key.SetValue("Load", oldLoad);
+            }
+        }
+
+        [Fact]
         public void StartupFolderShortcutIsCreatedReadDisabledAndDeleted()
         {
             string home = Path.Combine(Path.GetTempPath(), "velnera-" + Guid.NewGuid().ToString("N"));

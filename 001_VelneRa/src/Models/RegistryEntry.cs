@@ -166,7 +166,10 @@ namespace VelneRa.Models
                         // GetPathAndArguments expects to split back.
                         filePath = "\"" + this.Path + "\" " + this.Arguments;
                     }
-                    CreateRegistryEntry(rootKey, keyPath, this.Name, filePath);
+                    if (IsSpecial())
+                        InsertToRegistryArray(rootKey, keyPath, AutostartHelper.RegistryValueOfItem(this.AutorunType), filePath);
+                    else
+                        CreateRegistryEntry(rootKey, keyPath, this.Name, filePath);
                 }
             }
         }
