@@ -100,10 +100,10 @@ namespace PerformanceManager.Models
         }
         public void EnableService()
         {
-            // Starts before setting Auto; disabling stops first then sets Disabled, so the service
-            // will not restart at boot.
-            _windowsService.Start();
+            // Sets Auto before starting, as a Disabled service cannot start; disabling stops first
+            // then sets Disabled, so the service will not restart at boot.
             _windowsService.changeStartMode(ServiceStartType.Auto);
+            _windowsService.Start();
         }
         public void DisableService()
         {
