@@ -21,49 +21,57 @@ namespace TelriTec.Helper
         {
             if (drive != null)
             {
-                ManagementObjectSearcher searcherSD = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM MSStorageDriver_ATAPISmartData");
-                ManagementObjectSearcher searcherSDTresholds = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM MSStorageDriver_FailurePredictThresholds");
-                ManagementObjectCollection resultSD = searcherSD.Get();
-                ManagementObjectCollection resultSDTresholds = searcherSDTresholds.Get();
-                ManagementObjectCollection.ManagementObjectEnumerator dataSDTE = resultSD.GetEnumerator();
-                ManagementObjectCollection.ManagementObjectEnumerator dataSDTrE = resultSDTresholds.GetEnumerator();
-                List<SmartAttribute> dataList = null;
-                // Data and threshold objects are paired by their position in each result. The loop
-                // ends when the shorter collection is exhausted.
-                while (dataSDTE.MoveNext() && dataSDTrE.MoveNext())
+                try
                 {
-                    try
+                    ManagementObjectSearcher searcherSD = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM MSStorageDriver_ATAPISmartData");
+                    ManagementObjectSearcher searcherSDTresholds = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM MSStorageDriver_FailurePredictThresholds");
+                    ManagementObjectCollection resultSD = searcherSD.Get();
+                    ManagementObjectCollection resultSDTresholds = searcherSDTresholds.Get();
+                    ManagementObjectCollection.ManagementObjectEnumerator dataSDTE = resultSD.GetEnumerator();
+                    ManagementObjectCollection.ManagementObjectEnumerator dataSDTrE = resultSDTresholds.GetEnumerator();
+                    List<SmartAttribute> dataList = null;
+                    // Data and threshold objects are paired by their position in each result. The loop
+                    // ends when the shorter collection is exhausted.
+                    while (dataSDTE.MoveNext() && dataSDTrE.MoveNext())
                     {
-                        ManagementObject MO_SDData = (ManagementObject)dataSDTE.Current;
-                        ManagementObject MO_SDTresholds = (ManagementObject)dataSDTrE.Current;
-
-                        byte[] arrVendorSpecificSD = (byte[])MO_SDData.GetPropertyValue("VendorSpecific");
-                        byte[] arrVendorSpecificSDT = (byte[])MO_SDTresholds.GetPropertyValue("VendorSpecific");
-
-                        dataList = getSmartData(arrVendorSpecificSD, arrVendorSpecificSDT);
-                        //set smart data to drive object
-                        String instanzName = (String)MO_SDData["InstanceName"];
-                        String devicePNPId = drive.PNPDeviceID;
-                        // Both ids are lowercased, so the substring match ignores case.
-                        instanzName = instanzName.ToLower();
-                        devicePNPId = devicePNPId.ToLower();
-                        if (instanzName.Contains(devicePNPId))
+                        try
                         {
-                            drive.SmartAttributes = dataList;
+                            ManagementObject MO_SDData = (ManagementObject)dataSDTE.Current;
+                            ManagementObject MO_SDTresholds = (ManagementObject)dataSDTrE.Current;
+
+                            byte[] arrVendorSpecificSD = (byte[])MO_SDData.GetPropertyValue("VendorSpecific");
+                            byte[] arrVendorSpecificSDT = (byte[])MO_SDTresholds.GetPropertyValue("VendorSpecific");
+
+                            dataList = getSmartData(arrVendorSpecificSD, arrVendorSpecificSDT);
+                            //set smart data to drive object
+                            String instanzName = (String)MO_SDData["InstanceName"];
+                            String devicePNPId = drive.PNPDeviceID;
+                            // Both ids are lowercased, so the substring match ignores case.
+                            instanzName = instanzName.ToLower();
+                            devicePNPId = devicePNPId.ToLower();
+                            if (instanzName.Contains(devicePNPId))
+                            {
+                                drive.SmartAttributes = dataList;
+                            }
+                        }
+                        catch (ManagementException me)
+                        {
+                            log.Error("SmartData could not be read: " + me.Message);
+                            return null;
+                        }
+                        catch (Exception)
+                        {
+                            // Any other failure on one pair skips only that pair.
+                            continue;
                         }
                     }
-                    catch (ManagementException me)
-                    {
-                        log.Error("SmartData could not be read: " + me.Message);
-                        return null;
-                    }
-                    catch (Exception)
-                    {
-                        // Any other failure on one pair skips only that pair.
-                        continue;
-                    }
                 }
-                return dataList;
+                catch (ManagementException me)
+                {
+                    log.Error("SmartData could not be read: " + me.Message);
+                    return null;
+                }
+                return drive.SmartAttributes;
             }
             else
             {
