@@ -84,9 +84,19 @@ namespace CalnoLia.DefragCore
             // FindFirstFile walk below.
             try
             {
+                // The volume scan lists every file of the drive, so it serves only a search for all
+                // files below the root; any other search is sent to the walk below.
+                if (pattern != "*.*" || searchOption != SearchOption.AllDirectories)
+                {
+                    throw new NotSupportedException();
+                }
                 var m = new NtfsScanner();
                 // The scanner takes a drive name without ":\", for example "C:\" becomes "C".
                 var list = m.Scan(dir.FullName.Replace(@":\",string.Empty));
+                if (cancel)
+                {
+                    return null;
+                }
                 LinkedList<string> files = new LinkedList<string>();
 
                 foreach (var f in list)
