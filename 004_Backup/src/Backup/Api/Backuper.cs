@@ -281,6 +281,14 @@ namespace Backup.Api
 								catch (Exception myP)
 								{
 									myClass.ex = myP;
+									try
+									{
+										myClass.m_resetEvent.Set();
+									}
+									catch (ObjectDisposedException)
+									{
+										// The reading thread has already left and disposed the event.
+									}
 								}
 							}));
 
@@ -497,7 +505,7 @@ namespace Backup.Api
 
 		private void checkThrows()
 		{
-			if (m_writeException != null && m_writeExceptionBreak)
+			if (m_writeException != null && !m_writeExceptionBreak)
 			{
 				m_writeExceptionBreak = true;
 				throw m_writeException;
@@ -515,6 +523,7 @@ namespace Backup.Api
 		
 			try
 			{
+				checkThrows();
 				lock (m_threadLock)
 				{
 					m_threadCount++;
@@ -524,7 +533,6 @@ namespace Backup.Api
 				// Blocks until the previous write thread has started, so at most one batch waits
 				// behind a running write.
 				m_waitingResetEvent.WaitOne();
-				checkThrows();
 				ThreadPool.QueueUserWorkItem(((o) =>
 				{
 					System.Threading.Thread.CurrentThread.Priority = ThreadPriority.Highest;
@@ -609,8 +617,14 @@ namespace Backup.Api
 
 					lock (m_writeExceptionLock)
 					{
-						checkThrows();
-						base.Dispose();
+						try
+						{
+							checkThrows();
+						}
+						finally
+						{
+							base.Dispose();
+						}
 					}
 				}
 			}
