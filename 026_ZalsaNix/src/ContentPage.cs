@@ -19,8 +19,8 @@ namespace ZalsaNix
 
         public ContentPage(File file) : base(file)
         {
-            // LogoHeight is only set once the logo has been drawn, so at construction time this is
-            // always just the top margin.
+            // The logo is set after construction, so this is just the top margin; AddLine adds
+            // LogoHeight when it measures.
             this.YOffset = Margin.Top + LogoHeight;
             this.LineSpace = 5;
         }
@@ -54,7 +54,7 @@ namespace ZalsaNix
             int rows = Math.Max(Helper.GetMeasureString(line.Text, this.Width - xOffset - Margin.Right, xFont, this.Graphics).Length, 1);
             // A line is accepted only if it ends above the bottom margin. On refusal nothing
             // changes, so the caller can retry it on a new page.
-            if (YOffset + rows * (size.Height + this.LineSpace) - this.LineSpace < Height - Margin.Bottom)
+            if (YOffset + LogoHeight + rows * (size.Height + this.LineSpace) - this.LineSpace < Height - Margin.Bottom)
             {
                 // The space reserved here covers every wrapped row, matching how OnDraw advances
                 // once per wrapped row.
@@ -69,9 +69,8 @@ namespace ZalsaNix
         {
             base.OnDraw(handle);
 
-            // This restarts from the top instead of using YOffset. It reads LogoHeight after
-            // base.OnDraw has set it, so when there is a logo the drawn rows sit lower than they
-            // were measured.
+            // This restarts from the top instead of using YOffset, below the logo, as AddLine
+            // measured.
             double yOffset = Margin.Top + this.LogoHeight;
             foreach (Line line in m_lines)
             {

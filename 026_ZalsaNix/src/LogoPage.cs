@@ -7,7 +7,23 @@ namespace ZalsaNix
 {
     public class LogoPage : Page
     {
-        public Uri Logo { get; set; }
+        private Uri m_logo;
+
+        /// <summary>
+        /// The logo is measured when it is set, so that lines added before drawing can leave room
+        /// for it.
+        /// </summary>
+        public Uri Logo
+        {
+            get { return m_logo; }
+            set
+            {
+                m_logo = value;
+                BitmapImage img = value != null ? new BitmapImage(value) : null;
+                this.LogoHeight = img != null ? img.Height : 0;
+                this.LogoWidth = img != null ? img.Width : 0;
+            }
+        }
 
         public double LogoWidth { get; private set; }
         public double LogoHeight { get; private set; }
