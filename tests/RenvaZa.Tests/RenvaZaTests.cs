@@ -42,6 +42,15 @@ public class RenvaZaTests
     }
 
     [Fact]
+    public void ATweetWithAnAmpersandHashOrPlusStaysWhole()
+    {
+        var twitter = new Twitter("http://x.org/b", "Tom & Jerry #1 + 2", "me");
+        twitter.ComposeUrl();
+
+        Assert.Equal("https://twitter.com/intent/tweet?url=http://x.org/b&text=Tom%20%26%20Jerry%20%231%20%2B%202&via=me", twitter.ShareUrl);
+    }
+
+    [Fact]
     public void TumblrSharesTheLinkWithoutAComment()
     {
         var tumblr = new Tumblr("https://x.org/b", null, null, null);
