@@ -68,10 +68,11 @@ namespace VelneRa.Tests
             object oldLoad = key.GetValue("Load");
             try
             {
+                key.SetValue("Load", "");
                 var entry = new RegistryEntry(AutorunType.UserSpecialLoad, true, path, path);
                 entry.Create();
                 Assert.Null(key.GetValue(path));
-                Assert.Contains(path, ((string)key.GetValue("Load")).Split(' '));
+                Assert.Equal(path, key.GetValue("Load"));
                 Assert.True(entry.Exists);
 
                 entry.Delete();

@@ -383,8 +383,8 @@ namespace VelneRa.Models
         }
 
         /// <summary>
-        /// Adds value to a space-separated list only when absent; an empty stored string yields a
-        /// leading empty item, so the result starts with a space.
+        /// Adds value to a space-separated list only when absent; empty items are dropped, so an
+        /// empty list becomes the value alone.
         /// </summary>
         private static void InsertToRegistryArray(RegistryKey root, string keyName, string keyValue, string value)
         {
@@ -392,7 +392,7 @@ namespace VelneRa.Models
             if (tmpKey != null)
             {
                 string val = (string)tmpKey.GetValue(keyValue, string.Empty);
-                List<string> values = new List<string>(val.Split(' '));
+                List<string> values = new List<string>(val.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
                 if (!values.Contains(value))
                 {
                     values.Add(value);
