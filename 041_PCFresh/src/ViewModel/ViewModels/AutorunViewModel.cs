@@ -506,9 +506,19 @@ namespace PCFresh.ViewModel.ViewModels
                     {
                         if (autostart.AutostartItem.Exists)
                         {
-                            autostart.AutostartItem.Delete();
-                            AbstractApplication.Log.Info(autostart.Name);
-                            RecommendedAutostarts.Remove(autostart);
+                            try
+                            {
+                                autostart.AutostartItem.Delete();
+                                AbstractApplication.Log.Info(autostart.Name);
+                                RecommendedAutostarts.Remove(autostart);
+                            }
+                            catch (UnauthorizedAccessException e)
+                            {
+                                AbstractApplication.Log.Info("Delete Autostart Entry (AutorunViewModel): " + e.Message);
+                            }
+                            catch (SecurityException)
+                            {
+                            }
                         }
                         else
                         {
@@ -529,6 +539,8 @@ namespace PCFresh.ViewModel.ViewModels
             Backups = new List<BackupEntry>();
             if (parameter is RecommendedAutostart autostart)
             {
+                try
+                {
                     // The recommendation item is cast without a null check, so this must only be
                     // called for entries that have a recommendation. AcceptAllRecommendations
                     // keeps to that rule.
@@ -553,6 +565,14 @@ namespace PCFresh.ViewModel.ViewModels
                         autostart.AutostartItem.ChangeStatus(VelneRa.Enums.Status.Delayed);
                         AbstractApplication.Log.Info("Recommendation Delay Autostart executed: " + autostart.AutostartItem.Name + " - " + autostart.AutostartItem.Path);
                     }
+                }
+                catch (UnauthorizedAccessException e)
+                {
+                    AbstractApplication.Log.Info("Accept Recommendation (AutorunViewModel): " + e.Message);
+                }
+                catch (SecurityException)
+                {
+                }
                     // The counts are rebuilt by crawling the autostarts again instead of being
                     // adjusted by hand. The entries in the list keep their old recommendation
                     // objects.

@@ -370,14 +370,14 @@ namespace PCFresh.ViewModel.ViewModels
             // Placeholder item so CurrentItem is never null when CurrentAppList is first bound.
             CurrentItem = new FileExtensionEntry("init");
             owController = new OpenWithListLogic();
-            // The callbacks are assigned after Start, so completion is reported through these
-            // fields.
-            owController.Start();
             owController.Finished = ExtensionInitializationFinished;
             owController.FinishedCleaning = CleaningFinished;
             // Empty view until ExtensionInitializationFinished swaps in the loaded entries.
             ListCollectionView = CollectionViewSource.GetDefaultView(new List<object>());
             setFilter();
+            // Started after the callbacks and the empty view are set, so a load that finishes at
+            // once is neither lost nor replaced by the empty view.
+            owController.Start();
             DeleteAppEntryCommand = new RelayCommand(deleteAppEntry);
             OptimizeEntriesCommand = new RelayCommand(OptimizeEntries);
             AddAppCommand = new RelayCommand(AddApp);
