@@ -155,13 +155,12 @@ namespace ExplorerNavigationEditor
                 RegistryKey main = Registry.CurrentUser.OpenSubKey(RegistryPath.CLOUDPROVIDER_ENTRIES);
                 if (main != null)
                 {
-                    // Only the OneDrive and DropBox IDs are matched here, with a case-sensitive
-                    // Equals; Creative Cloud, although offered as a candidate, is never reported
-                    // as current.
+                    // Only the OneDrive and DropBox IDs are matched here, in any case; Creative
+                    // Cloud, although offered as a candidate, is never reported as current.
                     foreach (var key in (from a in main.GetSubKeyNames()
                                          where
-                                             a.Equals(this.allocationHelper.GetID(ExplorerItemType.OneDrive)) ||
-                                             a.Equals(this.allocationHelper.GetID(ExplorerItemType.DropBox))
+                                             a.Equals(this.allocationHelper.GetID(ExplorerItemType.OneDrive), StringComparison.OrdinalIgnoreCase) ||
+                                             a.Equals(this.allocationHelper.GetID(ExplorerItemType.DropBox), StringComparison.OrdinalIgnoreCase)
                                          select a).ToList())
                     {
                         RegistryKey subRegistry = main.OpenSubKey(key);
@@ -270,7 +269,7 @@ namespace ExplorerNavigationEditor
                 {
                     foreach (var key in (from a in main.GetSubKeyNames()
                                          where
-                                             a.Equals(this.allocationHelper.GetID(ExplorerItemType.Libraries))
+                                             a.Equals(this.allocationHelper.GetID(ExplorerItemType.Libraries), StringComparison.OrdinalIgnoreCase)
                                          select a).ToList())
                     {
                         RegistryKey subRegistry = main.OpenSubKey(key);
