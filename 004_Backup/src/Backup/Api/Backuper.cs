@@ -112,8 +112,10 @@ namespace Backup.Api
 				{
 					AddFiles(files, status, threadCount);
 				}
-				catch (Exception)
+				catch (Exception e)
 				{
+					if (errorHandler != null)
+						errorHandler(this, e);
 					status.OnFinnish();
 				}
 			}));
