@@ -33,8 +33,8 @@ namespace ZalsaNix
         }
 
         /// <summary>
-        /// The logo is right-aligned inside the top and right margins. Its size is saved so that
-        /// content drawn afterwards can start below it.
+        /// The logo is right-aligned inside the top and right margins, at the size measured when it
+        /// was set, so that content drawn afterwards can start below it.
         /// </summary>
         protected override void OnDraw(XGraphics handle)
         {
@@ -42,10 +42,7 @@ namespace ZalsaNix
 
             if (this.Logo != null)
             {
-                BitmapImage img = new BitmapImage(this.Logo);
-                handle.DrawImage(XImage.FromFile(this.Logo.LocalPath), this.Width - this.Margin.Right - img.Width, this.Margin.Top, img.Width, img.Height);
-                this.LogoHeight = img.Height;
-                this.LogoWidth = img.Width;
+                handle.DrawImage(XImage.FromFile(this.Logo.LocalPath), this.Width - this.Margin.Right - this.LogoWidth, this.Margin.Top, this.LogoWidth, this.LogoHeight);
             }
         }
     }
