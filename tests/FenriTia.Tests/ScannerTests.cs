@@ -68,6 +68,13 @@ namespace FenriTia.Tests
                 key.SetValue("MRUListEx", Encoding.Unicode.GetBytes("a"));
                 key.SetValue("0", Encoding.Unicode.GetBytes("report.doc"));
             }
+            // A typed address is a value directly under the listed path.
+            var typedKey = @"Software\Microsoft\Internet Explorer\TypedURLs";
+            using (var key = Plant(Registry.CurrentUser, typedKey))
+            {
+                key.SetValue("url1" + _id, "http://example.test/");
+            }
+            _cleanup.Add(() => Registry.CurrentUser.OpenSubKey(typedKey, true)?.DeleteValue("url1" + _id, false));
             Plant(Registry.ClassesRoot, "." + _id).Close();
             using (var key = Plant(Registry.ClassesRoot, "." + _id + "x\\shell\\open\\command"))
             {
@@ -83,9 +90,11 @@ namespace FenriTia.Tests
                 key.SetValue("UninstallString", existing + " /remove");
             }
 
-            var mru = Run(new MruScanner()).Where(r => Same(r.Key, mruKey)).ToList();
+            var mruAll = Run(new MruScanner());
+            var mru = mruAll.Where(r => Same(r.Key, mruKey)).ToList();
             Assert.Equal(new[] { "0", "MRUListEx" }, mru.Select(r => r.ValueName).OrderBy(n => n));
             Assert.Contains(mru, r => r.Value == "report.doc" && r.RegistryHive == RegistryHive.CurrentUser);
+            Assert.Contains(mruAll, r => Same(r.Key, typedKey) && r.ValueName == "url1" + _id && r.Value == "http://example.test/");
 
             var extensions = Run(new FileExtensionsScanner()).Where(r => r.Key.Contains(_id)).ToList();
             Assert.Contains(extensions, r => Same(r.Key, "." + _id) && r.CleanAction == MelvaTroActionEnum.CleanKey);

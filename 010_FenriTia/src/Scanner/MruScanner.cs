@@ -13,9 +13,8 @@ using Microsoft.Win32;
 namespace FenriTia.Scanner
 {
     /// <summary>
-    /// Scans the current user's recent-item lists and reports every value of each qualifying subkey
-    /// as a value to clean. Only subkeys of the listed paths are read, so values stored directly
-    /// under a listed path are never reported.
+    /// Scans the current user's recent-item lists and reports every value of each qualifying key
+    /// as a value to clean. Each listed path and each of its subkeys is read.
     /// </summary>
     public class MruScanner : ScannerBase, IScanner
     {
@@ -135,15 +134,16 @@ namespace FenriTia.Scanner
         }
 
         /// <summary>
-        /// A subkey is only reported if at least one of its value names passes CheckIfMru. Once it
-        /// passes, every value in it is reported, including names that do not match.
+        /// A key, the path itself or one of its subkeys, is only reported if at least one of its
+        /// value names passes CheckIfMru. Once it passes, every value in it is reported, including
+        /// names that do not match.
         /// </summary>
         public void ScanMru(string mruPath)
         {
-            var regKeys = _registry.GetAllSubKeys(RegistryHive.CurrentUser, mruPath);
+            var regKeys = new[] { mruPath }.Concat(_registry.GetAllSubKeys(RegistryHive.CurrentUser, mruPath).Select(k => mruPath + @"\" + k));
             foreach (var regKey in regKeys)
             {
-                var regKeyValues = _registry.GetAllValues(RegistryHive.CurrentUser, mruPath + @"\" + regKey); // We now have every value for the current regKey
+                var regKeyValues = _registry.GetAllValues(RegistryHive.CurrentUser, regKey); // We now have every value for the current regKey
                 // Create a stupid looking LINQ statement to find anything that looks like numeric or MRU
                 if (!regKeyValues.Where(CheckIfMru).Any()) continue;
 
@@ -153,9 +153,9 @@ namespace FenriTia.Scanner
                     // open until they are collected.
                     var baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default);
                     // ReSharper disable once PossibleNullReferenceException
-                    var regPath = baseKey.OpenSubKey(mruPath + @"\" + regKey);
+                    var regPath = baseKey.OpenSubKey(regKey);
 
-                    // If the subkey has vanished since it was listed, this leaves the whole scan
+                    // If the key has vanished since it was listed, this leaves the whole scan
                     // of this path, so later subkeys are skipped as well.
                     if (regPath == null)
                         return;
@@ -167,7 +167,7 @@ namespace FenriTia.Scanner
                         continue;
                     var rawBytes = rawValue as byte[];
                     var value = rawBytes != null ? Encoding.Unicode.GetString(rawBytes) : rawValue.ToString();
-                    OnEntryFoundEvent(new RenvaToResultItem(RegistryHive.CurrentUser, mruPath + @"\" + regKey, value, RegistryView.Default, RenvaToTypeEnum.Mru, MelvaTroActionEnum.CleanValue, true, regVal));
+                    OnEntryFoundEvent(new RenvaToResultItem(RegistryHive.CurrentUser, regKey, value, RegistryView.Default, RenvaToTypeEnum.Mru, MelvaTroActionEnum.CleanValue, true, regVal));
                 }
             }
         }
@@ -189,7 +189,7 @@ namespace FenriTia.Scanner
         private bool CheckIfMru(string value)
         {
             var upper = value.ToUpper();
-            return IsNumeric(upper) || upper.Contains("MRU") || upper.Contains("FILE") || upper.Contains("HISTORY") || upper.Contains("LIST") || upper.Contains("URI")
+            return IsNumeric(upper) || upper.Contains("MRU") || upper.Contains("FILE") || upper.Contains("HISTORY") || upper.Contains("LIST") || upper.Contains("URL")
                    || upper.Contains("RECENT") || upper.Contains("LAST");
         }
 
