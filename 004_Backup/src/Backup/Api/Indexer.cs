@@ -479,7 +479,7 @@ namespace Backup.Api
             {
                 cmd.Parameters.Add("count", DbType.Int32).Value = count;
                 cmd.Parameters.Add("id", DbType.Int64).Value = fileId;
-                wrapper.Exec(cmd);
+                lock (syncObj) wrapper.Exec(cmd);
 
             }
             finally
@@ -526,7 +526,7 @@ namespace Backup.Api
             SQLiteCommand cmd = new SQLiteCommand(@"INSERT INTO `filedelete` (`idfile`,`backuppartid`) VALUES (@idfile,@partId)");
             cmd.Parameters.Add("partId", DbType.Int64).Value = currentPart;
             cmd.Parameters.Add("idfile", DbType.Int64).Value = fileId;
-            wrapper.Exec(cmd);
+            lock (syncObj) wrapper.Exec(cmd);
 
         }
         public void DeleteFiles(List<ApiFile> files)
@@ -573,9 +573,8 @@ namespace Backup.Api
         {
             //Путь\Имя
             string fPath = string.Format(@"{0}\{1}", o.GetString(o.GetOrdinal("path")), o.GetString(o.GetOrdinal("name")));
-            // The key is the string hash of the full path. Two paths with the same hash keep only
-            // the first one, because duplicate keys are skipped where the dictionary is filled.
-            return new KeyValuePair<int, long>(fPath.GetHashCode(), o.GetInt64(o.GetOrdinal("id")));
+            // The key is the full path, so two files never share a key.
+            return new KeyValuePair<string, long>(fPath, o.GetInt64(o.GetOrdinal("id")));
         }
 
         #endregion
@@ -766,16 +765,16 @@ namespace Backup.Api
             return resultList;
         }
 
-        public Dictionary<int, long> GetIncrementalFilesInDictionary(BackupPart endPart = null)
+        public Dictionary<string, long> GetIncrementalFilesInDictionary(BackupPart endPart = null)
         {
             // endPart is ignored: this always uses the latest state, not the given part.
             var deleteList = GetDeleteIds();
             var allFilesCommand = GetIncrementalCommand(null);
 
-            Dictionary<int, long> res = new Dictionary<int, long>();
+            Dictionary<string, long> res = new Dictionary<string, long>();
             wrapper.Exec(allFilesCommand, o =>
             {
-                var file = (KeyValuePair<int, long>)KeyExtractor(o);
+                var file = (KeyValuePair<string, long>)KeyExtractor(o);
                 if (deleteList.IndexOf(file.Value) == -1)
                     try
                     {
