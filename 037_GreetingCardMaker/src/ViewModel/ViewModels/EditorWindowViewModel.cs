@@ -2185,7 +2185,7 @@ namespace GreetingCardMaker.ViewModel.ViewModels
         {
             try
             {
-                switch (extension)
+                switch (extension.ToLowerInvariant())
                 {
                     case ".pdf":
                         BitmapSource image = GetBitmapSourceFromCanvasElements();
@@ -2311,12 +2311,13 @@ namespace GreetingCardMaker.ViewModel.ViewModels
                     else
                         finalTS = rtb;
 
-                    var extension = System.IO.Path.GetExtension(filename);
-                    // Only ".jpeg", ".png" and ".bmp" produce a file. Any other extension,
-                    // including ".jpg", writes nothing.
+                    var extension = System.IO.Path.GetExtension(filename).ToLowerInvariant();
+                    // Only ".jpeg", ".jpg", ".png" and ".bmp", in any case, produce a file. Any
+                    // other extension writes nothing.
                     switch (extension)
                     {
                         //if jpeg
+                        case ".jpg":
                         case ".jpeg":
                             JpegBitmapEncoder jpegEncoder = new JpegBitmapEncoder();
                             jpegEncoder.Frames.Add(BitmapFrame.Create(finalTS));
@@ -2440,7 +2441,9 @@ namespace GreetingCardMaker.ViewModel.ViewModels
                 BitmapEncoder enc = new PngBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bitmapsource));
                 enc.Save(outStream);
-                bitmap = new System.Drawing.Bitmap(outStream);
+                // The copy no longer needs the stream, which is closed below.
+                using (var decoded = new System.Drawing.Bitmap(outStream))
+                    bitmap = new System.Drawing.Bitmap(decoded);
                 outStream.Dispose();
             }
             return bitmap;
@@ -2595,8 +2598,7 @@ namespace GreetingCardMaker.ViewModel.ViewModels
                 }
 
                 // Millisecond plus a random number keeps successive uploads from reusing one file
-                // name. The ".jpeg" spelling matters because CreateSaveBitmap only writes for
-                // ".jpeg", ".png" and ".bmp"; ".jpg" would produce no file.
+                // name.
                 imagePath = Path.Combine(C.ProgramDefaultDirectory, "uploaded_" + DateTime.Now.Millisecond + "_" + rnd.Next(0, 100000) + ".jpeg");
                 Canvas canvas = C.MainDockPanel.GetChildOfType<Canvas>();
                 CreateSaveBitmap(canvas, imagePath, true);
@@ -2637,35 +2639,45 @@ namespace GreetingCardMaker.ViewModel.ViewModels
                 }
                 else
                 {
-
-                    XDocument xdocresult = XDocument.Parse(Encoding.UTF8.GetString(e.Result));
-
-                    // The upload service answers with XML: a root named "error" carries a "msg"
-                    // child, and any other root must carry a "link" child holding the share
-                    // address.
-                    if (xdocresult.Root.Name == "error")
+                    try
                     {
-                        AbDefault.AbstractApplication.Log.Error(xdocresult.Root.Element("msg").Value + " Upload error");
-                        System.Windows.MessageBox.Show(AbDefault.AbstractApplication.Language.GetTranslation("HappyCard", "GreetingCardMaker.Messages.UploadError.Instruction"));
-                    }
-                    else
-                    {
-                        string uploadedFileLink = xdocresult.Root.Element("link").Value;
-                        if (!uploadedFileLink.Substring(0, 5).Equals("https"))
+
+                        XDocument xdocresult = XDocument.Parse(Encoding.UTF8.GetString(e.Result));
+
+                        // The upload service answers with XML: a root named "error" carries a "msg"
+                        // child, and any other root must carry a "link" child holding the share
+                        // address.
+                        if (xdocresult.Root.Name == "error")
                         {
-                            uploadedFileLink = uploadedFileLink.Insert(4, "s");
+                            AbDefault.AbstractApplication.Log.Error(xdocresult.Root.Element("msg").Value + " Upload error");
+                            System.Windows.MessageBox.Show(AbDefault.AbstractApplication.Language.GetTranslation("HappyCard", "GreetingCardMaker.Messages.UploadError.Instruction"));
                         }
-                        Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
-                       {
-                           // The notification gets both the share link and the local copy at
-                           // imagePath.
-                           NotificationWindow nw = new NotificationWindow(uploadedFileLink, imagePath)
+                        else
+                        {
+                            string uploadedFileLink = xdocresult.Root.Element("link").Value;
+                            if (!uploadedFileLink.Substring(0, 5).Equals("https"))
+                            {
+                                uploadedFileLink = uploadedFileLink.Insert(4, "s");
+                            }
+                            Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
                            {
-                               Owner = EditorWindow.Handle
-                           };
-                           nw.ShowDialog();
-                           nw.Activate();
-                       }), null);
+                               // The notification gets both the share link and the local copy at
+                               // imagePath.
+                               NotificationWindow nw = new NotificationWindow(uploadedFileLink, imagePath)
+                               {
+                                   Owner = EditorWindow.Handle
+                               };
+                               nw.ShowDialog();
+                               nw.Activate();
+                           }), null);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        // An answer that is not the expected XML, or holds no usable link, is shown
+                        // as a failed upload.
+                        AbDefault.AbstractApplication.Log.Error("Upload answer could not be read! " + ex);
+                        System.Windows.MessageBox.Show(AbDefault.AbstractApplication.Language.GetTranslation("HappyCard", "GreetingCardMaker.Messages.UploadError.Instruction"));
                     }
                 }
             }
