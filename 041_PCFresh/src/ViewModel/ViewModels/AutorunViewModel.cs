@@ -179,9 +179,8 @@ namespace PCFresh.ViewModel.ViewModels
             set
             {
                 _isAllFilter = value;
-                // setFilter dereferences AutostartCollectionView, so the filter flags must not be
-                // set before the view exists. The background load sets IsAllFilter last for this
-                // reason.
+                // Before the view exists, setFilter only keeps the flags. The background load sets
+                // IsAllFilter last, which applies them.
                 setFilter();
                 InvokePropertyChanged();
             }
@@ -374,6 +373,8 @@ namespace PCFresh.ViewModel.ViewModels
 
         private void setFilter()
         {
+            if (AutostartCollectionView == null)
+                return;
             // The search filter only applies when "all" is selected and the recommendation filter
             // is off. Every other combination, including both flags off, shows only entries that
             // have a recommendation.
