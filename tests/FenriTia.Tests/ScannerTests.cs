@@ -75,6 +75,13 @@ namespace FenriTia.Tests
                 key.SetValue("url1" + _id, "http://example.test/");
             }
             _cleanup.Add(() => Registry.CurrentUser.OpenSubKey(typedKey, true)?.DeleteValue("url1" + _id, false));
+            // Favorites is listed itself and is also a subkey of the listed Regedit path.
+            var favoritesKey = @"Software\Microsoft\Windows\CurrentVersion\Applets\Regedit\Favorites";
+            using (var key = Plant(Registry.CurrentUser, favoritesKey))
+            {
+                key.SetValue("recent" + _id, "HKEY_CURRENT_USER");
+            }
+            _cleanup.Add(() => Registry.CurrentUser.OpenSubKey(favoritesKey, true)?.DeleteValue("recent" + _id, false));
             Plant(Registry.ClassesRoot, "." + _id).Close();
             using (var key = Plant(Registry.ClassesRoot, "." + _id + "x\\shell\\open\\command"))
             {
@@ -95,6 +102,7 @@ namespace FenriTia.Tests
             Assert.Equal(new[] { "0", "MRUListEx" }, mru.Select(r => r.ValueName).OrderBy(n => n));
             Assert.Contains(mru, r => r.Value == "report.doc" && r.RegistryHive == RegistryHive.CurrentUser);
             Assert.Contains(mruAll, r => Same(r.Key, typedKey) && r.ValueName == "url1" + _id && r.Value == "http://example.test/");
+            Assert.Single(mruAll, r => r.ValueName == "recent" + _id);
 
             var extensions = Run(new FileExtensionsScanner()).Where(r => r.Key.Contains(_id)).ToList();
             Assert.Contains(extensions, r => Same(r.Key, "." + _id) && r.CleanAction == MelvaTroActionEnum.CleanKey);

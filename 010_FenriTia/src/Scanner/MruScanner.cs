@@ -140,7 +140,10 @@ namespace FenriTia.Scanner
         /// </summary>
         public void ScanMru(string mruPath)
         {
-            var regKeys = new[] { mruPath }.Concat(_registry.GetAllSubKeys(RegistryHive.CurrentUser, mruPath).Select(k => mruPath + @"\" + k));
+            // A subkey that is listed itself, such as Regedit\Favorites under Regedit, is read as
+            // its own path only, so its values are reported once.
+            var regKeys = new[] { mruPath }.Concat(_registry.GetAllSubKeys(RegistryHive.CurrentUser, mruPath).Select(k => mruPath + @"\" + k)
+                .Where(k => !_mruPaths.Contains(k, StringComparer.OrdinalIgnoreCase)));
             foreach (var regKey in regKeys)
             {
                 var regKeyValues = _registry.GetAllValues(RegistryHive.CurrentUser, regKey); // We now have every value for the current regKey
